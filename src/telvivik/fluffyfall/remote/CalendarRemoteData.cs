@@ -1,0 +1,10 @@
+using quarefen.core.remote;
+
+namespace telvivik.fluffyfall.remote
+{
+    public class CalendarRemoteData 
+    : RemoteModel
+    {
+        public bool CanDoubleCalendarReward = false;
+    }
+}
