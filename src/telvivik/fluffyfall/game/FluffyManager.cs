@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using quarefen.core;
-using telvivik.fluffyfall.utils;
 
 namespace telvivik.fluffyfall.game{
     /// <summary>

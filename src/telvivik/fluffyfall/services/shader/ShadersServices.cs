@@ -1,7 +1,6 @@
 using UnityEngine;
 using quarefen.core;
 using quarefen.services.analytics;
-using telvivik.fluffyfall.shaders;
 
 
 namespace telvivik.fluffyfall.services.shader
