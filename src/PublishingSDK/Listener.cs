@@ -206,6 +206,8 @@ namespace PublishingSDK
             });
         }
 
+        internal static void OnError(SDKErrorCode errorCode, string errorMessage) { OnError((int)errorCode, errorMessage); }
+
         /// <summary>
         /// Static fields keep the delegates alive; if one were collected, native code would call a
         /// freed function pointer.
