@@ -1,4 +1,3 @@
-using Kilogger = quarefen.tools.debug.Kilog;
 using quarefen.core;
 using quarefen.services.analytics;
 using quarefen.tools.networking;

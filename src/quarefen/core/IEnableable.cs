@@ -1,0 +1,7 @@
+namespace quarefen.core
+{
+	public interface IEnableable
+	{
+		bool IsEnabled { get; set; }
+	}
+}

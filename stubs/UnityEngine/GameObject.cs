@@ -1,0 +1,311 @@
+// Stand-in for Unity's GameObject, Component, Behaviour, MonoBehaviour, Transform and RectTransform:
+// the hierarchy, active state with Awake/OnEnable/OnDisable by Unity's rules, component lookup,
+// SendMessage, coroutines and Invoke. Every transform is a RectTransform here, as UI and 3D objects
+// share one kind of object in this stand-in.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal SceneManagement.SceneData scene;
+		bool active = true;
+		Transform transformComponent;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, true, typeof(RectTransform)) { }
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+		}
+		internal GameObject(string name, bool active, Type transformType)
+		{
+			this.name = name;
+			this.active = active;
+			transformComponent = (Transform)Activator.CreateInstance(transformType, true);
+			transformComponent.gameObject = this;
+			components.Add(transformComponent);
+			if (!Engine.CreatingAsset) SceneManagement.SceneManager.MoveToScene(this, SceneManagement.SceneManager.SceneForNewObjects());
+		}
+
+		public Transform transform { get { return transformComponent; } }
+		public GameObject gameObject { get { return this; } }
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public bool activeSelf { get { return active; } }
+		public bool activeInHierarchy
+		{
+			get { return active && !destroyed && (transform.parent == null ? scene != null : transform.parent.gameObject.activeInHierarchy); }
+		}
+		public SceneManagement.Scene sceneHandle { get { return new SceneManagement.Scene(transform.root.gameObject.scene); } }
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		public void SetActive(bool value)
+		{
+			if (active == value) return;
+			Engine.ChangeActivation(this, () => active = value);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type)
+		{
+			if (typeof(Transform).IsAssignableFrom(type)) return transform;
+			var c = AddComponentInternal(type);
+			if (Engine.BuildingScene != null) Engine.builtComponents.Add(c);
+			if (activeInHierarchy && !Engine.AwakeSuspended) Engine.AwakeAndEnable(c);
+			return c;
+		}
+		internal Component AddComponentInternal(Type type)
+		{
+			var c = (Component)Activator.CreateInstance(type, true);
+			c.gameObject = this;
+			components.Add(c);
+			if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
+			return c;
+		}
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
+		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return SelfAndDescendants().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+		}
+		public T GetComponentInParent<T>()
+		{
+			for (var t = transform; t != null; t = t.parent)
+			{
+				var c = t.gameObject.GetComponent<T>();
+				if (c != null && t.gameObject.activeInHierarchy) return c;
+			}
+			return default(T);
+		}
+
+		internal IEnumerable<GameObject> SelfAndDescendants()
+		{
+			yield return this;
+			foreach (var child in transform.children.ToArray())
+				foreach (var g in child.gameObject.SelfAndDescendants()) yield return g;
+		}
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (var c in components.OfType<MonoBehaviour>().ToArray())
+				received |= value == null ? Engine.SendMessage(c, methodName) : Engine.SendMessage(c, methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		public static GameObject Find(string name)
+		{
+			return SceneManagement.SceneManager.AllLoadedRoots().SelectMany(r => r.SelfAndDescendants())
+				.FirstOrDefault(g => g.activeInHierarchy && (g.name == name || g.transform.Path() == name.TrimStart('/')));
+		}
+		public static GameObject FindWithTag(string tag)
+		{
+			return SceneManagement.SceneManager.AllLoadedRoots().SelectMany(r => r.SelfAndDescendants()).FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
+		}
+		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+	}
+
+	public class Component : Object
+	{
+		GameObject owner;
+		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
+		public Transform transform { get { return owner != null ? owner.transform : null; } }
+		public override string name { get { return owner != null ? owner.name : base.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
+		public string tag { get { return owner.tag; } set { owner.tag = value; } }
+		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
+		public T GetComponent<T>() { return owner.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return owner.GetComponent(type); }
+		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
+	}
+
+	public class Behaviour : Component
+	{
+		bool isEnabled = true;
+		public bool enabled
+		{
+			get { return isEnabled; }
+			set
+			{
+				if (isEnabled == value) return;
+				isEnabled = value;
+				if (gameObject != null && gameObject.activeInHierarchy && Engine.IsAwake(this))
+					Engine.SendMessage(this, value ? "OnEnable" : "OnDisable");
+			}
+		}
+		public bool isActiveAndEnabled { get { return isEnabled && gameObject != null && gameObject.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (!gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return Engine.StartCoroutine(this, routine);
+		}
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var routine = (IEnumerator)(value == null ? Engine.CallMethod(this, methodName) : Engine.CallMethod(this, methodName, value));
+			var c = StartCoroutine(routine);
+			if (c != null) c.methodName = methodName;
+			return c;
+		}
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
+		public void StopCoroutine(IEnumerator routine) { Engine.coroutines.Where(c => c.owner == this && c.root == routine).ToList().ForEach(c => c.Stop()); }
+		public void StopCoroutine(string methodName) { Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList().ForEach(c => c.Stop()); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
+		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, at = Time.time + time }); }
+		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
+		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
+		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public enum Space { World, Self }
+
+	public class Transform : Component, IEnumerable
+	{
+		internal readonly List<Transform> children = new List<Transform>();
+		Transform parentTransform;
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+
+		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
+		public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
+		public Transform Find(string n)
+		{
+			var parts = n.Split('/');
+			var t = this;
+			foreach (var p in parts) { t = t.children.FirstOrDefault(c => c.name == p); if (t == null) return null; }
+			return t;
+		}
+		public int GetSiblingIndex() { return parentTransform != null ? parentTransform.children.IndexOf(this) : 0; }
+		public void SetSiblingIndex(int index) { if (parentTransform == null) return; var l = parentTransform.children; l.Remove(this); l.Insert(Mathf.Clamp(index, 0, l.Count), this); }
+		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+		public void SetAsFirstSibling() { SetSiblingIndex(0); }
+		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
+		internal string Path() { return parentTransform == null ? name : parentTransform.Path() + "/" + name; }
+
+		public void SetParent(Transform p) { SetParent(p, true); }
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			var pos = position; var rot = rotation; var scale = lossyScale;
+			Engine.ChangeActivation(gameObject, () => SetParentInternal(p));
+			if (worldPositionStays)
+			{
+				position = pos; rotation = rot;
+				var ps = p != null ? p.lossyScale : Vector3.one;
+				localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+			}
+		}
+		static float Div(float a, float b) { return b == 0 ? a : a / b; }
+		internal void SetParentInternal(Transform p)
+		{
+			if (parentTransform != null) parentTransform.children.Remove(this);
+			else if (gameObject.scene != null) gameObject.scene.roots.Remove(gameObject);
+			parentTransform = p;
+			if (p != null) { p.children.Add(this); gameObject.scene = null; }
+			else SceneManagement.SceneManager.MoveToScene(gameObject, SceneManagement.SceneManager.SceneForNewObjects());
+		}
+		internal void SetParentInternalDetached()
+		{
+			if (parentTransform != null) parentTransform.children.Remove(this);
+			else if (gameObject.scene != null) gameObject.scene.roots.Remove(gameObject);
+			parentTransform = null;
+			gameObject.scene = null;
+		}
+		internal void CopyLocal(Transform other) { localPosition = other.localPosition; localRotation = other.localRotation; localScale = other.localScale; }
+
+		public Vector3 position
+		{
+			get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
+			set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
+			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+		}
+		public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+
+		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			var s = lossyScale;
+			var local = Quaternion.Inverse(rotation) * (p - position);
+			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
+		}
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+		public void Rotate(Vector3 eulers, Space relativeTo)
+		{
+			var q = Quaternion.Euler(eulers);
+			if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
+		}
+		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
+		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			var q = Quaternion.AngleAxis(angle, axis);
+			if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
+		}
+		public void Translate(Vector3 translation) { position += rotation * translation; }
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			var d = worldPosition - position;
+			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+		}
+		public void LookAt(Transform target) { LookAt(target.position); }
+	}
+
+	public class RectTransform : Transform
+	{
+		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
+		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 offsetMin { get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); } set { var d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); } }
+		public Vector2 offsetMax { get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); } set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); } }
+		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
+	}
+}
