@@ -105,7 +105,7 @@ namespace UnityEngine
 			{
 				var copy = (Object)Activator.CreateInstance(original.GetType(), true);
 				var map = new Dictionary<Object, Object> { [original] = copy };
-				Serialization.CopyFields(original, copy, map, true);
+				SerializedFields.CopyFields(original, copy, map, true);
 				copy.name = original.name + "(Clone)";
 				if (copy is ScriptableObject so) so.Register();
 				return copy;
@@ -117,7 +117,7 @@ namespace UnityEngine
 				clone = CloneHierarchy(sourceGo, mapping);
 				foreach (var pair in mapping)
 					if (pair.Key is Component src && !(src is Transform))
-						Serialization.CopyFields(src, pair.Value, mapping, Serialization.IsEngineType(src.GetType()));
+						SerializedFields.CopyFields(src, pair.Value, mapping, SerializedFields.IsEngineType(src.GetType()));
 				clone.name = sourceGo.name + "(Clone)";
 				var t = clone.transform;
 				t.CopyLocal(sourceGo.transform);
@@ -179,7 +179,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Unity's field copy by its serialization rules, used by Instantiate.</summary>
-	internal static class Serialization
+	internal static class SerializedFields
 	{
 		internal static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
 

@@ -154,7 +154,7 @@ namespace UnityEngine
 		{
 			if (obj == null || depth > 7 || obj is string || obj.GetType().IsPrimitive) return;
 			if (obj is IList list) { foreach (var item in list) if (!(item is Object)) FillNulls(item, depth + 1); return; }
-			foreach (var f in Serialization.Fields(obj.GetType(), false))
+			foreach (var f in SerializedFields.Fields(obj.GetType(), false))
 			{
 				var t = f.FieldType;
 				if (typeof(Object).IsAssignableFrom(t) || t == typeof(string) || t.IsPrimitive || t.IsEnum) continue;
@@ -177,7 +177,7 @@ namespace UnityEngine
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
 			{
 				var names = new HashSet<string>();
-				return Serialization.Fields(objectType, Serialization.IsEngineType(objectType) && objectType.IsValueType)
+				return SerializedFields.Fields(objectType, SerializedFields.IsEngineType(objectType) && objectType.IsValueType)
 					.Where(f => names.Add(f.Name)).Cast<MemberInfo>().ToList();
 			}
 
@@ -275,5 +275,22 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
 		}
 		public static void ForceUpdate() { Updated?.Invoke(); }
+	}
+}
+
+namespace UnityEngine
+{
+	/// <summary>Stand-in for Unity's WWW: reads a local file (a path or file:// URL); nothing is fetched from a network.</summary>
+	public class WWW : CustomYieldInstruction
+	{
+		public WWW(string url)
+		{
+			var path = url.StartsWith("file://") ? url.Substring(7) : url;
+			if (File.Exists(path)) bytes = File.ReadAllBytes(path);
+			else { bytes = new byte[0]; error = "Couldn't open file " + path; }
+		}
+		public byte[] bytes { get; }
+		public string error { get; }
+		public override bool keepWaiting { get { return false; } }
 	}
 }

@@ -8,6 +8,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
+	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 
@@ -170,7 +171,7 @@ namespace UnityEngine.SceneManagement
 			{
 				var c = built[i];
 				int d = depth.TryGetValue(c, out var x) ? x : 0;
-				if (d > 2 || Serialization.IsEngineType(c.GetType())) continue;
+				if (d > 2 || SerializedFields.IsEngineType(c.GetType())) continue;
 				int before = built.Count;
 				FillOne(c);
 				for (int j = before; j < built.Count; j++) depth[built[j]] = d + 1;
@@ -179,7 +180,7 @@ namespace UnityEngine.SceneManagement
 
 		static void FillOne(Component c)
 		{
-			foreach (var f in Serialization.Fields(c.GetType(), false))
+			foreach (var f in SerializedFields.Fields(c.GetType(), false))
 			{
 				var t = f.FieldType;
 				if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.ContainsGenericParameters || typeof(ScriptableObject).IsAssignableFrom(t)) continue;

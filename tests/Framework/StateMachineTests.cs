@@ -1,0 +1,67 @@
+using System.Collections;
+using System.Collections.Generic;
+using quarefen.core;
+using UnityEngine;
+using Xunit;
+
+public class StateMachineTests : EngineTest
+{
+	public enum Phase { Idle, Run, Slow }
+
+	public class Machine : StateMachine<Phase>
+	{
+		public readonly List<string> calls = new List<string>();
+		public void Go(Phase p) { SetState(p); }
+		void Idle_ExitState() { calls.Add("exit Idle"); }
+		void Run_EnterState() { calls.Add("enter Run"); }
+		void Run_Update() { calls.Add("update Run"); }
+		void Default_Update() { calls.Add("update default"); }
+		IEnumerator Slow_EnterState()
+		{
+			calls.Add("enter Slow");
+			yield return new WaitForSeconds(1f);
+			calls.Add("entered Slow");
+		}
+	}
+
+	Machine Create()
+	{
+		var m = new GameObject("machine").AddComponent<Machine>();
+		m.Go(Phase.Idle);
+		Engine.Step();
+		m.calls.Clear();
+		return m;
+	}
+
+	[Fact]
+	public void HandlersAreBoundByStateNameAndExitRunsBeforeEnter()
+	{
+		var m = Create();
+		m.Go(Phase.Run);
+		Engine.Step();
+
+		Assert.Equal(new[] { "exit Idle", "enter Run", "update Run" }, m.calls);
+	}
+
+	[Fact]
+	public void StateWithoutHandlerFallsBackToDefault()
+	{
+		var m = Create();
+		Engine.Step();
+
+		Assert.Equal(new[] { "update default" }, m.calls);
+	}
+
+	[Fact]
+	public void CoroutineFormEnterRunsUntilItsFirstYieldThenResumes()
+	{
+		var m = Create();
+		m.Go(Phase.Slow);
+		Assert.Contains("enter Slow", m.calls);
+		Assert.DoesNotContain("entered Slow", m.calls);
+
+		Engine.RunFor(1.1f);
+
+		Assert.Contains("entered Slow", m.calls);
+	}
+}
