@@ -23,7 +23,7 @@ namespace telvivik.fluffyfall.ads
         public void SetupAndShow(Action<bool> callback)
         {
             this.callback = callback;
-            priceText.text = IAPManager.Instance.GetProductPrice(NonFluffyIAPType.NoAds);
+            priceText.text = IAPManager.Instance.GetProductPrice(NonFluffyIAPType.NO_ADS);
 
             // Listeners are added on every call; calling this more than once on the same popup
             // stacks the handlers.
@@ -68,7 +68,7 @@ namespace telvivik.fluffyfall.ads
 
             // The short wait lets the loading popup appear before the store flow starts.
             yield return new WaitForSeconds(0.2f);
-            IAPManager.Instance.BuyNonFluffyIAP(NonFluffyIAPType.NoAds, IAPNoAdsCallback);
+            IAPManager.Instance.BuyNonFluffyIAP(NonFluffyIAPType.NO_ADS, IAPNoAdsCallback);
         }
 
         void IAPNoAdsCallback(bool success, NonFluffyIAP nfiap)

@@ -47,7 +47,7 @@ namespace telvivik.fluffyfall.bundles {
             // BundleFatigue reaches its threshold again.
             saveService.Save.ResetFatigue();
             saveService.SaveGame(
-                success: (success) => Kilogger.Debug("BUNDLES SERVICE :: GAME SAVED AFTER FATIGUE RESET")
+                callback: (success) => Kilogger.Debug("BUNDLES SERVICE :: GAME SAVED AFTER FATIGUE RESET")
                 );
 
             // All qualifying bundles are equally likely to be chosen.

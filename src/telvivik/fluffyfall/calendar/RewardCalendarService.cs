@@ -67,7 +67,7 @@ namespace telvivik.fluffyfall.calendar
                     rcm.OnClosed += callback;
                     rcm.Show();
                 },
-                mode: LoadSceneMode.Additive // becaus of loading
+                loadMode: LoadSceneMode.Additive // becaus of loading
                 );
         }
 
@@ -80,7 +80,7 @@ namespace telvivik.fluffyfall.calendar
             Kilogger.Info($"CALENDAR REWARD SERVICE :: REWARD CLAIMED : {rewardValue.rewardValue}");
 
             SaveService saveService = Services.GetService<SaveService>();
-            saveService.Save.IncrementRewardIndex(maxCount: settings.rewards.Count);
+            saveService.Save.IncrementRewardIndex(max: settings.rewards.Count);
             saveService.Save.UpdateLastClaimDate(DateTime.Now);
 
             switch (rewardValue.rewardValue)
@@ -88,7 +88,7 @@ namespace telvivik.fluffyfall.calendar
                 case RewardCalendarData.RewardValue.Error: Kilogger.Error("There was an error with the reward"); break;
                 case RewardCalendarData.RewardValue.Fluffy:
                 case RewardCalendarData.RewardValue.Shiny:
-                    saveService.Save.AddSkin(skin: rewardValue.rewardedSkin, shiny: rewardValue.rewardValue == RewardCalendarData.RewardValue.Shiny, newSkin: false);
+                    saveService.Save.AddSkin(skin: rewardValue.rewardedSkin, isShiny: rewardValue.rewardValue == RewardCalendarData.RewardValue.Shiny, isFromIAP: false);
                     break;
                 default:
 
@@ -99,7 +99,7 @@ namespace telvivik.fluffyfall.calendar
                     break;
             }
 
-            saveService.SaveGame((bool success) => { Kilogger.Debug("Game Save after calendar collected"); }, force: true);
+            saveService.SaveGame((bool success) => { Kilogger.Debug("Game Save after calendar collected"); }, reportAchivements: true);
         }
 
 

@@ -152,9 +152,9 @@ namespace telvivik.fluffyfall.gatcha {
             // retries without it.
             bool bonusDuplicates = save.Save.GatchaRolls < DataManager.Instance.Skins.initialGatchaTriesWithoutDuplicates;
             
-            wonSkin = randomService.PickRandomSkin(out isShiny, bonusDuplicates, avoids: avoids);
+            wonSkin = randomService.PickRandomSkin(out isShiny, bonusDuplicates, excludedSkins: avoids);
             if (wonSkin == null) {
-                wonSkin = randomService.PickRandomSkin(out isShiny, false, avoids: avoids);
+                wonSkin = randomService.PickRandomSkin(out isShiny, false, excludedSkins: avoids);
             }
             // isNew is set from IsOwned as read before AddSkin below.
             isNew = wonSkin.IsOwned;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using FileHelpers;
+using quarefen.core;
 using quarefen.tools.editortools;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.services.save;

@@ -12,6 +12,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using AchievementObjectiveSave = telvivik.fluffyfall.services.save.v1_0_13.AchievementObjectiveSave;
+using StepSave = telvivik.fluffyfall.services.save.v1_0_13.StepSave;
 
 namespace telvivik.fluffyfall.missions
 {

@@ -106,7 +106,7 @@ namespace telvivik.fluffyfall.notifications {
         /// <param name="body">Notification's body</param>
 		public void RegisterForNotification(DateTime date, string header, string body)
 		{
-			if (Services.GetService<SaveService>().Global.content.settings.NotificationActivated == data.Settings.Notifications.ACTIVE)
+			if (Services.GetService<SaveService>().Global.content.settings.NotificationActivated == data.Settings.Notifications.On)
 			{
 				if (!IsInitialized)
 				{

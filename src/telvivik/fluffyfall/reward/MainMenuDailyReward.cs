@@ -63,8 +63,8 @@ namespace telvivik.fluffyfall.reward
 
         void OnSpinRewardSet(SpinReward spinRward)
         {
-            // A losing spin grants nothing and skips the save.
-            if (spinRward == SpinReward.Loose) {
+            // The gatcha prize grants no gold and skips the save.
+            if (spinRward == SpinReward.SecondGatcha) {
                 return;
             }
 

@@ -160,7 +160,7 @@ namespace telvivik.fluffyfall.reward
             okButton.gameObject.SetActive(false);
 
             switch (reward) {
-                case SpinReward.Loose: {
+                case SpinReward.SecondGatcha: {
                     fluffyRewardGO.SetActive(true);
 
                     StartCoroutine(DelayAction(() =>

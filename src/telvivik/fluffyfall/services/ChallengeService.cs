@@ -112,7 +112,7 @@ namespace telvivik.fluffyfall.services
 
                 challenge.TimeToRestoreLifes = TimeSpan.FromMinutes(settings.RestoreLifesDelay);
 
-                challenges.Add(job: challenge);
+                challenges.Add(challenge);
             }
         }
 

@@ -186,14 +186,14 @@ namespace telvivik.fluffyfall.ui
             parameters = new EndScreenParams();
             parameters.dailyRewardAvailable = dailyReward.IsAvailable;
             parameters.dailyRewardConsumed = false;
-            // Under FTUEStart this is the exact negation of ftueRewardAvailable, so exactly one of
+            // Under FirstGame this is the exact negation of ftueRewardAvailable, so exactly one of
             // the two is true. The first shows with a best score of 10 or less only offer a retry.
             // Once the score passes 10, or on the second show, the spin is offered.
-            parameters.ftueRetry = saveService.Global.content.FTUEStep == GlobalData.FTUEStep.FTUEStart && !(saveService.Save.BestScore > 10 || DISPLAY_COUNT >= 2 );
+            parameters.ftueRetry = saveService.Global.content.FTUEStep == GlobalData.FTUEStep.FirstGame && !(saveService.Save.BestScore > 10 || DISPLAY_COUNT >= 2 );
             parameters.ftueFirstMission = !saveService.Global.content.firstMissionCollected && MissionsAndAchievementsManager.Instance.IsComplete;
             // For example, the first show with a best score of 7 gives a retry. The second show
             // gives the spin even if the score is still 7.
-            parameters.ftueRewardAvailable = saveService.Global.content.FTUEStep == GlobalData.FTUEStep.FTUEStart && (saveService.Save.BestScore > 10 || DISPLAY_COUNT >= 2);
+            parameters.ftueRewardAvailable = saveService.Global.content.FTUEStep == GlobalData.FTUEStep.FirstGame && (saveService.Save.BestScore > 10 || DISPLAY_COUNT >= 2);
             parameters.ftueGatchaAvailable = saveService.Global.content.FTUEStep == GlobalData.FTUEStep.DailyRewardCollected && saveService.Save.Gold >= GatchaManager.GATCHA_COST;
             parameters.missionRewardAvailable = MissionsAndAchievementsManager.Instance.IsComplete;
             parameters.missionRewardUnlocked = false;

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using quarefen.core;
+using quarefen.core.remote;
 using quarefen.tools.networking;
 using UnityEngine;
 using UnityEngine.UI;

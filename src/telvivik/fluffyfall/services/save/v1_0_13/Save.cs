@@ -298,7 +298,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
         /// owned. The upgrade check reads skin.IsShiny from the definition, not from the saved
         /// entry.
         /// </summary>
-        public bool AddSkin(Skin skin, bool isShiny, bool isFromIAP)
+        public bool AddSkin(Skin skin, bool isShiny, bool isFromIAP = false)
         {
             if (!IsOwned(skin))
             {
