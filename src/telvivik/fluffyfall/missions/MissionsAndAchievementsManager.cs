@@ -1,5 +1,4 @@
 using quarefen.core;
-using quarefen.ui;
 using telvivik.fluffyfall.achievements;
 using telvivik.fluffyfall.analytics;
 using telvivik.fluffyfall.data;

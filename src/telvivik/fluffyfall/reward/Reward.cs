@@ -1,8 +1,6 @@
 using System;
 using quarefen.core;
-using telvivik.fluffyfall.audio;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.data.skins;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.services.save.v1_0_13;
 
