@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.authentication;
 using quarefen.tools.networking;
 using telvivik.fluffyfall.services.save.v1_0_13;
 using System;
-using quarefen.services.api;
 using quarefen.tools.debug;
 using quarefen.core;
-using telvivik.fluffyfall.services.api;
 
 namespace telvivik.fluffyfall.services.save.v1_0_13
 {
