@@ -1,5 +1,4 @@
 using quarefen.core;
-using quarefen.ui;
 using telvivik.fluffyfall.achievements;
 using telvivik.fluffyfall.analytics;
 using telvivik.fluffyfall.data;
@@ -12,6 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using AchievementObjectiveSave = telvivik.fluffyfall.services.save.v1_0_13.AchievementObjectiveSave;
+using StepSave = telvivik.fluffyfall.services.save.v1_0_13.StepSave;
 
 namespace telvivik.fluffyfall.missions
 {
