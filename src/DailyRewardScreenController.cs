@@ -1,8 +1,6 @@
 using DG.Tweening;
 using telvivik.fluffyfall;
-using telvivik.fluffyfall.balance;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.enums;
 using telvivik.fluffyfall.luckyspin;
 using telvivik.fluffyfall.ui;
 using UnityEngine;

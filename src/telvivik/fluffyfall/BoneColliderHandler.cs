@@ -1,8 +1,6 @@
 using System;
 using telvivik.fluffyfall;
 using telvivik.fluffyfall.game;
-using telvivik.house;
-using telvivik.inventory;
 using UnityEngine;
 
 namespace telvivik.fluffyfall

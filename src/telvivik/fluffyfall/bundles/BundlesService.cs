@@ -3,7 +3,6 @@ using quarefen.core.remote;
 using quarefen.tools.networking;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.iap;
-using telvivik.fluffyfall.save;
 using telvivik.fluffyfall.services.save;
 using System.Collections.Generic;
 using UnityEngine;

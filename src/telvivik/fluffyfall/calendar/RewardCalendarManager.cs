@@ -10,8 +10,6 @@ using telvivik.fluffyfall.remote;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;
 using telvivik.fluffyfall.ui;
-using telvivik.fluffyfall.ui.mainmenus;
-using telvivik.fluffyfall.ui.mainmenus.types;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

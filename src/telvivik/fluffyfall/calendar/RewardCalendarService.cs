@@ -3,11 +3,9 @@ using System;
 using telvivik.fluffyfall.analytics;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;
-using telvivik.fluffyfall.loading;
 using telvivik.fluffyfall.notifications;
 
 using quarefen.core;
-using quarefen.core.debug;
 using quarefen.tools.editortools;
 using quarefen.saver;
 using telvivik.fluffyfall.services;

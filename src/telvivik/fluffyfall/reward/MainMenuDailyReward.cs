@@ -4,11 +4,9 @@ using UnityEngine.UI;
 using DG.Tweening;
 using quarefen.core;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.data.skins;
 using telvivik.fluffyfall.luckyspin;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.ui;
-using telvivik.fluffyfall.ui.settings;
 using telvivik.fluffyfall.misc.settings;
 
 namespace telvivik.fluffyfall.reward

@@ -5,7 +5,6 @@ using telvivik.fluffyfall.challenges;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.remote;
 using telvivik.fluffyfall.skins;
-using telvivik.fluffyfall.localization;
 
 namespace telvivik.fluffyfall.services
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using quarefen.core;
 using quarefen.talvetia.commons;
-using telvivik.fluffyfall.data.managers;
 using telvivik.fluffyfall.skins;
 using telvivik.fluffyfall.world;
 

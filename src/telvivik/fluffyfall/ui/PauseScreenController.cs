@@ -1,5 +1,4 @@
 using quarefen.core;
-using telvivik.fluffyfall.audio;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.services.save;
 using UnityEngine;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using telvivik.fluffyfall.game;
-using telvivik.fluffyfall.serialize;
 using telvivik.fluffyfall.gallery;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.analytics;
