@@ -112,11 +112,11 @@ namespace telvivik.fluffyfall.splash
                     telvivik.fluffyfall.data.DataManager.Instance.Translation.SetLanguage(global.content.settings.language);
                 }
 
-                // Moves on only from inside the load callback, so ads never start before the
+                // Moves on only from inside the load callback, so the later steps never start before the
                 // global save is available.
                 this.DelayInvoke(() =>
                 {
-                    SetState(SplashProcessState.InitAds);
+                    SetState(SplashProcessState.InitRemoteSettings);
                 }, SPLASH_BREATH_TIME);
             });
         }
@@ -198,7 +198,7 @@ namespace telvivik.fluffyfall.splash
             });
             this.DelayInvoke(() =>
             {
-                SetState(SplashProcessState.LoadSave);
+                SetState(SplashProcessState.InitFB);
             }, SPLASH_BREATH_TIME);
         }
 
@@ -292,7 +292,7 @@ namespace telvivik.fluffyfall.splash
                 // state the service holds.
                 this.DelayInvoke(() =>
                 {
-                    SetState(SplashProcessState.Over);
+                    SetState(SplashProcessState.InitIAP);
                 }, SPLASH_BREATH_TIME);
             });
         }
