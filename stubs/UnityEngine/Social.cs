@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Social and UnityEngine.SocialPlatforms (the platform sign-in and
 // achievements service): the local user signs in at once; every call answers through its callback
 // inside the call. Reported progress is kept in Social.ReportedProgress, and LoadAchievements answers
-// with what was reported.
+// with what was reported; reported scores are kept in Social.ReportedScores.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -40,6 +40,15 @@ namespace UnityEngine
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             ReportedProgress.Add(new KeyValuePair<string, double>(achievementID, progress));
+            callback?.Invoke(true);
+        }
+
+        /// <summary>Every ReportScore call, in order: leaderboard id and score.</summary>
+        public static readonly List<KeyValuePair<string, long>> ReportedScores = new List<KeyValuePair<string, long>>();
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            ReportedScores.Add(new KeyValuePair<string, long>(board, score));
             callback?.Invoke(true);
         }
 
