@@ -107,6 +107,7 @@ namespace UnityEngine
 				fixedAccumulator -= Time.fixedDeltaTime;
 				Time.fixedTime += Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
+				Rigidbody.Move(Time.fixedDeltaTime);
 				ResumeCoroutines(c => c.waitingOn is WaitForFixedUpdate);
 			}
 			foreach (var mb in Live())

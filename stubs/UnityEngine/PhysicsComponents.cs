@@ -1,10 +1,21 @@
 // Stand-in for Unity's physics components: Rigidbody, Collider, BoxCollider, SphereCollider, Collision
-// and ContactPoint. Nothing is simulated: a Rigidbody keeps the values set, forces move nothing, and a
-// Collision is built by the host and handed to the game's OnCollision... messages.
+// and ContactPoint. Nothing is simulated but motion: each fixed step a non-kinematic Rigidbody moves by its
+// velocity; forces, gravity and contacts are not computed, and a Collision is built by the host and handed
+// to the game's OnCollision... messages.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public sealed class Rigidbody : Component
 	{
+		static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+		public Rigidbody() { bodies.Add(this); }
+		internal static void Move(float dt)
+		{
+			bodies.RemoveAll(b => b.destroyed);
+			foreach (var b in bodies.ToArray())
+				if (!b.isKinematic && b.gameObject != null && b.gameObject.activeInHierarchy) b.transform.position += b.velocity * dt;
+		}
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float drag { get; set; }

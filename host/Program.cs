@@ -1,0 +1,99 @@
+// The host: what Unity and the device do for the game. It registers a builder for every scene the game
+// loads, loads the boot scene, drives the frame loop and turns typed commands into the player's touches.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+	const float Frame = 1f / 60f;
+
+	public static int Main(string[] args)
+	{
+		string save = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "game-data");
+		TextReader input = Console.In;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--save" && i + 1 < args.Length) save = args[++i];
+			else if (args[i] == "--fresh") { if (Directory.Exists(save)) Directory.Delete(save, true); }
+			else input = new StreamReader(args[i]);
+		}
+		Directory.CreateDirectory(save);
+		Application.SetPersistentDataPath(save);
+		Run(input, Console.Out);
+		return Engine.Exceptions.Count == 0 ? 0 : 1;
+	}
+
+	/// <summary>Starts the game on its boot scene and plays the commands until the input ends.</summary>
+	public static void Run(TextReader input, TextWriter output)
+	{
+		Scenes.Register();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Boot);
+		Engine.RunFor(0.1f, Frame);
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) continue;
+			output.WriteLine("> " + line);
+			if (!Command(words, output)) break;
+		}
+		Engine.SendApplicationQuit();
+		Engine.Step(Frame);
+	}
+
+	static float Number(string[] words, int index, float fallback) { return words.Length > index ? float.Parse(words[index], System.Globalization.CultureInfo.InvariantCulture) : fallback; }
+
+	static bool Command(string[] words, TextWriter output)
+	{
+		switch (words[0])
+		{
+			case "wait": Engine.RunFor(Number(words, 1, 1f), Frame); break;
+			case "tap":
+				Input.SetMouse(new Vector3(Number(words, 1, Screen.width / 2f), Number(words, 2, Screen.height / 2f)), true);
+				Engine.Step(Frame);
+				Input.SetMouse(Input.mousePosition, false);
+				Engine.Step(Frame);
+				break;
+			case "drag":
+				{
+					var from = new Vector3(Number(words, 1, 0), Number(words, 2, 0));
+					var to = new Vector3(Number(words, 3, 0), Number(words, 4, 0));
+					int frames = Math.Max(1, (int)(Number(words, 5, 0.5f) / Frame));
+					for (int i = 0; i <= frames; i++) { Input.SetMouse(Vector3.Lerp(from, to, i / (float)frames), true); Engine.Step(Frame); }
+					Input.SetMouse(to, false);
+					Engine.Step(Frame);
+					break;
+				}
+			case "back": Input.SetKeyUp(KeyCode.Escape); Engine.Step(Frame); break;
+			case "buttons":
+				foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>())
+					output.WriteLine("  [" + b.name + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", b.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t))));
+				break;
+			case "texts":
+				foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+					output.WriteLine("  " + t.name + ": " + t.text);
+				break;
+			case "press":
+				{
+					var name = string.Join(" ", words.Skip(1));
+					var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name)
+						?? UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.GetComponentsInChildren<Text>().Any(t => t.text == name));
+					if (button == null) output.WriteLine("  no button " + name + " on screen");
+					else if (!button.interactable) output.WriteLine("  " + name + " is off");
+					else button.onClick.Invoke();
+					Engine.Step(Frame);
+					break;
+				}
+			case "hit": Scenes.Hit(words.Length > 1 ? words[1] : "Obstacle", output); Engine.Step(Frame); break;
+			case "pause": Engine.SendApplicationFocus(false); Engine.SendApplicationPause(true); Engine.Step(Frame); break;
+			case "resume": Engine.SendApplicationPause(false); Engine.SendApplicationFocus(true); Engine.Step(Frame); break;
+			case "state": output.WriteLine("  " + Scenes.Describe()); break;
+			case "quit": return false;
+			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, buttons, texts, press NAME, hit TAG, pause, resume, state, quit"); break;
+		}
+		return true;
+	}
+}
