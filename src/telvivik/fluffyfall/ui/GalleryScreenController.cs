@@ -94,6 +94,8 @@ namespace telvivik.fluffyfall.ui
         public void Init ()
         {
             Kilogger.Debug ("INIT GALLERY");
+            // Init runs when the menu scenes load, before Start.
+            this.saveService    = Services.GetService<SaveService>();
 
             themesPanel.Init ();
 
