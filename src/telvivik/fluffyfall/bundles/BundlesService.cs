@@ -3,7 +3,6 @@ using quarefen.core.remote;
 using quarefen.tools.networking;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.iap;
-using telvivik.fluffyfall.save;
 using telvivik.fluffyfall.services.save;
 using System.Collections.Generic;
 using UnityEngine;
@@ -47,7 +46,7 @@ namespace telvivik.fluffyfall.bundles {
             // BundleFatigue reaches its threshold again.
             saveService.Save.ResetFatigue();
             saveService.SaveGame(
-                success: (success) => Kilogger.Debug("BUNDLES SERVICE :: GAME SAVED AFTER FATIGUE RESET")
+                callback: (success) => Kilogger.Debug("BUNDLES SERVICE :: GAME SAVED AFTER FATIGUE RESET")
                 );
 
             // All qualifying bundles are equally likely to be chosen.

@@ -3,11 +3,9 @@ using System;
 using telvivik.fluffyfall.analytics;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;
-using telvivik.fluffyfall.loading;
 using telvivik.fluffyfall.notifications;
 
 using quarefen.core;
-using quarefen.core.debug;
 using quarefen.tools.editortools;
 using quarefen.saver;
 using telvivik.fluffyfall.services;
@@ -67,7 +65,7 @@ namespace telvivik.fluffyfall.calendar
                     rcm.OnClosed += callback;
                     rcm.Show();
                 },
-                mode: LoadSceneMode.Additive // becaus of loading
+                loadMode: LoadSceneMode.Additive // becaus of loading
                 );
         }
 
@@ -80,7 +78,7 @@ namespace telvivik.fluffyfall.calendar
             Kilogger.Info($"CALENDAR REWARD SERVICE :: REWARD CLAIMED : {rewardValue.rewardValue}");
 
             SaveService saveService = Services.GetService<SaveService>();
-            saveService.Save.IncrementRewardIndex(maxCount: settings.rewards.Count);
+            saveService.Save.IncrementRewardIndex(max: settings.rewards.Count);
             saveService.Save.UpdateLastClaimDate(DateTime.Now);
 
             switch (rewardValue.rewardValue)
@@ -88,7 +86,7 @@ namespace telvivik.fluffyfall.calendar
                 case RewardCalendarData.RewardValue.Error: Kilogger.Error("There was an error with the reward"); break;
                 case RewardCalendarData.RewardValue.Fluffy:
                 case RewardCalendarData.RewardValue.Shiny:
-                    saveService.Save.AddSkin(skin: rewardValue.rewardedSkin, shiny: rewardValue.rewardValue == RewardCalendarData.RewardValue.Shiny, newSkin: false);
+                    saveService.Save.AddSkin(skin: rewardValue.rewardedSkin, isShiny: rewardValue.rewardValue == RewardCalendarData.RewardValue.Shiny, isFromIAP: false);
                     break;
                 default:
 
@@ -99,7 +97,7 @@ namespace telvivik.fluffyfall.calendar
                     break;
             }
 
-            saveService.SaveGame((bool success) => { Kilogger.Debug("Game Save after calendar collected"); }, force: true);
+            saveService.SaveGame((bool success) => { Kilogger.Debug("Game Save after calendar collected"); }, reportAchivements: true);
         }
 
 

@@ -4,11 +4,9 @@ using UnityEngine.UI;
 using DG.Tweening;
 using quarefen.core;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.data.skins;
 using telvivik.fluffyfall.luckyspin;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.ui;
-using telvivik.fluffyfall.ui.settings;
 using telvivik.fluffyfall.misc.settings;
 
 namespace telvivik.fluffyfall.reward
@@ -63,8 +61,8 @@ namespace telvivik.fluffyfall.reward
 
         void OnSpinRewardSet(SpinReward spinRward)
         {
-            // A losing spin grants nothing and skips the save.
-            if (spinRward == SpinReward.Loose) {
+            // The gatcha prize grants no gold and skips the save.
+            if (spinRward == SpinReward.SecondGatcha) {
                 return;
             }
 
