@@ -2,7 +2,8 @@
 // Resources reads the game's asset folder (src/Resources, copied beside the program): each asset is a
 // JSON file in JsonUtility's form whose "$type" names its concrete type; a field that refers to another
 // asset names it by path, and art (Material, Texture, Sprite, AudioClip...) loads as a blank placeholder.
-// A GameObject asset (a prefab) lists "components" and "children".
+// A GameObject asset (a prefab) lists "components" and "children"; in a prefab, a component's field
+// that refers to a part of the same prefab names it by its path from the prefab's root ("Anchor/Coin").
 // JsonUtility follows Unity's rules (public and [SerializeField] fields of [Serializable] types, lists and
 // arrays, enums as numbers; no properties, dictionaries, DateTime or TimeSpan) and hands on to Newtonsoft.Json.
 // RemoteSettings stands in for the remote config server: its keys come from a JSON file the host may name.
@@ -30,6 +31,8 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			var asset = LoadAsset(Normalize(path));
+			// As in Unity, asking a prefab for one of its components gives the root's component.
+			if (asset is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
 			return asset != null && type.IsInstanceOfType(asset) ? asset : null;
 		}
 
@@ -66,8 +69,16 @@ namespace UnityEngine
 				var previous = Engine.CreatingAsset;
 				Engine.CreatingAsset = true;
 				var built = new List<Component>();
-				try { asset = BuildPrefab(json, null, built); SceneManagement.References.Fill(built); }
-				finally { Engine.CreatingAsset = previous; }
+				var fields = new List<KeyValuePair<Component, JObject>>();
+				var outer = PrefabRoot;
+				try
+				{
+					asset = BuildPrefab(json, null, built, fields);
+					PrefabRoot = ((GameObject)asset).transform;
+					foreach (var f in fields) JsonUtility.Populate(f.Value, f.Key);
+					SceneManagement.References.Fill(built);
+				}
+				finally { Engine.CreatingAsset = previous; PrefabRoot = outer; }
 				cache[path] = asset;
 				return asset;
 			}
@@ -79,7 +90,10 @@ namespace UnityEngine
 			return asset;
 		}
 
-		static GameObject BuildPrefab(JObject json, Transform parent, List<Component> built)
+		/// <summary>The prefab whose components are being filled: their fields may name its parts.</summary>
+		internal static Transform PrefabRoot;
+
+		static GameObject BuildPrefab(JObject json, Transform parent, List<Component> built, List<KeyValuePair<Component, JObject>> fields)
 		{
 			var go = new GameObject((string)json["name"] ?? "Prefab", (bool?)json["active"] ?? true, typeof(RectTransform));
 			if (parent != null) go.transform.SetParentInternal(parent);
@@ -93,9 +107,9 @@ namespace UnityEngine
 				c.Remove("$type");
 				var component = go.AddComponent(type);
 				built.Add(component);
-				JsonUtility.Populate(c, component);
+				fields.Add(new KeyValuePair<Component, JObject>(component, c));
 			}
-			foreach (JObject child in json["children"] ?? new JArray()) BuildPrefab(child, go.transform, built);
+			foreach (JObject child in json["children"] ?? new JArray()) BuildPrefab(child, go.transform, built, fields);
 			return go;
 		}
 
@@ -228,6 +242,9 @@ namespace UnityEngine
 				{
 					var path = (string)token;
 					var asset = Resources.Load(path, objectType);
+					var part = asset == null && Resources.PrefabRoot != null ? Resources.PrefabRoot.Find(path) : null;
+					if (part != null && objectType == typeof(GameObject)) return part.gameObject;
+					if (part != null && typeof(Component).IsAssignableFrom(objectType)) return part.GetComponent(objectType);
 					if (asset != null || typeof(ScriptableObject).IsAssignableFrom(objectType) || typeof(Component).IsAssignableFrom(objectType) || objectType.IsAbstract) return asset;
 					var placeholder = (Object)Activator.CreateInstance(objectType, true);
 					placeholder.name = path.Substring(path.LastIndexOf('/') + 1);
