@@ -1,7 +1,7 @@
 // Stand-in for VoxelBusters Cross-Platform Native Plugins' local notifications (NPBinding,
 // NotificationService, CrossPlatformNotification, eNotificationRepeatInterval): nothing is shown;
-// scheduled notifications are kept in NotificationService.Scheduled, and the launch event is raised
-// only by a test (NotificationService.TestLaunchWith).
+// scheduled notifications are kept in NotificationService.Scheduled (CancelAllLocalNotifications
+// empties it), and the launch event is raised only by a test (NotificationService.TestLaunchWith).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,6 +47,11 @@ namespace VoxelBusters.NativePlugins
         {
             Scheduled.Add(notification);
             return Scheduled.Count.ToString();
+        }
+
+        public void CancelAllLocalNotifications()
+        {
+            Scheduled.Clear();
         }
 
         /// <summary>For tests only: the app was launched from this notification.</summary>

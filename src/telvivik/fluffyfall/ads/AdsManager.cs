@@ -286,8 +286,6 @@ namespace telvivik.fluffyfall.ads
 							this.gamesWithoutInterstitials = 0;
 							this.interstitialChronometer.Reset();
 								Kilogger.Info("AdsManager :: Interstital shown, resetting count");
-							// The callback always receives false, so this reassigned value is
-							// never read.
 							result = shouldShowStopAdsPopup;
 							shouldShowStopAdsPopup = false;
 						}
@@ -300,7 +298,7 @@ namespace telvivik.fluffyfall.ads
 						ss.SaveGame((success) => { } , false);
 						if(callback != null)
 						{
-							callback(false);
+							callback(result);
 						}
 					} ,
 					AdsVideoEnum.interstitial_game_lost);

@@ -179,6 +179,7 @@ namespace telvivik.fluffyfall.game
         {
             // Spinning and drag control wait for a first touch after each enable.
             HasMoved = false;
+            if (saveService.Global.content.settings.ControlType == Settings.Control.gyroscope) InitialPitch = ComputeInitialPitch();
 
             // The actual reset is deferred to the next FixedUpdate so it runs in the physics step.
             resetPhysics = true;
@@ -255,7 +256,8 @@ namespace telvivik.fluffyfall.game
 
         void Update()
         {
-            UpdateClassicControls();
+            if (saveService.Global.content.settings.ControlType == Settings.Control.gyroscope) UpdateGyroControls();
+            else UpdateClassicControls();
             UpdateRotation();
         }
 
@@ -277,7 +279,8 @@ namespace telvivik.fluffyfall.game
                 InternalResetPhysics();
             }
 
-            MoveFluffyWithClassicControls();
+            if (saveService.Global.content.settings.ControlType == Settings.Control.gyroscope) MoveFluffyWithGyroControls();
+            else MoveFluffyWithClassicControls();
             CheckRaycastCollisions();
             CheckFluffyIsInTubeRange();
 

@@ -149,6 +149,7 @@ namespace telvivik.fluffyfall.notifications {
 			{
 				Init();
 			}
+			NPBinding.NotificationService.CancelAllLocalNotifications();
 		}
 
         /// <summary>
@@ -156,11 +157,12 @@ namespace telvivik.fluffyfall.notifications {
         /// </summary>
 		public void SubscribeNotifications()
 		{
-			// This runs the unsubscribe path first so that Init has been done before the reward is
-			// queried.
+			// This runs the unsubscribe path first so that earlier reminders are removed and Init
+			// has been done before the reward is queried.
 			UnsubscribeNotifications();
 			
-			RewardsManager.Instance.GetReward(DAILY_REWARD); // Necessary to avoid receiving notification when starting game later than next reward.
+			Reward reward = RewardsManager.Instance.GetReward(DAILY_REWARD); // Necessary to avoid receiving notification when starting game later than next reward.
+			RegisterForNotification(reward.AvailabilityTime, data.DataManager.Instance.Translation["NOTIFICATION DAILY REWARD HEADER"], data.DataManager.Instance.Translation["NOTIFICATION DAILY REWARD BODY"]);
 
 			Kilogger.Debug ("Registered for notifications");
 		}

@@ -72,14 +72,11 @@ namespace telvivik.fluffyfall.reward
             buttonPanel.transform.localPosition = new Vector3(0f, -2000f, 0f);
         }
 
-        /// <summary>
-        /// This overload stores no callback, so closing calls whichever callback a previous Show
-        /// left.
-        /// </summary>
         public void Show(int goldAmount)
         {
             Kilogger.Debug("Show reward screen " + goldAmount);
             StopAllCoroutines();
+            this.callback = null;
             StartCoroutine(ShowCoroutine(goldAmount));
             buttonPanel.transform.localPosition = new Vector3(0f, -2000f, 0f);
         }

@@ -43,7 +43,7 @@ namespace telvivik.fluffyfall.services
                 // Remaining wait equals the restore duration minus the time since the last try.
                 var rt = TimeToRestoreLifes - (DateTime.Now - ss.Save.LastChallengeDatetime);
                 // Never returns less than 1 minute, even after the wait has passed.
-                return Mathf.Clamp(rt.Minutes, 1, TimeToRestoreLifes.Minutes);
+                return Mathf.Clamp((int)rt.TotalMinutes, 1, (int)TimeToRestoreLifes.TotalMinutes);
             }
         }
 

@@ -995,7 +995,7 @@ namespace telvivik.fluffyfall.ui
                         if (pointcutEvent != null)
                         {
                             pointcutEvent.triggered = true;
-                            pointcutEvent.skipped = false;
+                            pointcutEvent.skipped = true;
                             Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }

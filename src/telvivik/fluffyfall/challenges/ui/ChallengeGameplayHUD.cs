@@ -244,7 +244,7 @@ namespace telvivik.fluffyfall.challenges.ui
                         }
                         else
                         {
-                            startChallengePointcut.skipped = false;
+                            startChallengePointcut.skipped = true;
                             Services.GetService<quarefen.services.analytics.AnalyticsService>()
                                 .SendEvent(startChallengePointcut);
                             startChallengePointcut = null;

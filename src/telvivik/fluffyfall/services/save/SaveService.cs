@@ -209,11 +209,10 @@ namespace telvivik.fluffyfall.services.save
                         Kilogger.Warn("DATAMANAGER :: LOCAL SAVE FAILED");
                     }
                     
-                    // Achievements are reported only when a callback is supplied; the
-                    // reportAchivements argument is not read.
+                    // Achievements are reported only when a callback is supplied.
                     if (callback != null)
                     {
-                        MissionsAndAchievementsManager.Instance.ReportAchievements();
+                        if (reportAchivements) MissionsAndAchievementsManager.Instance.ReportAchievements();
                         callback(localSuccess);
                     }
                 });
