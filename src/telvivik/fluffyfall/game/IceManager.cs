@@ -58,6 +58,7 @@ namespace telvivik.fluffyfall.game
             if (IceFadeOutCoroutine != null)
             {
                 StopCoroutine(IceFadeOutCoroutine);
+                IceFadeOutCoroutine = null;
             }
             UpdateIceLevel(0);
         }
@@ -97,8 +98,7 @@ namespace telvivik.fluffyfall.game
         public void AddIce(float amount)
         {
             UpdateIceLevel(Mathf.Clamp(currentIceFill + amount, 0f, 1f));
-            // The fade-out only starts if none was started here before; the handle is never
-            // cleared when the coroutine ends, so a later call does not start another one.
+            // The fade-out only starts if none is running.
             if (IceFadeOutCoroutine == null)
             {
                 IceFadeOutCoroutine = StartCoroutine(FadeOutIce());
@@ -161,6 +161,7 @@ namespace telvivik.fluffyfall.game
                 // IceFadeOutTime seconds.
                 progress = Time.deltaTime / IceFadeOutTime; 
             }
+            IceFadeOutCoroutine = null;
         }
 
         private void UpdateIceLevel(float newFillRate)
