@@ -310,3 +310,16 @@ namespace UnityEngine
 		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 	}
 }
+
+namespace UnityEngine
+{
+	public static class RectTransformUtility
+	{
+		/// <summary>A screen point in the rectangle's local space (screen-space canvas: the camera is not used).</summary>
+		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+		{
+			localPoint = rect.InverseTransformPoint(screenPoint);
+			return true;
+		}
+	}
+}
