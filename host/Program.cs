@@ -52,15 +52,15 @@ public static class Program
 		{
 			case "wait": Engine.RunFor(Number(words, 1, 1f), Frame); break;
 			case "tap":
-				Input.SetMouse(new Vector3(Number(words, 1, Screen.width / 2f), Number(words, 2, Screen.height / 2f)), true);
+				Input.SetMouse(new Vector3(Number(words, 1, Screen.width / 2f), Number(words, 2, Screen.height / 2f), 0), true);
 				Engine.Step(Frame);
 				Input.SetMouse(Input.mousePosition, false);
 				Engine.Step(Frame);
 				break;
 			case "drag":
 				{
-					var from = new Vector3(Number(words, 1, 0), Number(words, 2, 0));
-					var to = new Vector3(Number(words, 3, 0), Number(words, 4, 0));
+					var from = new Vector3(Number(words, 1, 0), Number(words, 2, 0), 0);
+					var to = new Vector3(Number(words, 3, 0), Number(words, 4, 0), 0);
 					int frames = Math.Max(1, (int)(Number(words, 5, 0.5f) / Frame));
 					for (int i = 0; i <= frames; i++) { Input.SetMouse(Vector3.Lerp(from, to, i / (float)frames), true); Engine.Step(Frame); }
 					Input.SetMouse(to, false);

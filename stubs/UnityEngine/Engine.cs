@@ -88,6 +88,21 @@ namespace UnityEngine
 		/// <summary>Every exception a message, coroutine or callback threw (Unity logs them and goes on).</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
+		static readonly Dictionary<Type, Type[]> companions = new Dictionary<Type, Type[]>();
+
+		/// <summary>
+		/// The components a scene's objects carry beside a component of this type (as [RequireComponent] adds
+		/// them): the host says what its scenes hold.
+		/// </summary>
+		public static void RequireComponents(Type type, params Type[] required) { companions[type] = required; }
+
+		internal static IEnumerable<Type> RequiredComponents(Type type)
+		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true)) yield return r.type;
+			for (var t = type; t != null; t = t.BaseType)
+				if (companions.TryGetValue(t, out var list)) foreach (var r in list) yield return r;
+		}
+
 		/// <summary>Registers the builder that creates a scene's root objects when the scene is loaded.</summary>
 		public static void RegisterScene(string sceneName, Action build) { SceneManagement.SceneManager.builders[sceneName] = build; }
 

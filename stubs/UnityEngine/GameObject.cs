@@ -58,6 +58,8 @@ namespace UnityEngine
 			if (typeof(Transform).IsAssignableFrom(type)) return transform;
 			var c = AddComponentInternal(type);
 			if (Engine.BuildingScene != null) Engine.builtComponents.Add(c);
+			foreach (var required in Engine.RequiredComponents(type))
+				if (GetComponent(required) == null) AddComponent(required);
 			if (activeInHierarchy && !Engine.AwakeSuspended) Engine.AwakeAndEnable(c);
 			return c;
 		}

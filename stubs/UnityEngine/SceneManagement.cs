@@ -159,31 +159,40 @@ namespace UnityEngine.SceneManagement
 	/// <summary>
 	/// A scene saved with every reference set: after a builder ran, each serialized field of the game's
 	/// components that refers to a component, a GameObject or art (Material, Sprite, AudioClip...) and
-	/// is still null gets a fresh object of that type (a child object for a component). Values, lists
-	/// and data assets (ScriptableObjects) stay as the builder set them.
+	/// is still null gets a fresh object of that type (a child object for a component); a null array, list
+	/// or serializable class gets an empty one. Values, lists and data assets (ScriptableObjects) stay as the
+	/// builder set them.
 	/// </summary>
 	internal static class References
 	{
 		internal static void Fill(List<Component> built)
 		{
-			var depth = new Dictionary<Component, int>();
+			// A field whose type is already among the objects it hangs from stays null: no endless nesting.
+			var chain = new Dictionary<Component, HashSet<Type>>();
 			for (int i = 0; i < built.Count; i++)
 			{
 				var c = built[i];
-				int d = depth.TryGetValue(c, out var x) ? x : 0;
-				if (d > 2 || SerializedFields.IsEngineType(c.GetType())) continue;
+				if (!chain.TryGetValue(c, out var types)) chain[c] = types = new HashSet<Type> { c.GetType() };
+				if (types.Count > 12 || SerializedFields.IsEngineType(c.GetType())) continue;
 				int before = built.Count;
-				FillOne(c);
-				for (int j = before; j < built.Count; j++) depth[built[j]] = d + 1;
+				FillOne(c, types);
+				for (int j = before; j < built.Count; j++) chain[built[j]] = new HashSet<Type>(types) { built[j].GetType() };
 			}
 		}
 
-		static void FillOne(Component c)
+		static void FillOne(Component c, HashSet<Type> ancestors)
 		{
 			foreach (var f in SerializedFields.Fields(c.GetType(), false))
 			{
 				var t = f.FieldType;
-				if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.ContainsGenericParameters || typeof(ScriptableObject).IsAssignableFrom(t)) continue;
+				if (!typeof(Object).IsAssignableFrom(t) && f.GetValue(c) == null)
+				{
+					// Unity's serializer keeps no null arrays, lists or serializable classes.
+					if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+					else if (t.GetConstructor(Type.EmptyTypes) != null && t != typeof(string)) f.SetValue(c, Activator.CreateInstance(t));
+					continue;
+				}
+				if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.ContainsGenericParameters || typeof(ScriptableObject).IsAssignableFrom(t) || ancestors.Contains(t)) continue;
 				if ((Object)f.GetValue(c)) continue;
 				if (t == typeof(GameObject)) { var g = new GameObject(f.Name); g.transform.SetParentInternal(c.transform); f.SetValue(c, g); }
 				else if (typeof(Component).IsAssignableFrom(t))
