@@ -45,6 +45,6 @@ namespace UnityEngine.Audio
 	public class AudioMixerGroup : Object
 	{
 		/// <summary>Settable here so the host can attach the group to its mixer.</summary>
-		public AudioMixer audioMixer { get; set; }
+		public AudioMixer audioMixer { get; set; } = new AudioMixer();
 	}
 }

@@ -103,6 +103,9 @@ namespace UnityEngine
 				if (companions.TryGetValue(t, out var list)) foreach (var r in list) yield return r;
 		}
 
+		/// <summary>Called for each component of a scene being built, once its references are set and before Awake.</summary>
+		public static Action<Component> SceneComponentBuilt;
+
 		/// <summary>Registers the builder that creates a scene's root objects when the scene is loaded.</summary>
 		public static void RegisterScene(string sceneName, Action build) { SceneManagement.SceneManager.builders[sceneName] = build; }
 

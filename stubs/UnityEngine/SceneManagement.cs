@@ -128,7 +128,7 @@ namespace UnityEngine.SceneManagement
 			loaded.Add(scene);
 			Engine.BuildingScene = scene;
 			Engine.builtComponents.Clear();
-			try { using (Engine.SuspendAwake()) { build(); References.Fill(Engine.builtComponents); } }
+			try { using (Engine.SuspendAwake()) { build(); References.Fill(Engine.builtComponents); foreach (var c in Engine.builtComponents.ToList()) Engine.SceneComponentBuilt?.Invoke(c); } }
 			catch (Exception e) { Engine.Report(e); }
 			finally { Engine.BuildingScene = null; }
 			if (mode == LoadSceneMode.Single || active == null || !loaded.Contains(active)) active = scene;
@@ -180,28 +180,33 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		static void FillOne(Component c, HashSet<Type> ancestors)
+		static void FillOne(Component c, HashSet<Type> ancestors) { FillFields(c, c, ancestors, 0); }
+
+		static void FillFields(object holder, Component c, HashSet<Type> ancestors, int depth)
 		{
-			foreach (var f in SerializedFields.Fields(c.GetType(), false))
+			foreach (var f in SerializedFields.Fields(holder.GetType(), false))
 			{
 				var t = f.FieldType;
-				if (!typeof(Object).IsAssignableFrom(t) && f.GetValue(c) == null)
+				if (!typeof(Object).IsAssignableFrom(t))
 				{
 					// Unity's serializer keeps no null arrays, lists or serializable classes.
-					if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
-					else if (t.GetConstructor(Type.EmptyTypes) != null && t != typeof(string)) f.SetValue(c, Activator.CreateInstance(t));
+					var value = f.GetValue(holder);
+					if (value == null && t.IsArray) f.SetValue(holder, Array.CreateInstance(t.GetElementType(), 0));
+					else if (value == null && t.GetConstructor(Type.EmptyTypes) != null && t != typeof(string)) f.SetValue(holder, value = Activator.CreateInstance(t));
+					if (value != null && !t.IsValueType && !t.IsArray && !(value is System.Collections.IList) && t != typeof(string) && depth < 3 && !SerializedFields.IsEngineType(t))
+						FillFields(value, c, ancestors, depth + 1);
 					continue;
 				}
-				if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.ContainsGenericParameters || typeof(ScriptableObject).IsAssignableFrom(t) || ancestors.Contains(t)) continue;
-				if ((Object)f.GetValue(c)) continue;
-				if (t == typeof(GameObject)) { var g = new GameObject(f.Name); g.transform.SetParentInternal(c.transform); f.SetValue(c, g); }
+				if (t.IsAbstract || t.ContainsGenericParameters || typeof(ScriptableObject).IsAssignableFrom(t) || ancestors.Contains(t)) continue;
+				if ((Object)f.GetValue(holder)) continue;
+				if (t == typeof(GameObject)) { var g = new GameObject(f.Name); g.transform.SetParentInternal(c.transform); f.SetValue(holder, g); }
 				else if (typeof(Component).IsAssignableFrom(t))
 				{
 					var g = new GameObject(f.Name);
 					g.transform.SetParentInternal(c.transform);
-					f.SetValue(c, g.AddComponent(t));
+					f.SetValue(holder, g.AddComponent(t));
 				}
-				else { var o = (Object)Activator.CreateInstance(t, true); o.name = f.Name; f.SetValue(c, o); }
+				else { var o = (Object)Activator.CreateInstance(t, true); o.name = f.Name; f.SetValue(holder, o); }
 			}
 		}
 	}
