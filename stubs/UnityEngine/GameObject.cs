@@ -58,6 +58,8 @@ namespace UnityEngine
 			if (typeof(Transform).IsAssignableFrom(type)) return transform;
 			var c = AddComponentInternal(type);
 			if (Engine.BuildingScene != null) Engine.builtComponents.Add(c);
+			foreach (var required in Engine.RequiredComponents(type))
+				if (GetComponent(required) == null) AddComponent(required);
 			if (activeInHierarchy && !Engine.AwakeSuspended) Engine.AwakeAndEnable(c);
 			return c;
 		}
@@ -308,5 +310,18 @@ namespace UnityEngine
 			set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += new Vector2(d.x * pivot.x, d.y * pivot.y); }
 		}
 		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
+	}
+}
+
+namespace UnityEngine
+{
+	public static class RectTransformUtility
+	{
+		/// <summary>A screen point in the rectangle's local space (screen-space canvas: the camera is not used).</summary>
+		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+		{
+			localPoint = rect.InverseTransformPoint(screenPoint);
+			return true;
+		}
 	}
 }
