@@ -8,7 +8,9 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public virtual Material material { get; set; }
+		Material materialSet;
+		/// <summary>As in Unity, a graphic without its own material draws with a default one.</summary>
+		public virtual Material material { get { return materialSet ?? (materialSet = new Material()); } set { materialSet = value; } }
 		public RectTransform rectTransform => transform as RectTransform;
 	}
 

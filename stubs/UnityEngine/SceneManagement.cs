@@ -109,11 +109,14 @@ namespace UnityEngine.SceneManagement
 			if (active == sourceScene.data) active = destinationScene.data;
 		}
 
+		/// <summary>One load or unload completes per frame, in the order asked, as Unity's do.</summary>
 		internal static void ProcessPending()
 		{
-			var now = pending.ToList();
-			pending.Clear();
-			foreach (var p in now) { p.Value(); p.Key.Complete(); }
+			if (pending.Count == 0) return;
+			var next = pending[0];
+			pending.RemoveAt(0);
+			next.Value();
+			next.Key.Complete();
 		}
 
 		static void Load(string sceneName, LoadSceneMode mode)
