@@ -1,12 +1,15 @@
 // Stand-in for Unity's physics queries (Physics, Ray, RaycastHit, LayerMask) and the ForceMode and Space enums.
-// Nothing is simulated: a raycast never hits.
+// Nothing is simulated: a raycast hits only what the host says lies in the way (Physics.SetRaycastHit).
 using System;
 
 namespace UnityEngine
 {
 	public static class Physics
 	{
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+		static Collider obstacle;
+		/// <summary>Stand-in setter: the collider every raycast hits until the host clears it (null).</summary>
+		public static void SetRaycastHit(Collider collider) => obstacle = collider;
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(obstacle); return obstacle; }
 	}
 
 	public struct Ray
@@ -17,6 +20,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
+		internal RaycastHit(Collider collider) { this.collider = collider; }
 		public Collider collider { get; }
 	}
 
