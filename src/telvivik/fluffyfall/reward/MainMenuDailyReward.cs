@@ -7,7 +7,6 @@ using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.luckyspin;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.ui;
-using telvivik.fluffyfall.misc.settings;
 
 namespace telvivik.fluffyfall.reward
 {
