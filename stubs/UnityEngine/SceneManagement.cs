@@ -109,11 +109,14 @@ namespace UnityEngine.SceneManagement
 			if (active == sourceScene.data) active = destinationScene.data;
 		}
 
+		/// <summary>One load or unload completes per frame, in the order asked, as Unity's do.</summary>
 		internal static void ProcessPending()
 		{
-			var now = pending.ToList();
-			pending.Clear();
-			foreach (var p in now) { p.Value(); p.Key.Complete(); }
+			if (pending.Count == 0) return;
+			var next = pending[0];
+			pending.RemoveAt(0);
+			next.Value();
+			next.Key.Complete();
 		}
 
 		static void Load(string sceneName, LoadSceneMode mode)
@@ -128,7 +131,7 @@ namespace UnityEngine.SceneManagement
 			loaded.Add(scene);
 			Engine.BuildingScene = scene;
 			Engine.builtComponents.Clear();
-			try { using (Engine.SuspendAwake()) { build(); References.Fill(Engine.builtComponents); } }
+			try { using (Engine.SuspendAwake()) { build(); References.Fill(Engine.builtComponents); foreach (var c in Engine.builtComponents.ToList()) Engine.SceneComponentBuilt?.Invoke(c); } }
 			catch (Exception e) { Engine.Report(e); }
 			finally { Engine.BuildingScene = null; }
 			if (mode == LoadSceneMode.Single || active == null || !loaded.Contains(active)) active = scene;
@@ -159,40 +162,54 @@ namespace UnityEngine.SceneManagement
 	/// <summary>
 	/// A scene saved with every reference set: after a builder ran, each serialized field of the game's
 	/// components that refers to a component, a GameObject or art (Material, Sprite, AudioClip...) and
-	/// is still null gets a fresh object of that type (a child object for a component). Values, lists
-	/// and data assets (ScriptableObjects) stay as the builder set them.
+	/// is still null gets a fresh object of that type (a child object for a component); a null array, list
+	/// or serializable class gets an empty one. Values, lists and data assets (ScriptableObjects) stay as the
+	/// builder set them.
 	/// </summary>
 	internal static class References
 	{
 		internal static void Fill(List<Component> built)
 		{
-			var depth = new Dictionary<Component, int>();
+			// A field whose type is already among the objects it hangs from stays null: no endless nesting.
+			var chain = new Dictionary<Component, HashSet<Type>>();
 			for (int i = 0; i < built.Count; i++)
 			{
 				var c = built[i];
-				int d = depth.TryGetValue(c, out var x) ? x : 0;
-				if (d > 2 || SerializedFields.IsEngineType(c.GetType())) continue;
+				if (!chain.TryGetValue(c, out var types)) chain[c] = types = new HashSet<Type> { c.GetType() };
+				if (types.Count > 12 || SerializedFields.IsEngineType(c.GetType())) continue;
 				int before = built.Count;
-				FillOne(c);
-				for (int j = before; j < built.Count; j++) depth[built[j]] = d + 1;
+				FillOne(c, types);
+				for (int j = before; j < built.Count; j++) chain[built[j]] = new HashSet<Type>(types) { built[j].GetType() };
 			}
 		}
 
-		static void FillOne(Component c)
+		static void FillOne(Component c, HashSet<Type> ancestors) { FillFields(c, c, ancestors, 0); }
+
+		static void FillFields(object holder, Component c, HashSet<Type> ancestors, int depth)
 		{
-			foreach (var f in SerializedFields.Fields(c.GetType(), false))
+			foreach (var f in SerializedFields.Fields(holder.GetType(), false))
 			{
 				var t = f.FieldType;
-				if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.ContainsGenericParameters || typeof(ScriptableObject).IsAssignableFrom(t)) continue;
-				if ((Object)f.GetValue(c)) continue;
-				if (t == typeof(GameObject)) { var g = new GameObject(f.Name); g.transform.SetParentInternal(c.transform); f.SetValue(c, g); }
+				if (!typeof(Object).IsAssignableFrom(t))
+				{
+					// Unity's serializer keeps no null arrays, lists or serializable classes.
+					var value = f.GetValue(holder);
+					if (value == null && t.IsArray) f.SetValue(holder, Array.CreateInstance(t.GetElementType(), 0));
+					else if (value == null && t.GetConstructor(Type.EmptyTypes) != null && t != typeof(string)) f.SetValue(holder, value = Activator.CreateInstance(t));
+					if (value != null && !t.IsValueType && !t.IsArray && !(value is System.Collections.IList) && t != typeof(string) && depth < 3 && !SerializedFields.IsEngineType(t))
+						FillFields(value, c, ancestors, depth + 1);
+					continue;
+				}
+				if (t.IsAbstract || t.ContainsGenericParameters || typeof(ScriptableObject).IsAssignableFrom(t) || ancestors.Contains(t)) continue;
+				if ((Object)f.GetValue(holder)) continue;
+				if (t == typeof(GameObject)) { var g = new GameObject(f.Name); g.transform.SetParentInternal(c.transform); f.SetValue(holder, g); }
 				else if (typeof(Component).IsAssignableFrom(t))
 				{
 					var g = new GameObject(f.Name);
 					g.transform.SetParentInternal(c.transform);
-					f.SetValue(c, g.AddComponent(t));
+					f.SetValue(holder, g.AddComponent(t));
 				}
-				else { var o = (Object)Activator.CreateInstance(t, true); o.name = f.Name; f.SetValue(c, o); }
+				else { var o = (Object)Activator.CreateInstance(t, true); o.name = f.Name; f.SetValue(holder, o); }
 			}
 		}
 	}
