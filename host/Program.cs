@@ -44,6 +44,19 @@ public static class Program
 		Engine.Step(Frame);
 	}
 
+	static string Label(Button b) { return b.transform.parent != null ? b.transform.parent.name + "/" + b.name : b.name; }
+
+	/// <summary>Shown and touchable: no panel above it is faded out or lets touches through.</summary>
+	static bool OnScreen(Component c)
+	{
+		for (var t = c.transform; t != null; t = t.parent)
+		{
+			var group = t.GetComponent<CanvasGroup>();
+			if (group != null && (group.alpha <= 0 || !group.blocksRaycasts)) return false;
+		}
+		return true;
+	}
+
 	static float Number(string[] words, int index, float fallback) { return words.Length > index ? float.Parse(words[index], System.Globalization.CultureInfo.InvariantCulture) : fallback; }
 
 	static bool Command(string[] words, TextWriter output)
@@ -69,18 +82,18 @@ public static class Program
 				}
 			case "back": Input.SetKeyUp(KeyCode.Escape); Engine.Step(Frame); break;
 			case "buttons":
-				foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>())
-					output.WriteLine("  [" + b.name + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", b.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t))));
+				foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen))
+					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", b.transform.parent.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
 				break;
 			case "texts":
-				foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+				foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t)))
 					output.WriteLine("  " + t.name + ": " + t.text);
 				break;
 			case "press":
 				{
 					var name = string.Join(" ", words.Skip(1));
-					var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name)
-						?? UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.GetComponentsInChildren<Text>().Any(t => t.text == name));
+					var onScreen = UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen).ToList();
+					var button = onScreen.FirstOrDefault(b => Label(b) == name) ?? onScreen.FirstOrDefault(b => b.name == name);
 					if (button == null) output.WriteLine("  no button " + name + " on screen");
 					else if (!button.interactable) output.WriteLine("  " + name + " is off");
 					else button.onClick.Invoke();
