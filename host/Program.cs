@@ -26,12 +26,26 @@ public static class Program
 		return Engine.Exceptions.Count == 0 ? 0 : 1;
 	}
 
-	/// <summary>Starts the game on its boot scene and plays the commands until the input ends.</summary>
+	/// <summary>Starts the game on its boot scene and plays the commands until the input ends, then quits it.</summary>
 	public static void Run(TextReader input, TextWriter output)
+	{
+		Start();
+		Play(input, output);
+		Engine.SendApplicationQuit();
+		Engine.Step(Frame);
+	}
+
+	/// <summary>Loads the boot scene, as the player does when the app is launched.</summary>
+	public static void Start()
 	{
 		Scenes.Register();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Boot);
 		Engine.RunFor(0.1f, Frame);
+	}
+
+	/// <summary>Plays the commands, one a line, until the input ends or says quit.</summary>
+	public static void Play(TextReader input, TextWriter output)
+	{
 		string line;
 		while ((line = input.ReadLine()) != null)
 		{
@@ -40,8 +54,6 @@ public static class Program
 			output.WriteLine("> " + line);
 			if (!Command(words, output)) break;
 		}
-		Engine.SendApplicationQuit();
-		Engine.Step(Frame);
 	}
 
 	static string Label(Button b) { return b.transform.parent != null ? b.transform.parent.name + "/" + b.name : b.name; }
