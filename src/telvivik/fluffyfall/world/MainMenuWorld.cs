@@ -15,7 +15,6 @@ namespace telvivik.fluffyfall.world
         public void Init(Skin skin)
         {
             fluffyAppearance.SetSkin(skin);
-            fluffyAppearance.SetOwned(true);
         }
     }
 }
