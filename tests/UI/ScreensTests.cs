@@ -72,6 +72,7 @@ public class ScreensTests : GameTest
 		SceneManager.LoadScene("UI", LoadSceneMode.Additive);
 		SceneManager.LoadScene("Game", LoadSceneMode.Additive);
 		Engine.Step();
+		Engine.Step();
 		ui.InitializeMenuUI();
 		ui.InitializeGameUI();
 		Engine.Step();
