@@ -1,0 +1,62 @@
+using System.Linq;
+using System.Reflection;
+using quarefen.core;
+using telvivik.fluffyfall.bundles;
+using telvivik.fluffyfall.data;
+using telvivik.fluffyfall.iap;
+using telvivik.fluffyfall.missions;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+using Save = telvivik.fluffyfall.services.save.v1_0_13.Save;
+
+public class IAPManagerTests : AdsSceneTest
+{
+	readonly IAPManager iap;
+
+	public IAPManagerTests()
+	{
+		new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
+		iap = new GameObject("IAP").AddComponent<IAPManager>();
+		Set("isIAPActivated", true);
+		Set("nonFluffyIAPs", Resources.Load<NonFluffyIAPs>("Data/NonFluffyIAPs"));
+		iap.Init(null);
+	}
+
+	void Set(string field, object value) { typeof(IAPManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(iap, value); }
+
+	// The store controller is static: the next test's Init builds a store of its own.
+	public override void Dispose()
+	{
+		foreach (var field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+			typeof(IAPManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		base.Dispose();
+	}
+
+	[Fact]
+	public void InitRegistersEverySkinBundleAndTheNoAdsItemWithTheStore()
+	{
+		Assert.True(iap.IsInitialized());
+		Assert.All(DataManager.Instance.Skins.skins, s => Assert.Equal("0,99 €", iap.GetProductPrice(s)));
+		Assert.All(Services.GetService<BundlesService>().GetAllBundles(), b => Assert.Equal("0,99 €", iap.GetProductPrice(b)));
+		Assert.Equal("0,99 €", iap.GetProductPrice(NonFluffyIAPType.NO_ADS));
+	}
+
+	[Fact]
+	public void ASkinIsBoughtOnlyWhenPaidAndThenOwnedShinyAndKeptByAReset()
+	{
+		var skin = DataManager.Instance.Skins.skins.First(s => !save.IsOwned(s));
+		(bool, string)? answer = null;
+		iap.BuySkin(skin, (bought, guid) => answer = (bought, guid));
+		Assert.Equal((false, null), answer);
+		Assert.False(save.IsOwned(skin));
+
+		TestStore.PayNext(skin.name);
+		iap.BuySkin(skin, (bought, guid) => answer = (bought, guid));
+		Assert.Equal((true, skin.guid), answer);
+		Assert.True(save.IsShiny(skin));
+		save.CopyContent(Resources.Load<Save>("Data/Game save"), true);
+		Assert.True(save.IsOwned(skin));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
