@@ -25,7 +25,9 @@ public abstract class GameTest : EngineTest
 		var analytics = Services.GetService<AnalyticsService, AnalyticsServiceData>(ScriptableObject.CreateInstance<AnalyticsServiceData>());
 		analytics.SetSessionEvent(new SessionEvent());
 		new GameObject("Audio").AddComponent<AudioManager>();
-		new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
+		var missions = new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
+		typeof(MissionsAndAchievementsManager).GetField("achievements", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.SetValue(missions, Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
 		new GameObject("Rainbow").AddComponent<RainbowDayManager>();
 
 		catalogue = ScriptableObject.CreateInstance<FluffiesSkins>();

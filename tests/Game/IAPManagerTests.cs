@@ -16,7 +16,9 @@ public class IAPManagerTests : AdsSceneTest
 
 	public IAPManagerTests()
 	{
-		new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
+		var missions = new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
+		typeof(MissionsAndAchievementsManager).GetField("achievements", BindingFlags.Instance | BindingFlags.NonPublic)
+			.SetValue(missions, Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
 		iap = new GameObject("IAP").AddComponent<IAPManager>();
 		Set("isIAPActivated", true);
 		Set("nonFluffyIAPs", Resources.Load<NonFluffyIAPs>("Data/NonFluffyIAPs"));

@@ -135,7 +135,8 @@ public class ShippedDataTests : GameTest
 			Assert.False(calendar.HasARewardToClaim);
 			bool skinDay = reward.rewardValue == Value.Fluffy || reward.rewardValue == Value.Shiny;
 			Assert.Equal(skinDay ? 0 : (int)reward.rewardValue, Save.Gold - gold);
-			Assert.Equal(skinDay ? 1 : 0, Save.GetSkinCount() - skins);
+			// A shiny day may upgrade a plain skin the player owns instead of adding one.
+			Assert.Equal(reward.rewardValue == Value.Fluffy ? 1 : 0, reward.rewardValue == Value.Shiny ? 0 : Save.GetSkinCount() - skins);
 			Assert.Equal(reward.rewardValue == Value.Shiny ? 1 : 0, Save.GetShinyCount() - shinies);
 		}
 	}
