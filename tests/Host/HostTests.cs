@@ -49,8 +49,10 @@ public class HostTests : EngineTest
 			saver.Save(AgentManager.GetAgent(), "global_data", global, _ => { });
 		});
 
-		var shown = Launch("wait 8\nstate\n");
+		// The daily reward is due on a later day: claimed, then the menu shows.
+		var shown = Launch("wait 8\npress Calendar/Claim\nwait 1\npress winReward/okButton\nwait 1\nstate\n");
 
+		Assert.Contains("REWARD CLAIMED", shown);
 		Assert.Contains("state Main;", shown);
 		Assert.Contains("MainMenuController", shown);
 	}
