@@ -108,7 +108,12 @@ public static class Program
 					var button = onScreen.FirstOrDefault(b => Label(b) == name) ?? onScreen.FirstOrDefault(b => b.name == name);
 					if (button == null) output.WriteLine("  no button " + name + " on screen");
 					else if (!button.interactable) output.WriteLine("  " + name + " is off");
-					else button.onClick.Invoke();
+					else
+					{
+						// An exception in a click handler is logged and play goes on, as in Unity.
+						try { button.onClick.Invoke(); }
+						catch (Exception e) { Engine.Exceptions.Add(e); Debug.LogException(e); }
+					}
 					Engine.Step(Frame);
 					break;
 				}

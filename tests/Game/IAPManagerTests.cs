@@ -19,6 +19,8 @@ public class IAPManagerTests : AdsSceneTest
 		var missions = new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
 		typeof(MissionsAndAchievementsManager).GetField("achievements", BindingFlags.Instance | BindingFlags.NonPublic)
 			.SetValue(missions, Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
+		typeof(MissionsAndAchievementsManager).GetField("saveService", BindingFlags.Instance | BindingFlags.NonPublic)
+			.SetValue(missions, quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>());
 		iap = new GameObject("IAP").AddComponent<IAPManager>();
 		Set("isIAPActivated", true);
 		Set("nonFluffyIAPs", Resources.Load<NonFluffyIAPs>("Data/NonFluffyIAPs"));

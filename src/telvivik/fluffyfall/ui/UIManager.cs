@@ -153,10 +153,12 @@ namespace telvivik.fluffyfall.ui
             mainMenu.Show();
         }
 
+        /// <summary>
+        /// Opens the gallery on the equipped skin.
+        /// </summary>
         public void OpenGalleryFromMenu()
         {
-            HideAllBut(gallery);
-            gallery.Show();
+            OpenGallery(Services.GetService<SaveService>().Save.Skin);
         }
 
         /// <summary>
