@@ -58,6 +58,18 @@ public class HostTests : EngineTest
 	}
 
 	[Fact]
+	public void TheReadmeFirstLaunchWinsTheFtueGatchaAndReachesTheMainMenu()
+	{
+		var shown = Launch(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Source()), "../../host/ftue.txt")));
+
+		Assert.Contains("SAVE FTUE DONE", shown);
+		Assert.Contains("[Turnaround/quitButton]", shown);
+		Assert.Contains("state Main; scene UI; screens: MainMenuController", shown);
+	}
+
+	static string Source([System.Runtime.CompilerServices.CallerFilePath] string path = null) { return path; }
+
+	[Fact]
 	public void SuspendWritesTheSave()
 	{
 		var shown = Launch("wait 8\npause\n");
