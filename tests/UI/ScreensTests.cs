@@ -48,29 +48,11 @@ public class ScreensTests : GameTest
 		new GameObject("IAP").AddComponent<IAPManager>();
 		new GameObject("Ads").AddComponent<AdsManager>();
 
-		Engine.SceneComponentBuilt = SceneData;
-		Engine.RegisterScene("UI", () =>
-		{
-			var menu = new GameObject("Main Menu").AddComponent<MainMenuController>();
-			var world = new GameObject("World").AddComponent<MainMenuWorld>();
-			var fluffy = new GameObject("Fluffy").AddComponent<FluffyAppearanceController>();
-			new GameObject("Body").AddComponent<SkinnedMeshRenderer>().transform.SetParent(fluffy.transform);
-			Set(menu, "world", world);
-			Set(world, "fluffyAppearance", fluffy);
-			new GameObject("Gallery").AddComponent<GalleryScreenController>();
-			new GameObject("Settings").AddComponent<SettingsScreenController>();
-		});
-		Engine.RegisterScene("Game", () =>
-		{
-			new GameObject("Game UI").AddComponent<GameMenuController>();
-			var end = new GameObject("End Menu").AddComponent<EndMenuController>();
-			Set(end, "gatchaButton", new BigButton.BigButtonData { mainText = "AVAILABLE SOON", subText = "OK" });
-			Set(end, "gatchaRainbowButton", new BigButton.BigButtonData { mainText = "AVAILABLE SOON", subText = "OK" });
-		});
+		Scenes.Register();
 
 		ui = new GameObject("UI Manager").AddComponent<UIManager>();
 		SceneManager.LoadScene("UI", LoadSceneMode.Additive);
-		SceneManager.LoadScene("Game", LoadSceneMode.Additive);
+		SceneManager.LoadScene("Game UI", LoadSceneMode.Additive);
 		Engine.Step();
 		Engine.Step();
 		ui.InitializeMenuUI();
@@ -91,28 +73,6 @@ public class ScreensTests : GameTest
 
 	/// <summary>The global data is the process-wide save service's: each test starts from the defaults.</summary>
 	void ResetGlobal() { saveService.Global.content = Asset<GlobalData>("{\"content\":{\"settings\":{}}}").content; }
-
-	/// <summary>
-	/// What the saved scenes hold beside the references the engine fills: data assets, shadowed
-	/// texts, the menu buttons' Button, art for each state of a state button.
-	/// </summary>
-	static void SceneData(Component c)
-	{
-		if ((c is Text || c is Image) && !c.GetComponent<Shadow>())
-			c.gameObject.AddComponent<Shadow>();
-		if ((c is GatchaButton || c is RewardCalendarButton) && !c.GetComponent<Button>())
-			c.gameObject.AddComponent<Button>();
-		if (c is GalleryThemes)
-			Set(c, "themesAsset", Resources.Load<Themes>("Data/Themes"));
-		for (var t = c.GetType(); t != null; t = t.BaseType)
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(MultiStateButton<>))
-			{
-				int states = Enum.GetValues(t.GetGenericArguments()[0]).Length;
-				Set(c, "images", Enumerable.Range(0, states).Select(i => new Sprite()).ToList());
-				Set(c, "frontColors", Enumerable.Repeat(Color.white, states).ToList());
-				Set(c, "backColors", Enumerable.Repeat(Color.white, states).ToList());
-			}
-	}
 
 	static FieldInfo Field(Type type, string field)
 	{
@@ -180,7 +140,7 @@ public class ScreensTests : GameTest
 		ui.ShowGameUI();
 		ui.ShowEndGameUI();
 
-		Assert.Equal("AVAILABLE SOON", Get<BigButton.BigButtonData>(end, "gatchaButton").mainText);
-		Assert.Equal("Available soon!", Get<Text>(button, "mainText").text);
+		Assert.Equal("WIN A FLUFFY", Get<BigButton.BigButtonData>(end, "gatchaButton").subText);
+		Assert.Equal("Win a new fluffy", Get<Text>(button, "subText").text);
 	}
 }
