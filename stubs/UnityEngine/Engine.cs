@@ -16,10 +16,8 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -47,11 +45,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { isDone = true; completed?.Invoke(this); }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -81,7 +74,6 @@ namespace UnityEngine
 		internal static readonly List<Component> builtComponents = new List<Component>();
 		internal static SceneManagement.SceneData BuildingScene;
 		internal static bool CreatingAsset;
-		internal static float levelLoadTime;
 		static int awakeSuspended;
 		static float fixedAccumulator;
 
@@ -123,7 +115,6 @@ namespace UnityEngine
 			for (int n = 0; fixedAccumulator >= Time.fixedDeltaTime && n < 5 && Time.fixedDeltaTime > 0; n++)
 			{
 				fixedAccumulator -= Time.fixedDeltaTime;
-				Time.fixedTime += Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
 				Rigidbody.Move(Time.fixedDeltaTime);
 				ResumeCoroutines(c => c.waitingOn is WaitForFixedUpdate);
@@ -153,17 +144,6 @@ namespace UnityEngine
 			for (float t = 0; t < seconds; t += dt) Step(dt);
 		}
 
-		/// <summary>Runs frames until the condition holds or the time runs out; answers whether it held.</summary>
-		public static bool RunUntil(Func<bool> condition, float maxSeconds, float dt = 1f / 60f)
-		{
-			for (float t = 0; t <= maxSeconds; t += dt)
-			{
-				if (condition()) return true;
-				Step(dt);
-			}
-			return condition();
-		}
-
 		public static void SendApplicationPause(bool paused) { Broadcast("OnApplicationPause", paused); }
 		public static void SendApplicationFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
 		public static void SendApplicationQuit() { Broadcast("OnApplicationQuit"); }
@@ -175,7 +155,7 @@ namespace UnityEngine
 			behaviours.Clear(); coroutines.Clear(); invokes.Clear(); awoken.Clear(); started.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
 			ScriptableObject.live.Clear();
 			Resources.UnloadAll();
-			Time.time = Time.unscaledTime = Time.fixedTime = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.frameCount = 0; Time.timeScale = 1; fixedAccumulator = 0;
+			Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.frameCount = 0; Time.timeScale = 1; fixedAccumulator = 0;
 		}
 
 		static IEnumerable<MonoBehaviour> Live()

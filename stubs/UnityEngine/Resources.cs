@@ -282,16 +282,8 @@ namespace UnityEngine
 		}
 
 		public static string[] GetKeys() { return Values.Keys.ToArray(); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
-		public static bool GetBool(string key, bool defaultValue = false) { return Values.TryGetValue(key, out var v) && bool.TryParse(v, out var b) ? b : defaultValue; }
-		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
-		}
-		public static void ForceUpdate() { Updated?.Invoke(); }
 	}
 }
 

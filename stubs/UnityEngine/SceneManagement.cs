@@ -29,10 +29,7 @@ namespace UnityEngine.SceneManagement
 		internal readonly SceneData data;
 		internal Scene(SceneData data) { this.data = data; }
 		public string name { get { return data?.name; } }
-		public bool isLoaded { get { return data != null && data.loaded; } }
 		public int handle { get { return data?.handle ?? 0; } }
-		public int rootCount { get { return data?.roots.Count ?? 0; } }
-		public bool IsValid() { return data != null; }
 		public GameObject[] GetRootGameObjects() { return data == null ? new GameObject[0] : data.roots.Where(g => g).ToArray(); }
 		public override bool Equals(object obj) { return obj is Scene s && s.data == data; }
 		public override int GetHashCode() { return handle; }
@@ -50,7 +47,6 @@ namespace UnityEngine.SceneManagement
 		static int nextHandle;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
 
 		internal static SceneData DontDestroyScene { get { return dontDestroy ?? (dontDestroy = new SceneData { name = "DontDestroyOnLoad", handle = ++nextHandle }); } }
 		internal static SceneData SceneForNewObjects()
@@ -72,7 +68,6 @@ namespace UnityEngine.SceneManagement
 			if (scene != null && !scene.roots.Contains(root)) scene.roots.Add(root);
 		}
 
-		public static int sceneCount { get { return loaded.Count; } }
 		public static Scene GetActiveScene() { return new Scene(active); }
 		public static bool SetActiveScene(Scene scene)
 		{
@@ -81,7 +76,6 @@ namespace UnityEngine.SceneManagement
 			return true;
 		}
 		public static Scene GetSceneByName(string name) { return new Scene(loaded.FirstOrDefault(s => s.name == name)); }
-		public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
@@ -116,7 +110,7 @@ namespace UnityEngine.SceneManagement
 			var next = pending[0];
 			pending.RemoveAt(0);
 			next.Value();
-			next.Key.Complete();
+			next.Key.isDone = true;
 		}
 
 		static void Load(string sceneName, LoadSceneMode mode)
@@ -135,7 +129,6 @@ namespace UnityEngine.SceneManagement
 			catch (Exception e) { Engine.Report(e); }
 			finally { Engine.BuildingScene = null; }
 			if (mode == LoadSceneMode.Single || active == null || !loaded.Contains(active)) active = scene;
-			Engine.levelLoadTime = Time.time;
 			foreach (var root in scene.roots.ToList()) Engine.Activate(root);
 			try { sceneLoaded?.Invoke(new Scene(scene), mode); }
 			catch (Exception e) { Engine.Report(e); }
@@ -147,7 +140,6 @@ namespace UnityEngine.SceneManagement
 			scene.loaded = false;
 			loaded.Remove(scene);
 			if (active == scene) active = loaded.FirstOrDefault();
-			sceneUnloaded?.Invoke(new Scene(scene));
 		}
 
 		internal static void UnloadAll()
@@ -155,7 +147,7 @@ namespace UnityEngine.SceneManagement
 			foreach (var s in loaded.ToList()) Unload(s);
 			if (dontDestroy != null) foreach (var root in dontDestroy.roots.ToList()) Engine.DestroyNow(root);
 			dontDestroy = null; active = null; pending.Clear();
-			sceneLoaded = null; sceneUnloaded = null;
+			sceneLoaded = null;
 		}
 	}
 

@@ -26,6 +26,6 @@ public class SceneListTests : EngineTest
 
 		Assert.Equal(1, calls);
 		Assert.Equal("hud", SceneManager.GetActiveScene().name);
-		Assert.NotNull(GameObject.Find("menu root"));
+		Assert.Equal("menu root", SceneManager.GetSceneByName("menu").GetRootGameObjects()[0].name);
 	}
 }

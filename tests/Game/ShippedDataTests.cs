@@ -91,7 +91,7 @@ public class ShippedDataTests : GameTest
 			foreach (var tube in setup.tubes.Select(t => t.tubeTemplate))
 			{
 				Assert.Equal(-tube.Size, tube.nextTubePosition.localPosition.y);
-				Assert.True(tube.nextTubePosition.IsChildOf(tube.transform));
+				Assert.Same(tube.transform, tube.nextTubePosition.parent);
 			}
 	}
 
