@@ -103,7 +103,7 @@ public class MissionsTests : SavedGameTest
 
 	void Set(string field, object value)
 	{
-		typeof(MissionsAndAchievementsManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, value);
+		Scenes.Set(manager, field, value);
 	}
 
 	[Fact]

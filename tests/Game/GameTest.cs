@@ -26,8 +26,7 @@ public abstract class GameTest : EngineTest
 		analytics.SetSessionEvent(new SessionEvent());
 		new GameObject("Audio").AddComponent<AudioManager>();
 		var missions = new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
-		typeof(MissionsAndAchievementsManager).GetField("achievements", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.SetValue(missions, Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
+		Scenes.Set(missions, "achievements", Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
 		new GameObject("Rainbow").AddComponent<RainbowDayManager>();
 
 		catalogue = ScriptableObject.CreateInstance<FluffiesSkins>();

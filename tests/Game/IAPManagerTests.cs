@@ -17,17 +17,15 @@ public class IAPManagerTests : AdsSceneTest
 	public IAPManagerTests()
 	{
 		var missions = new GameObject("Missions").AddComponent<MissionsAndAchievementsManager>();
-		typeof(MissionsAndAchievementsManager).GetField("achievements", BindingFlags.Instance | BindingFlags.NonPublic)
-			.SetValue(missions, Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
-		typeof(MissionsAndAchievementsManager).GetField("saveService", BindingFlags.Instance | BindingFlags.NonPublic)
-			.SetValue(missions, quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>());
+		Scenes.Set(missions, "achievements", Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
+		Scenes.Set(missions, "saveService", quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>());
 		iap = new GameObject("IAP").AddComponent<IAPManager>();
 		Set("isIAPActivated", true);
 		Set("nonFluffyIAPs", Resources.Load<NonFluffyIAPs>("Data/NonFluffyIAPs"));
 		iap.Init(null);
 	}
 
-	void Set(string field, object value) { typeof(IAPManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(iap, value); }
+	void Set(string field, object value) { Scenes.Set(iap, field, value); }
 
 	// The store controller is static: the next test's Init builds a store of its own.
 	public override void Dispose()

@@ -52,7 +52,7 @@ public class SlipTests : EngineTest
 		go.SetActive(false);
 		var c = go.AddComponent<T>();
 		for (int i = 0; i < fields.Length; i += 2)
-			typeof(T).GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(c, fields[i + 1]);
+			Scenes.Set(c, (string)fields[i], fields[i + 1]);
 		go.SetActive(active);
 		return c;
 	}

@@ -38,12 +38,12 @@ public class ScreensTests : GameTest
 		DataManager.Instance.translation = Resources.Load<I18nTranslation>("Data/Translation");
 		DataManager.Instance.Init();
 		var missions = MissionsAndAchievementsManager.Instance;
-		Set(missions, "missions", Resources.Load<Missions>("Data/Missions"));
-		Set(missions, "achievements", Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
+		Scenes.Set(missions, "missions", Resources.Load<Missions>("Data/Missions"));
+		Scenes.Set(missions, "achievements", Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements"));
 		missions.Init();
 		var rewards = new GameObject("Rewards");
 		rewards.SetActive(false);
-		Set(rewards.AddComponent<RewardsManager>(), "rewardsData", Resources.Load<Rewards>("Data/Rewards"));
+		Scenes.Set(rewards.AddComponent<RewardsManager>(), "rewardsData", Resources.Load<Rewards>("Data/Rewards"));
 		rewards.SetActive(true);
 		new GameObject("IAP").AddComponent<IAPManager>();
 		new GameObject("Ads").AddComponent<AdsManager>();
@@ -74,24 +74,11 @@ public class ScreensTests : GameTest
 	/// <summary>The global data is the process-wide save service's: each test starts from the defaults.</summary>
 	void ResetGlobal() { saveService.Global.content = Asset<GlobalData>("{\"content\":{\"settings\":{}}}").content; }
 
-	static FieldInfo Field(Type type, string field)
-	{
-		for (var t = type; t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return f;
-		}
-		throw new MissingFieldException(type.Name, field);
-	}
-
-	static void Set(object target, string field, object value) { Field(target.GetType(), field).SetValue(target, value); }
-	static T Get<T>(object target, string field) { return (T)Field(target.GetType(), field).GetValue(target); }
-
 	bool[] Hidden() { return new HideableUI[] { menu, gallery, settings, end }.Select(s => s.Hidden).ToArray(); }
 
 	static void Press(Component owner, string field)
 	{
-		var c = Get<Component>(owner, field);
+		var c = Scenes.Get<Component>(owner, field);
 		(c as Button ?? c.GetComponentInChildren<Button>()).onClick.Invoke();
 	}
 
@@ -134,13 +121,13 @@ public class ScreensTests : GameTest
 		// The first games' gatcha offer.
 		saveService.Global.content.FTUEStep = GlobalData.FTUEStep.DailyRewardCollected;
 		Save.AddGold(100);
-		var button = Get<BigButton>(end, "mainBigButton");
+		var button = Scenes.Get<BigButton>(end, "mainBigButton");
 
 		ui.ShowEndGameUI();
 		ui.ShowGameUI();
 		ui.ShowEndGameUI();
 
-		Assert.Equal("WIN A FLUFFY", Get<BigButton.BigButtonData>(end, "gatchaButton").subText);
-		Assert.Equal("Win a new fluffy", Get<Text>(button, "subText").text);
+		Assert.Equal("WIN A FLUFFY", Scenes.Get<BigButton.BigButtonData>(end, "gatchaButton").subText);
+		Assert.Equal("Win a new fluffy", Scenes.Get<Text>(button, "subText").text);
 	}
 }
