@@ -204,6 +204,14 @@ namespace UnityEngine
 			return IsEngineType(t) || t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
+		/// <summary>Unity's serializer keeps no null arrays, lists or serializable classes: the empty value it gives one, or null.</summary>
+		internal static object Empty(Type t)
+		{
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsValueType || t == typeof(string) || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+			return Activator.CreateInstance(t, true);
+		}
+
 		internal static void CopyFields(object from, object to, Dictionary<Object, Object> map, bool allFields)
 		{
 			foreach (var f in Fields(from.GetType(), allFields))

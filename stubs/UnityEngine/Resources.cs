@@ -163,7 +163,7 @@ namespace UnityEngine
 			FillNulls(target, 0);
 		}
 
-		/// <summary>Unity's serializer has no null for its classes, lists and arrays: each gets an empty instance.</summary>
+		/// <summary>Unity's serializer has no null for its classes, lists and arrays: each gets an empty one.</summary>
 		static void FillNulls(object obj, int depth)
 		{
 			if (obj == null || depth > 7 || obj is string || obj.GetType().IsPrimitive) return;
@@ -175,8 +175,7 @@ namespace UnityEngine
 				var value = f.GetValue(obj);
 				if (value == null)
 				{
-					if (!t.IsValueType && !t.IsArray && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
-					value = t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t, true);
+					if ((value = SerializedFields.Empty(t)) == null) continue;
 					f.SetValue(obj, value);
 				}
 				FillNulls(value, depth + 1);

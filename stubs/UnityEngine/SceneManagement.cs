@@ -184,10 +184,8 @@ namespace UnityEngine.SceneManagement
 				var t = f.FieldType;
 				if (!typeof(Object).IsAssignableFrom(t))
 				{
-					// Unity's serializer keeps no null arrays, lists or serializable classes.
 					var value = f.GetValue(holder);
-					if (value == null && t.IsArray) f.SetValue(holder, Array.CreateInstance(t.GetElementType(), 0));
-					else if (value == null && t.GetConstructor(Type.EmptyTypes) != null && t != typeof(string)) f.SetValue(holder, value = Activator.CreateInstance(t));
+					if (value == null && (value = SerializedFields.Empty(t)) != null) f.SetValue(holder, value);
 					if (value != null && !t.IsValueType && !t.IsArray && !(value is System.Collections.IList) && t != typeof(string) && depth < 3 && !SerializedFields.IsEngineType(t))
 						FillFields(value, c, ancestors, depth + 1);
 					continue;
