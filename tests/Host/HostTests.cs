@@ -1,34 +1,11 @@
-using System.Diagnostics;
-using System.IO;
 using quarefen.core;
 using quarefen.saver;
 using telvivik.fluffyfall.data;
 using Xunit;
 
-/// <summary>The program as a player starts it: a process of its own on a save folder, fed typed commands.</summary>
-public class HostTests : EngineTest
+/// <summary>A first launch and a later one, as a player starts them.</summary>
+public class HostTests : HostTest
 {
-	string Launch(string commands)
-	{
-		var start = new ProcessStartInfo("dotnet", "Host.dll --save " + dataPath)
-		{
-			WorkingDirectory = System.AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true,
-			RedirectStandardError = true,
-		};
-		using (var host = Process.Start(start))
-		{
-			var errors = host.StandardError.ReadToEndAsync();
-			host.StandardInput.Write(commands);
-			host.StandardInput.Close();
-			var shown = host.StandardOutput.ReadToEnd() + errors.Result;
-			host.WaitForExit();
-			Assert.True(host.ExitCode == 0, shown);
-			return shown;
-		}
-	}
-
 	[Fact]
 	public void FreshStartRunsTheSplashAndTheIntroIntoTheFirstGame()
 	{
@@ -60,14 +37,12 @@ public class HostTests : EngineTest
 	[Fact]
 	public void TheReadmeFirstLaunchWinsTheFtueGatchaAndReachesTheMainMenu()
 	{
-		var shown = Launch(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Source()), "../../host/ftue.txt")));
+		var shown = FirstLaunch();
 
 		Assert.Contains("SAVE FTUE DONE", shown);
 		Assert.Contains("[Turnaround/quitButton]", shown);
 		Assert.Contains("state Main; scene UI; screens: MainMenuController", shown);
 	}
-
-	static string Source([System.Runtime.CompilerServices.CallerFilePath] string path = null) { return path; }
 
 	[Fact]
 	public void SuspendWritesTheSave()
