@@ -18,6 +18,7 @@ public static class Program
 		{
 			if (args[i] == "--save" && i + 1 < args.Length) save = args[++i];
 			else if (args[i] == "--fresh") { if (Directory.Exists(save)) Directory.Delete(save, true); }
+			else if (args[i] == "--debug") Debug.SetDebugBuild(true);
 			else input = new StreamReader(args[i]);
 		}
 		Directory.CreateDirectory(save);
@@ -93,6 +94,12 @@ public static class Program
 					break;
 				}
 			case "back": Input.SetKeyUp(KeyCode.Escape); Engine.Step(Frame); break;
+			case "key":
+				if (words.Length > 1 && Enum.TryParse(words[1], true, out KeyCode key)) Input.SetKeyDown(key);
+				else output.WriteLine("  keys: " + string.Join(", ", Enum.GetNames(typeof(KeyCode))));
+				Engine.Step(Frame);
+				break;
+			case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(string.Join(" ", words.Skip(1)), UnityEngine.SceneManagement.LoadSceneMode.Additive); Engine.Step(Frame); break;
 			case "buttons":
 				foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen))
 					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", b.transform.parent.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
@@ -122,7 +129,7 @@ public static class Program
 			case "resume": Engine.SendApplicationPause(false); Engine.SendApplicationFocus(true); Engine.Step(Frame); break;
 			case "state": output.WriteLine("  " + Scenes.Describe()); break;
 			case "quit": return false;
-			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, buttons, texts, press NAME, hit TAG, pause, resume, state, quit"); break;
+			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, key NAME, buttons, texts, press NAME, hit TAG, load NAME, pause, resume, state, quit"); break;
 		}
 		return true;
 	}
