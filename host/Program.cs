@@ -39,6 +39,8 @@ public static class Program
 	public static void Start()
 	{
 		Scenes.Register();
+		// The sign-in service knows the game's achievements, as set up on it.
+		Social.SetAchievementIds(Resources.Load<telvivik.fluffyfall.achievements.Achievements>("Data/Achievements").objectives.SelectMany(o => o.steps).Select(s => s.achievementId));
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Boot);
 		Engine.RunFor(0.1f, Frame);
 	}

@@ -1,9 +1,14 @@
 // Stand-in for Unity's UnityEngine.Social and UnityEngine.SocialPlatforms (the platform sign-in and
 // achievements service): the local user signs in at once; every call answers through its callback
-// inside the call. Reported progress is kept in Social.ReportedProgress, and LoadAchievements answers
-// with what was reported; reported scores are kept in Social.ReportedScores.
+// inside the call. The service keeps the player's achievements (the highest percent reported) and best
+// scores across launches, in social.json in Application.persistentDataPath; LoadAchievements answers with
+// each achievement the game has on the service (SetAchievementIds) or was reported, at its kept percent
+// (0 if none). Reported scores are also listed in Social.ReportedScores.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -32,14 +37,33 @@ namespace UnityEngine
 {
     public static class Social
     {
-        /// <summary>Every ReportProgress call, in order: achievement id and percent.</summary>
-        public static readonly List<KeyValuePair<string, double>> ReportedProgress = new List<KeyValuePair<string, double>>();
+        static string[] achievementIds = new string[0];
+        static string file;
+        static Kept kept;
+
+        /// <summary>What the service keeps for the player, read again whenever the data folder changes.</summary>
+        static Kept Player
+        {
+            get
+            {
+                string f = Path.Combine(Application.persistentDataPath, "social.json");
+                if (f != file) { file = f; kept = File.Exists(f) ? JsonSerializer.Deserialize<Kept>(File.ReadAllText(f)) : new Kept(); }
+                return kept;
+            }
+        }
+
+        static void Keep() { File.WriteAllText(file, JsonSerializer.Serialize(kept)); }
+
+        /// <summary>Stand-in setter for the host: the game's achievements, as set up on the service.</summary>
+        public static void SetAchievementIds(IEnumerable<string> ids) { achievementIds = ids.ToArray(); }
 
         public static ILocalUser localUser { get; } = new LocalUser();
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            ReportedProgress.Add(new KeyValuePair<string, double>(achievementID, progress));
+            var achievements = Player.achievements;
+            achievements[achievementID] = Math.Max(progress, achievements.TryGetValue(achievementID, out double p) ? p : 0);
+            Keep();
             callback?.Invoke(true);
         }
 
@@ -49,16 +73,16 @@ namespace UnityEngine
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             ReportedScores.Add(new KeyValuePair<string, long>(board, score));
+            var scores = Player.scores;
+            scores[board] = Math.Max(score, scores.TryGetValue(board, out long best) ? best : long.MinValue);
+            Keep();
             callback?.Invoke(true);
         }
 
         public static void LoadAchievements(Action<IAchievement[]> callback)
         {
-            var latest = new Dictionary<string, double>();
-            foreach (var p in ReportedProgress) latest[p.Key] = p.Value;
-            var list = new List<IAchievement>();
-            foreach (var p in latest) list.Add(new Achievement { id = p.Key, percentCompleted = p.Value });
-            callback?.Invoke(list.ToArray());
+            var achievements = Player.achievements;
+            callback?.Invoke(achievementIds.Union(achievements.Keys).Select(id => (IAchievement)new Achievement { id = id, percentCompleted = achievements.TryGetValue(id, out double p) ? p : 0 }).ToArray());
         }
 
         public static void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback)
@@ -78,6 +102,12 @@ namespace UnityEngine
                 authenticated = true;
                 callback?.Invoke(true, null);
             }
+        }
+
+        class Kept
+        {
+            public Dictionary<string, double> achievements { get; set; } = new Dictionary<string, double>();
+            public Dictionary<string, long> scores { get; set; } = new Dictionary<string, long>();
         }
 
         class Achievement : IAchievement
