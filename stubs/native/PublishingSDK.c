@@ -4,15 +4,19 @@
  * It exports the same 25 entry points with the same C shapes (strings as UTF-8 char*, C# bool as a
  * 4-byte int, callbacks as plain function pointers). No ad network stands behind it: it keeps the
  * callbacks it is given and answers at once, on the calling thread:
- *   Init returns true and raises SDKReady; an availability check answers AVAILABLE; a rewarded
- *   (incentivized) ad raises AdWillDisplay, AdReward, AdWasClosed; an interstitial raises
- *   AdWillDisplay, AdWasClosed. The other calls are accepted and return.
+ *   Init returns true and raises SDKReady, then MoreFreeGamesStatusChanged(AVAILABLE); an availability
+ *   check answers AVAILABLE; a rewarded (incentivized) ad raises AdWillDisplay, AdReward, AdWasClosed;
+ *   an interstitial raises AdWillDisplay, AdWasClosed; ShowMoreFreeGames prints
+ *   "PublishingSDK: ShowMoreFreeGames" on standard output. The other calls are accepted and return.
  * The ints it sends are the values of the C# enums in src/PublishingSDK/Enums.cs.
  */
+
+#include <stdio.h>
 
 #define AD_TYPE_INTERSTITIAL 0 /* AdType.INTERSTITIAL */
 #define AD_TYPE_INCENTIVIZED 1 /* AdType.INCENTIVIZED */
 #define AD_STATUS_AVAILABLE 1  /* AdAvailableStatus.AVAILABLE */
+#define MORE_FREE_GAMES_AVAILABLE 1 /* MoreFreeGamesStatus.AVAILABLE */
 
 typedef void (*cb_void)(void);
 typedef void (*cb_string)(const char *);
@@ -44,6 +48,7 @@ void GLAds_Unity_Set_Callback_RestoreOrientation(cb_void cb) { restore_orientati
 int PublishingSDK_Unity_Init(const char *gameKey, const char *gameVersion, int gameLanguage, int enableTestMode)
 {
     if (sdk_ready) sdk_ready();
+    if (more_free_games_status_changed) more_free_games_status_changed(MORE_FREE_GAMES_AVAILABLE);
     return 1;
 }
 
@@ -72,5 +77,9 @@ void PublishingSDK_Unity_Resume(void) {}
 int PublishingSDK_Unity_OnBackPressed(void) { return 0; }
 void PublishingSDK_Unity_SetGameLanguage(int gameLanguage) {}
 void PublishingSDK_Unity_SendPurchaseEvent(const char *contentID, int purchaseAction, float pricePaid, const char *currency) {}
-void PublishingSDK_Unity_ShowMoreFreeGames(void) {}
+void PublishingSDK_Unity_ShowMoreFreeGames(void)
+{
+    printf("PublishingSDK: ShowMoreFreeGames\n");
+    fflush(stdout);
+}
 void PublishingSDK_Unity_Close(void) {}
