@@ -1,22 +1,20 @@
-using System.Diagnostics;
-
 namespace quarefen.tools
 {
     /// <summary>
-    /// Measures the real time since it was started or last reset.
+    /// Measures the real time since it was started or last reset, on the engine's real-time clock.
     /// </summary>
     public class Chronometer
     {
-        private readonly Stopwatch stopwatch = new Stopwatch();
+        private float? startedAt;
 
         /// <summary>
         /// Elapsed seconds.
         /// </summary>
-        public float Time => (float)stopwatch.Elapsed.TotalSeconds;
+        public float Time => startedAt.HasValue ? UnityEngine.Time.realtimeSinceStartup - startedAt.Value : 0f;
 
         public void Start()
         {
-            stopwatch.Start();
+            if (!startedAt.HasValue) startedAt = UnityEngine.Time.realtimeSinceStartup;
         }
 
         /// <summary>
@@ -24,7 +22,7 @@ namespace quarefen.tools
         /// </summary>
         public void Reset()
         {
-            stopwatch.Restart();
+            startedAt = UnityEngine.Time.realtimeSinceStartup;
         }
     }
 }
