@@ -184,5 +184,8 @@ namespace UnityEngine.Purchasing
         }
 
         internal static bool IsValid(string receipt) { return receipt != null && validReceipts.Contains(receipt); }
+
+        /// <summary>Forgets what was paid and the receipts issued, as a fresh start of the player (Engine.Reset).</summary>
+        internal static void Clear() { toPay.Clear(); validReceipts.Clear(); }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player loop: Time, coroutines and their yield instructions, Unity's messages
 // called by name through reflection, deferred Destroy, and the frame loop that a host drives
-// (Engine.Step / RunFor / RunUntil are the stand-in's own API, standing in for the running player).
+// (Engine.Step / RunFor are the stand-in's own API, standing in for the running player).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -155,6 +155,7 @@ namespace UnityEngine
 			behaviours.Clear(); coroutines.Clear(); invokes.Clear(); awoken.Clear(); started.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
 			ScriptableObject.live.Clear();
 			Resources.UnloadAll();
+			Purchasing.TestStore.Clear();
 			Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.frameCount = 0; Time.timeScale = 1; fixedAccumulator = 0;
 		}
 
