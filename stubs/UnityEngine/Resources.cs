@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources, JsonUtility and RemoteSettings.
+// Stand-in for Unity's Resources, JsonUtility, RemoteSettings and WWW.
 // Resources reads the game's asset folder (src/Resources, copied beside the program): each asset is a
 // JSON file in JsonUtility's form whose "$type" names its concrete type; a field that refers to another
 // asset names it by path, and art (Material, Texture, Sprite, AudioClip...) loads as a blank placeholder.
@@ -7,6 +7,7 @@
 // JsonUtility follows Unity's rules (public and [SerializeField] fields of [Serializable] types, lists and
 // arrays, enums as numbers; no properties, dictionaries, DateTime or TimeSpan) and hands on to Newtonsoft.Json.
 // RemoteSettings stands in for the remote config server: its keys come from a JSON file the host may name.
+// WWW reads a local file (a file:// URL or a path) at once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
