@@ -69,15 +69,14 @@ namespace telvivik.fluffyfall.calendar
 		{
 			this.Model = data;
 			int rewardIndex = data.rewardIndex;
-			// Always true, so the claim styling in the else branch is the one applied and the
-			// current day is always claimable.
-			bool dayIsReached = true;
+			bool dayIsReached = Services.GetService<RewardCalendarService>().HasARewardToClaim;
 			// Prepare may run more than once, so old listeners are cleared first; otherwise one
 			// click would claim several times.
 			shadowButton.onClick.RemoveAllListeners();
 			if (!dayIsReached)
 			{
 				shadowButton.onClick.AddListener(Hide);
+				shadowButton.onClick.AddListener(Close);
 				Text claimText = claimButton.GetComponentInChildren<Text>();
 				claimText.text = DataManager.Instance.Translation.GetTranslation("OK");
 				shadowButton.image.color = okButtonShadowColor;
