@@ -206,6 +206,7 @@ namespace quarefen.talvetia.commons {
 					GetCalendarReward(() =>
 					{
 						UIManager.Instance.ShowMainMenu();
+						UIManager.Instance.RainbowDayPopup.DisplayRainbowPopup();
 					});
 					
 				}));
@@ -367,6 +368,7 @@ namespace quarefen.talvetia.commons {
 				GetCalendarReward(() =>
 				{
 					UIManager.Instance.ShowMainMenu();
+					UIManager.Instance.RainbowDayPopup.DisplayRainbowPopup();
 				});
 			});
 		}
