@@ -95,7 +95,7 @@ public static class Program
 			case "back": Input.SetKeyUp(KeyCode.Escape); Engine.Step(Frame); break;
 			case "buttons":
 				foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen))
-					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", b.transform.parent.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
+					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", (b.GetComponentsInChildren<Text>().Any(t => !string.IsNullOrEmpty(t.text)) ? b.transform : b.transform.parent).GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
 				break;
 			case "texts":
 				foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t)))
