@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>The program as a player starts it: a process of its own on the test's save folder, fed typed commands.</summary>
 public abstract class HostTest : EngineTest
 {
-	protected string Launch(string commands, string options = "")
+	protected string Launch(string commands, string options = "", string remoteSettings = null)
 	{
 		var start = new ProcessStartInfo("dotnet", "Host.dll --save " + dataPath + " " + options)
 		{
@@ -14,6 +14,7 @@ public abstract class HostTest : EngineTest
 			RedirectStandardOutput = true,
 			RedirectStandardError = true,
 		};
+		if (remoteSettings != null) start.Environment["GAME_REMOTE_SETTINGS"] = remoteSettings;
 		using (var host = Process.Start(start))
 		{
 			var errors = host.StandardError.ReadToEndAsync();
@@ -27,7 +28,7 @@ public abstract class HostTest : EngineTest
 	}
 
 	/// <summary>README's whole first launch (host/ftue.txt): ends in a game started from the main menu.</summary>
-	protected string FirstLaunch() { return Launch(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Source()), "../../host/ftue.txt"))); }
+	protected string FirstLaunch(string remoteSettings = null) { return Launch(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Source()), "../../host/ftue.txt")), "", remoteSettings); }
 
 	static string Source([System.Runtime.CompilerServices.CallerFilePath] string path = null) { return path; }
 }
