@@ -428,6 +428,22 @@ namespace telvivik.fluffyfall.ui
             quitCallback?.Invoke();
         }
 
+        /// <summary>
+        /// Clears every scene and hides the screen, sending nothing and calling no callback: the UI
+        /// manager closes a reveal left open when it shows another screen.
+        /// </summary>
+        public void Hide()
+        {
+            worldClassic.transform.GetChild(0).gameObject.SetActive(false);
+            worldShiny.transform.GetChild(0).gameObject.SetActive(false);
+            worldNew.transform.GetChild(0).gameObject.SetActive(false);
+            worldClassic.transform.GetChild(1).gameObject.SetActive(false);
+            worldShiny.transform.GetChild(1).gameObject.SetActive(false);
+            worldNew.transform.GetChild(1).gameObject.SetActive(false);
+            rainbowAnimator.SetTrigger( "Close" );
+            activationGO.SetActive( false );
+        }
+
 
         /// <summary>
         /// Input and Escape stay locked until the retry either completes or is refused. A free

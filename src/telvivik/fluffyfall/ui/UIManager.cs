@@ -162,11 +162,13 @@ namespace telvivik.fluffyfall.ui
         }
 
         /// <summary>
-        /// Opens the gallery on the given skin, its theme selected.
+        /// Opens the gallery on the given skin, its theme selected; a reveal the gatcha left open
+        /// is closed.
         /// </summary>
         public void OpenGallery(Skin skin)
         {
             HideAllBut(gallery);
+            turnaroundScreen.Hide();
             gallery.PreSelectSkin(skin);
             gallery.Show();
         }
@@ -185,9 +187,13 @@ namespace telvivik.fluffyfall.ui
             HideAllBut();
         }
 
+        /// <summary>
+        /// A reveal the gatcha left open (its play button) is closed.
+        /// </summary>
         public void ShowGameUI()
         {
             HideAllBut(gameUI);
+            turnaroundScreen.Hide();
             gameUI.Show();
         }
 
