@@ -50,11 +50,13 @@ public class ScreensTests : GameTest
 
 		Scenes.Register();
 
-		ui = new GameObject("UI Manager").AddComponent<UIManager>();
+		SceneManager.LoadScene("Utils", LoadSceneMode.Additive);
 		SceneManager.LoadScene("UI", LoadSceneMode.Additive);
 		SceneManager.LoadScene("Game UI", LoadSceneMode.Additive);
 		Engine.Step();
 		Engine.Step();
+		Engine.Step();
+		ui = Object.FindObjectOfType<UIManager>();
 		ui.InitializeMenuUI();
 		ui.InitializeGameUI();
 		Engine.Step();
