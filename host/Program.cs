@@ -59,7 +59,7 @@ public static class Program
 	static string Label(Button b) { return b.transform.parent != null ? b.transform.parent.name + "/" + b.name : b.name; }
 
 	/// <summary>Shown and touchable: no panel above it is faded out or lets touches through.</summary>
-	static bool OnScreen(Component c)
+	internal static bool OnScreen(Component c)
 	{
 		for (var t = c.transform; t != null; t = t.parent)
 		{
