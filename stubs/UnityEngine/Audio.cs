@@ -25,8 +25,8 @@ namespace UnityEngine
 
 	public sealed class AudioClip : Object
 	{
-		/// <summary>A blank placeholder, as art loads: 0 seconds.</summary>
-		public float length { get; }
+		/// <summary>Stand-in setter: the host gives the clip its length in seconds.</summary>
+		public float length { get; set; }
 	}
 
 	public sealed class AudioListener : Behaviour { }

@@ -417,14 +417,7 @@ namespace telvivik.fluffyfall.ui
             {
                 Services.GetService<AnalyticsService>().SendEvent( retryGatchaPointcut );
             }
-            worldClassic.transform.GetChild(0).gameObject.SetActive(false);
-            worldShiny.transform.GetChild(0).gameObject.SetActive(false);
-            worldNew.transform.GetChild(0).gameObject.SetActive(false);
-            worldClassic.transform.GetChild(1).gameObject.SetActive(false);
-            worldShiny.transform.GetChild(1).gameObject.SetActive(false);
-            worldNew.transform.GetChild(1).gameObject.SetActive(false);
-            rainbowAnimator.SetTrigger( "Close" );
-            activationGO.SetActive( false );
+            Hide();
             quitCallback?.Invoke();
         }
 
