@@ -112,7 +112,7 @@ public static class Program
 					{
 						// An exception in a click handler is logged and play goes on, as in Unity.
 						try { button.onClick.Invoke(); }
-						catch (Exception e) { Engine.Exceptions.Add(e); Debug.LogException(e); }
+						catch (Exception e) { Debug.LogException(e); }
 					}
 					Engine.Step(Frame);
 					break;

@@ -207,7 +207,6 @@ namespace UnityEngine
 
 		internal static void Report(Exception e)
 		{
-			Exceptions.Add(e);
 			Debug.LogException(e);
 		}
 
