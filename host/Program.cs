@@ -58,16 +58,20 @@ public static class Program
 
 	static string Label(Button b) { return b.transform.parent != null ? b.transform.parent.name + "/" + b.name : b.name; }
 
-	/// <summary>Shown and touchable: no panel above it is faded out or lets touches through.</summary>
+	/// <summary>Shown and touchable: neither it nor a panel above it is scaled to nothing, faded out or lets touches through.</summary>
 	static bool OnScreen(Component c)
 	{
 		for (var t = c.transform; t != null; t = t.parent)
 		{
+			if (t.localScale.x == 0 || t.localScale.y == 0) return false;
 			var group = t.GetComponent<CanvasGroup>();
 			if (group != null && (group.alpha <= 0 || !group.blocksRaycasts)) return false;
 		}
 		return true;
 	}
+
+	/// <summary>The buttons a player can touch: active, enabled and on screen.</summary>
+	static System.Collections.Generic.List<Button> Touchable() { return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && OnScreen(b)).ToList(); }
 
 	static float Number(string[] words, int index, float fallback) { return words.Length > index ? float.Parse(words[index], System.Globalization.CultureInfo.InvariantCulture) : fallback; }
 
@@ -93,8 +97,9 @@ public static class Program
 					break;
 				}
 			case "back": Input.SetKeyUp(KeyCode.Escape); Engine.Step(Frame); break;
+			case "tilt": Input.gyro.SetAttitude(Quaternion.Euler(Number(words, 1, 0), Number(words, 2, 0), Number(words, 3, 0))); Engine.Step(Frame); break;
 			case "buttons":
-				foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen))
+				foreach (var b in Touchable())
 					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", b.transform.parent.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
 				break;
 			case "texts":
@@ -104,7 +109,7 @@ public static class Program
 			case "press":
 				{
 					var name = string.Join(" ", words.Skip(1));
-					var onScreen = UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen).ToList();
+					var onScreen = Touchable();
 					var button = onScreen.FirstOrDefault(b => Label(b) == name) ?? onScreen.FirstOrDefault(b => b.name == name);
 					if (button == null) output.WriteLine("  no button " + name + " on screen");
 					else if (!button.interactable) output.WriteLine("  " + name + " is off");
@@ -122,7 +127,7 @@ public static class Program
 			case "resume": Engine.SendApplicationPause(false); Engine.SendApplicationFocus(true); Engine.Step(Frame); break;
 			case "state": output.WriteLine("  " + Scenes.Describe()); break;
 			case "quit": return false;
-			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, buttons, texts, press NAME, hit TAG, pause, resume, state, quit"); break;
+			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, tilt X Y Z, buttons, texts, press NAME, hit TAG, pause, resume, state, quit"); break;
 		}
 		return true;
 	}
