@@ -61,16 +61,20 @@ public static class Program
 
 	static string Label(Button b) { return b.transform.parent != null ? b.transform.parent.name + "/" + b.name : b.name; }
 
-	/// <summary>Shown and touchable: no panel above it is faded out or lets touches through.</summary>
+	/// <summary>Shown and touchable: neither it nor a panel above it is scaled to nothing, faded out or lets touches through.</summary>
 	internal static bool OnScreen(Component c)
 	{
 		for (var t = c.transform; t != null; t = t.parent)
 		{
+			if (t.localScale.x == 0 || t.localScale.y == 0) return false;
 			var group = t.GetComponent<CanvasGroup>();
 			if (group != null && (group.alpha <= 0 || !group.blocksRaycasts)) return false;
 		}
 		return true;
 	}
+
+	/// <summary>The buttons a player can touch: active, enabled and on screen.</summary>
+	static System.Collections.Generic.List<Button> Touchable() { return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && OnScreen(b)).ToList(); }
 
 	static float Number(string[] words, int index, float fallback) { return words.Length > index ? float.Parse(words[index], System.Globalization.CultureInfo.InvariantCulture) : fallback; }
 
@@ -102,8 +106,9 @@ public static class Program
 				Engine.Step(Frame);
 				break;
 			case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(string.Join(" ", words.Skip(1)), UnityEngine.SceneManagement.LoadSceneMode.Additive); Engine.Step(Frame); break;
+			case "tilt": Input.gyro.SetAttitude(Quaternion.Euler(Number(words, 1, 0), Number(words, 2, 0), Number(words, 3, 0))); Engine.Step(Frame); break;
 			case "buttons":
-				foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen))
+				foreach (var b in Touchable())
 					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", (b.GetComponentsInChildren<Text>().Any(t => !string.IsNullOrEmpty(t.text)) ? b.transform : b.transform.parent).GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
 				break;
 			case "texts":
@@ -113,7 +118,7 @@ public static class Program
 			case "press":
 				{
 					var name = string.Join(" ", words.Skip(1));
-					var onScreen = UnityEngine.Object.FindObjectsOfType<Button>().Where(OnScreen).ToList();
+					var onScreen = Touchable();
 					var button = onScreen.FirstOrDefault(b => Label(b) == name) ?? onScreen.FirstOrDefault(b => b.name == name);
 					if (button == null) output.WriteLine("  no button " + name + " on screen");
 					else if (!button.interactable) output.WriteLine("  " + name + " is off");
@@ -121,7 +126,7 @@ public static class Program
 					{
 						// An exception in a click handler is logged and play goes on, as in Unity.
 						try { button.onClick.Invoke(); }
-						catch (Exception e) { Engine.Exceptions.Add(e); Debug.LogException(e); }
+						catch (Exception e) { Debug.LogException(e); }
 					}
 					Engine.Step(Frame);
 					break;
@@ -131,7 +136,7 @@ public static class Program
 			case "resume": Engine.SendApplicationPause(false); Engine.SendApplicationFocus(true); Engine.Step(Frame); break;
 			case "state": output.WriteLine("  " + Scenes.Describe()); break;
 			case "quit": return false;
-			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, key NAME, buttons, texts, press NAME, hit TAG, load NAME, pause, resume, state, quit"); break;
+			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, key NAME, tilt X Y Z, buttons, texts, press NAME, hit TAG, load NAME, pause, resume, state, quit"); break;
 		}
 		return true;
 	}
