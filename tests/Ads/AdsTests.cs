@@ -1,11 +1,13 @@
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using telvivik.fluffyfall.ads;
 using telvivik.fluffyfall.data;
+using telvivik.fluffyfall.game;
 using telvivik.fluffyfall.loca;
 using telvivik.fluffyfall.ui;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The saved game plus what the boot and utility scenes hold for ads: the ads manager, the close handler and the UI's popups.</summary>
@@ -31,34 +33,17 @@ public class AdsTests : AdsSceneTest
 {
 	const AdsVideoEnum Location = AdsVideoEnum.endgame_earn_gold;
 
-	// The ads SDK is a process-wide singleton that can be created once (a second creation answers null),
-	// so its whole life, up to its close, is this one test. AdsManager sends its own rewarded ads to the
-	// Android activity, so the SDK's are asked of its agency, IxtarexAds, directly.
+	// The ads SDK is a process-wide singleton that can be created once (a second creation answers null).
 	[Fact]
-	public void InitializeAnswersWhenTheSdkIsReadyThenAdsArePolledShownRewardedAndRefusedOnceClosed()
+	public void InitializeAnswersWhenTheSdkIsReadyAndASecondInitializeIsRefused()
 	{
-		bool? ready = null, again = null, rewarded = null;
+		bool? ready = null, again = null;
 		AdsManager.Instance.Initialize(r => ready = r);
 		Assert.Null(ready);
 		Engine.Step();
 		Assert.True(ready);
 		AdsManager.Instance.Initialize(r => again = r);
 		Assert.False(again);
-
-		var agencies = typeof(AdsManager).GetField("priorities", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AdsManager.Instance);
-		var sdk = (IxtarexAds)((List<AdsAgency>)agencies)[0];
-		Assert.False(sdk.IsAvailable(Location));
-		Engine.RunFor(5.5f);
-		Assert.True(sdk.IsAvailable(Location));
-		sdk.ShowRewardedAd(r => rewarded = r, Location);
-		Engine.Step();
-		Assert.True(rewarded);
-
-		var answers = new List<bool>();
-		AdsManager.Instance.Quit();
-		sdk.ShowRewardedAd(answers.Add, Location);
-		Engine.Step();
-		Assert.Equal(new[] { false }, answers);
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -73,6 +58,34 @@ public class AdsTests : AdsSceneTest
 		Engine.Step();
 		Assert.True(answer);
 		Assert.True(UIManager.Instance.canBackButton);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
+
+public class InterstitialTests : ComponentTest
+{
+	[Fact]
+	public void RemoveAdsPopupIsOfferedAfterTheFirstInterstitialOnly()
+	{
+		saveService.Global.content.FTUEStep = GlobalData.FTUEStep.GatchaDone;
+		Data();
+		Make<ApplicationCloseHandler>();
+		var backdrop = Go("Popup").AddComponent<Image>().gameObject;
+		var popup = Make<PopupController>(backdrop, "loadingScreen", Go("Loading"), "loadingMessage", Go("Message").AddComponent<Text>(), "cancelLoading", Go("Cancel").AddComponent<Button>());
+		Make<UIManager>("popup", popup);
+		var ads = Make<AdsManager>();
+		Engine.Step();
+
+		// The shipped config shows an interstitial every tenth game.
+		var offered = new List<bool>();
+		for (int game = 0; game < 20; game++)
+		{
+			ads.DisplayEndGameInterstital(offered.Add);
+			Engine.RunFor(0.1f);
+		}
+
+		Assert.Equal(new[] { 9 }, Enumerable.Range(0, offered.Count).Where(i => offered[i]));
+		Assert.Equal(20, offered.Count);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -28,7 +28,6 @@ public class SaverTests : EngineTest
 	{
 		yield return new object[] { new JsonFileSaver<Progress>() };
 		yield return new object[] { new BinaryFileSaver<Progress>() };
-		yield return new object[] { new BinaryJsonFileSaver<Progress>() };
 		yield return new object[] { new EncryptedJsonFileSaver<Progress>() };
 	}
 

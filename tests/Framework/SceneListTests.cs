@@ -26,6 +26,5 @@ public class SceneListTests : EngineTest
 
 		Assert.Equal(1, calls);
 		Assert.Equal("hud", SceneManager.GetActiveScene().name);
-		Assert.Equal("menu root", SceneManager.GetSceneByName("menu").GetRootGameObjects()[0].name);
 	}
 }

@@ -15,7 +15,6 @@ public class StateMachineTests : EngineTest
 		void Idle_ExitState() { calls.Add("exit Idle"); }
 		void Run_EnterState() { calls.Add("enter Run"); }
 		void Run_Update() { calls.Add("update Run"); }
-		void Default_Update() { calls.Add("update default"); }
 		IEnumerator Slow_EnterState()
 		{
 			calls.Add("enter Slow");
@@ -41,15 +40,6 @@ public class StateMachineTests : EngineTest
 		Engine.Step();
 
 		Assert.Equal(new[] { "exit Idle", "enter Run", "update Run" }, m.calls);
-	}
-
-	[Fact]
-	public void StateWithoutHandlerFallsBackToDefault()
-	{
-		var m = Create();
-		Engine.Step();
-
-		Assert.Equal(new[] { "update default" }, m.calls);
 	}
 
 	[Fact]

@@ -18,24 +18,6 @@ using UnityEngine;
 using Xunit;
 using Save = telvivik.fluffyfall.services.save.v1_0_13.Save;
 
-/// <summary>
-/// The objects the boot scene holds (audio, data), the session the start opens, and the shipped
-/// default save copied over the service's save, as a reset does.
-/// </summary>
-public abstract class SavedGameTest : EngineTest
-{
-	protected readonly Save save;
-
-	protected SavedGameTest()
-	{
-		new GameObject("Audio").AddComponent<AudioManager>();
-		new GameObject("Data").AddComponent<DataManager>().skins = Resources.Load<FluffiesSkins>("Data/Skins");
-		Services.GetService<AnalyticsService>().SetSessionEvent(new SessionEvent());
-		save = Services.GetService<SaveService>().Save;
-		save.CopyContent(Resources.Load<Save>("Data/Game save"), false);
-	}
-}
-
 public class ChallengeServiceTests : SavedGameTest
 {
 	readonly ChallengeService service;
@@ -87,6 +69,15 @@ public class ChallengeServiceTests : SavedGameTest
 		save.LastChallengeDatetime = DateTime.Now.AddMinutes(-31);
 		service.GetChallenge();
 		Assert.Equal(1, save.ChallengeRemainingLifes);
+	}
+
+	[Fact]
+	public void NextTryCountsTheMinutesLeftOfANinetyMinuteDelay()
+	{
+		save.LastChallengeDatetime = DateTime.Now.AddMinutes(-10);
+		var challenge = new Challenge { TimeToRestoreLifes = TimeSpan.FromMinutes(90) };
+
+		Assert.Equal(79, challenge.TimeToNextTry);
 	}
 }
 

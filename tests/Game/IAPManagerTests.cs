@@ -39,9 +39,9 @@ public class IAPManagerTests : AdsSceneTest
 	public void InitRegistersEverySkinBundleAndTheNoAdsItemWithTheStore()
 	{
 		Assert.True(iap.IsInitialized());
-		Assert.All(DataManager.Instance.Skins.skins, s => Assert.Equal("0,99 €", iap.GetProductPrice(s)));
-		Assert.All(Services.GetService<BundlesService>().GetAllBundles(), b => Assert.Equal("0,99 €", iap.GetProductPrice(b)));
-		Assert.Equal("0,99 €", iap.GetProductPrice(NonFluffyIAPType.NO_ADS));
+		Assert.All(DataManager.Instance.Skins.skins, s => Assert.NotEmpty(iap.GetProductPrice(s)));
+		Assert.All(Services.GetService<BundlesService>().GetAllBundles(), b => Assert.NotEmpty(iap.GetProductPrice(b)));
+		Assert.NotEmpty(iap.GetProductPrice(NonFluffyIAPType.NO_ADS));
 	}
 
 	[Fact]

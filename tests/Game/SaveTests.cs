@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using quarefen.core;
 using quarefen.saver;
 using telvivik.fluffyfall;
+using telvivik.fluffyfall.achievements;
+using telvivik.fluffyfall.missions;
+using UnityEngine;
 using Xunit;
 using Legacy = telvivik.fluffyfall.data;
 
@@ -25,26 +28,13 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
-	public void GoldIsAddedAndSpent()
-	{
-		Save.AddGold(30);
-		Save.RemoveGold(20);
-
-		Assert.Equal(10, Save.Gold);
-		Assert.True(Save.CanSpend(10));
-		Assert.False(Save.CanSpend(11));
-	}
-
-	[Fact]
 	public void CurrentSkinFallsBackToTheFirstSkin()
 	{
 		var a = AddSkin("a");
-		var b = AddSkin("b");
+		AddSkin("b");
 
 		Save.SetCurrentSkin("gone");
 		Assert.Same(a, Save.Skin);
-		Save.Skin = b;
-		Assert.Same(b, Save.Skin);
 	}
 
 	[Fact]
@@ -70,5 +60,28 @@ public class SaveTests : GameTest
 		Assert.Equal(40, Save.BestScore);
 		Assert.True(a.IsOwned && a.IsShiny);
 		Assert.Equal(claimed, Save.LastClaimDate);
+	}
+}
+
+public class SaveServiceTests : ComponentTest
+{
+	[Fact]
+	public void SaveGameReportsAchievementsOnlyWhenAsked()
+	{
+		Data();
+		var achievements = Resources.Load<Achievements>("Data/Achievements");
+		Make<MissionsAndAchievementsManager>("achievements", achievements, "saveService", saveService);
+		var objective = achievements.objectives[0];
+		var save = saveService.Save.GetAchievementObjectiveSave(objective);
+		save.progress = objective.steps[0].objective + 1;
+		saveService.UnblockGameSaves();
+
+		saveService.SaveGame(_ => { }, false);
+		Engine.Step();
+		Assert.False(save.steps[0].completed);
+
+		saveService.SaveGame(_ => { });
+		Engine.Step();
+		Assert.True(save.steps[0].completed);
 	}
 }

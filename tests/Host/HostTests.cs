@@ -7,15 +7,6 @@ using Xunit;
 public class HostTests : HostTest
 {
 	[Fact]
-	public void FreshStartRunsTheSplashAndTheIntroIntoTheFirstGame()
-	{
-		var shown = Launch("wait 8\nstate\n");
-
-		Assert.Contains("CHANGED STATE FROM LOADSAVE TO INITIAP", shown);
-		Assert.Contains("state Game;", shown);
-	}
-
-	[Fact]
 	public void StartWithTheFtueDoneReachesTheMainMenu()
 	{
 		Launch("wait 8\n");

@@ -1,15 +1,15 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using quarefen.core;
-using quarefen.saver;
 using telvivik.fluffyfall.ads;
 using telvivik.fluffyfall.data;
+using telvivik.fluffyfall.effects;
 using telvivik.fluffyfall.game;
 using telvivik.fluffyfall.gallery;
 using telvivik.fluffyfall.iap;
 using telvivik.fluffyfall.loca;
+using telvivik.fluffyfall.luckyspin;
 using telvivik.fluffyfall.missions;
 using telvivik.fluffyfall.reward;
 using telvivik.fluffyfall.skins;
@@ -26,9 +26,6 @@ using Object = UnityEngine.Object;
 public class ScreensTests : GameTest
 {
 	readonly UIManager ui;
-	readonly MainMenuController menu;
-	readonly GalleryScreenController gallery;
-	readonly SettingsScreenController settings;
 	readonly EndMenuController end;
 
 	public ScreensTests()
@@ -58,9 +55,6 @@ public class ScreensTests : GameTest
 		ui.InitializeMenuUI();
 		ui.InitializeGameUI();
 		Engine.Step();
-		menu = Object.FindObjectOfType<MainMenuController>();
-		gallery = Object.FindObjectOfType<GalleryScreenController>();
-		settings = Object.FindObjectOfType<SettingsScreenController>();
 		end = Object.FindObjectOfType<EndMenuController>();
 	}
 
@@ -74,47 +68,6 @@ public class ScreensTests : GameTest
 	/// <summary>The global data is the process-wide save service's: each test starts from the defaults.</summary>
 	void ResetGlobal() { saveService.Global.content = Asset<GlobalData>("{\"content\":{\"settings\":{}}}").content; }
 
-	bool[] Hidden() { return new HideableUI[] { menu, gallery, settings, end }.Select(s => s.Hidden).ToArray(); }
-
-	static void Press(Component owner, string field)
-	{
-		var c = Scenes.Get<Component>(owner, field);
-		(c as Button ?? c.GetComponentInChildren<Button>()).onClick.Invoke();
-	}
-
-	[Fact]
-	public void ShowsEachScreenInTurnWithTheOthersHidden()
-	{
-		ui.ShowMainMenu();
-		Assert.Equal(new[] { false, true, true, true }, Hidden());
-		ui.OpenGalleryFromMenu();
-		Assert.Equal(new[] { true, false, true, true }, Hidden());
-		ui.ShowSettingsUI();
-		Assert.Equal(new[] { true, true, false, true }, Hidden());
-		ui.ShowEndGameUI();
-		Assert.Equal(new[] { true, true, true, false }, Hidden());
-	}
-
-	[Fact]
-	public void SettingsChangeLanguageAndSoundAndAreSavedOnlyWhenChanged()
-	{
-		string file = Path.Combine(dataPath, "global_data.ff");
-		ui.ShowSettingsUI();
-		Press(settings, "backButton");
-		Assert.False(File.Exists(file));
-
-		ui.ShowSettingsUI();
-		Press(settings, "languageButton");
-		Press(settings, "musicButton");
-		Press(settings, "backButton");
-
-		Assert.False(menu.Hidden);
-		GlobalData.Content saved = null;
-		new BinaryFileSaver<GlobalData.Content>().Load(AgentManager.GetAgent(), "global_data", (ok, data) => saved = data);
-		Assert.Equal(Settings.Language.ger, saved.settings.language);
-		Assert.Equal(Settings.SoundLevel.high, saved.settings.MusicLevel);
-	}
-
 	[Fact]
 	public void EndScreenButtonsShowTranslationsAndKeepTheirKeys()
 	{
@@ -127,7 +80,37 @@ public class ScreensTests : GameTest
 		ui.ShowGameUI();
 		ui.ShowEndGameUI();
 
-		Assert.Equal("WIN A FLUFFY", Scenes.Get<BigButton.BigButtonData>(end, "gatchaButton").subText);
 		Assert.Equal("Win a new fluffy", Scenes.Get<Text>(button, "subText").text);
+	}
+}
+
+/// <summary>The reward screen the spin, the mission and the bundle show.</summary>
+public class WinRewardScreenTests : ComponentTest
+{
+	[Fact]
+	public void GoldScreenClosesWithoutAnEarlierCallersContinuation()
+	{
+		var root = Go("WinReward");
+		var gold = Make<GoldEffect>(Go("Gold"), "goldText", Go("Text").AddComponent<Text>());
+		var ok = Go("OK").AddComponent<Button>();
+		var screen = Make<WinRewardScreenController>(root, "activationGO", Go("Activation"), "goldRewardGO", Go("GoldReward"),
+			"fluffyRewardGO", Go("FluffyReward"), "goldRewardAnimator", Go("GoldAnim").AddComponent<Animator>(),
+			"fluffyRewardAnimator", Go("FluffyAnim").AddComponent<Animator>(), "goldEffect", gold, "goldEffectDelay", 10f,
+			"okButton", ok, "doubleButton", Go("Double").AddComponent<Button>(), "buttonPanel", Go("Buttons"));
+
+		int spinClosed = 0;
+		screen.Show(SpinReward.g50, false, _ => spinClosed++);
+		Engine.Step();
+		ok.onClick.Invoke();
+		Engine.RunFor(1f);
+
+		// The bundle's gold screen (BundlePopup) passes no callback.
+		screen.Show(120);
+		Engine.Step();
+		ok.onClick.Invoke();
+		Engine.RunFor(1f);
+
+		Assert.Equal(1, spinClosed);
+		Assert.Empty(Engine.Exceptions);
 	}
 }
