@@ -30,9 +30,15 @@ public class IAPManagerTests : AdsSceneTest
 	// The store controller is static: the next test's Init builds a store of its own.
 	public override void Dispose()
 	{
+		CloseStore();
+		Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+		base.Dispose();
+	}
+
+	static void CloseStore()
+	{
 		foreach (var field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
 			typeof(IAPManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		base.Dispose();
 	}
 
 	[Fact]
@@ -60,5 +66,21 @@ public class IAPManagerTests : AdsSceneTest
 		save.CopyContent(Resources.Load<Save>("Data/Game save"), true);
 		Assert.True(save.IsOwned(skin));
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void StartedOfflineTheStoreOpensOnceTheConnectionComes()
+	{
+		CloseStore();
+		Application.SetInternetReachability(NetworkReachability.NotReachable);
+		Engine.Step();
+		bool answered = false;
+		iap.Init(() => answered = true);
+		Assert.True(answered);
+		Assert.False(iap.IsInitialized());
+
+		Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+		Engine.Step();
+		Assert.True(iap.IsInitialized());
 	}
 }
