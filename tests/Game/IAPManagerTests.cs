@@ -83,4 +83,20 @@ public class IAPManagerTests : AdsSceneTest
 		Engine.Step();
 		Assert.True(iap.IsInitialized());
 	}
+
+	[Fact]
+	public void APaidBundleGivesItsFluffiesShinyAndItsGold()
+	{
+		var bundle = Services.GetService<BundlesService>().GetAllBundles()[0];
+		int gold = save.Gold;
+		(bool, Bundle)? answer = null;
+
+		TestStore.PayNext(bundle.bundleId);
+		iap.BuyBundle(bundle, (bought, b) => answer = (bought, b));
+
+		Assert.Equal((true, bundle), answer);
+		Assert.Equal(gold + bundle.goldAmount, save.Gold);
+		Assert.All(bundle.skinsId, guid => Assert.True(save.IsShiny(DataManager.Instance.Skins[guid])));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
