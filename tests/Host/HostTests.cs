@@ -31,6 +31,7 @@ public class HostTests : HostTest
 		var shown = FirstLaunch();
 
 		Assert.Contains("SAVE FTUE DONE", shown);
+		Assert.Contains("[Gold won, 120], [Gold spent, 100], [Gold remaining, 20]", shown);
 		Assert.Contains("[Turnaround/quitButton]", shown);
 		Assert.Contains("state Main; scene UI; screens: MainMenuController", shown);
 	}
