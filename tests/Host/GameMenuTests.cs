@@ -2,7 +2,7 @@ using System.Linq;
 using telvivik.fluffyfall.data;
 using Xunit;
 
-/// <summary>The in-game menu: pause, resume, restart, quit to the main menu.</summary>
+/// <summary>The in-game menu: pause (by its button, the back key or the app going to the background), resume, restart, quit to the main menu.</summary>
 public class GameMenuTests : LaterLaunchTest
 {
 	[Fact]
@@ -13,8 +13,8 @@ public class GameMenuTests : LaterLaunchTest
 		var shown = Launch(ToMenu + "press Main Menu/playButton\nwait 5\ndrag 500 1000 520 1000 1\nwait 2\n"
 			+ "press Game UI/pauseButton\nstate\nwait 2\nstate\npress Game UI/unpauseButton\nwait 2\nstate\n"
 			+ "back\npress musicButton/button\nback\nwait 2\n"
-			+ "press Game UI/pauseButton\npress Game UI/restartButton\nwait 1\nstate\nwait 4\n"
-			+ "press Game UI/pauseButton\npress Game UI/quitButton\nwait 3\nstate\n");
+			+ "press Game UI/pauseButton\npress Game UI/restartButton\nwait 1\nstate\ndrag 500 1000 520 1000 1\nwait 2\n"
+			+ "pause\nresume\nstate\npress Game UI/quitButton\nwait 3\nstate\n");
 
 		var states = shown.Split('\n').Where(l => l.StartsWith("  state ")).ToArray();
 		Assert.Contains("screens: GameMenuController, PauseScreenController", states[0]);
@@ -22,7 +22,8 @@ public class GameMenuTests : LaterLaunchTest
 		Assert.DoesNotContain("PauseScreenController", states[2]);
 		Assert.NotEqual(Height(states[1]), Height(states[2]));
 		Assert.True(Height(states[3]) > Height(states[2]), states[3]);
-		Assert.StartsWith("  state Main; scene UI; screens: MainMenuController", states[4]);
+		Assert.Contains("screens: GameMenuController, PauseScreenController", states[4]);
+		Assert.StartsWith("  state Main; scene UI; screens: MainMenuController", states[5]);
 
 		// The pause screen saves the settings when one was changed, not on every resume.
 		int changed = shown.IndexOf("> press musicButton/button");

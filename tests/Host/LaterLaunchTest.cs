@@ -5,7 +5,7 @@ using quarefen.saver;
 using telvivik.fluffyfall.data;
 using Save = telvivik.fluffyfall.services.save.v1_0_13.Save;
 
-/// <summary>Later launches on the save README's first launch leaves: the main menu, rounds from it, the remote config they run with, and what they saved.</summary>
+/// <summary>Later launches on the save an earlier one left (most often README's first launch): the main menu, rounds from it, the remote config they run with, and what they saved.</summary>
 public abstract class LaterLaunchTest : HostTest
 {
 	/// <summary>The start up to the main menu, the calendar's reward claimed where one is due.</summary>
