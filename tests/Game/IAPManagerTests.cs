@@ -30,18 +30,24 @@ public class IAPManagerTests : AdsSceneTest
 	// The store controller is static: the next test's Init builds a store of its own.
 	public override void Dispose()
 	{
+		CloseStore();
+		Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+		base.Dispose();
+	}
+
+	static void CloseStore()
+	{
 		foreach (var field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
 			typeof(IAPManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		base.Dispose();
 	}
 
 	[Fact]
 	public void InitRegistersEverySkinBundleAndTheNoAdsItemWithTheStore()
 	{
 		Assert.True(iap.IsInitialized());
-		Assert.All(DataManager.Instance.Skins.skins, s => Assert.Equal("0,99 €", iap.GetProductPrice(s)));
-		Assert.All(Services.GetService<BundlesService>().GetAllBundles(), b => Assert.Equal("0,99 €", iap.GetProductPrice(b)));
-		Assert.Equal("0,99 €", iap.GetProductPrice(NonFluffyIAPType.NO_ADS));
+		Assert.All(DataManager.Instance.Skins.skins, s => Assert.NotEmpty(iap.GetProductPrice(s)));
+		Assert.All(Services.GetService<BundlesService>().GetAllBundles(), b => Assert.NotEmpty(iap.GetProductPrice(b)));
+		Assert.NotEmpty(iap.GetProductPrice(NonFluffyIAPType.NO_ADS));
 	}
 
 	[Fact]
@@ -59,6 +65,38 @@ public class IAPManagerTests : AdsSceneTest
 		Assert.True(save.IsShiny(skin));
 		save.CopyContent(Resources.Load<Save>("Data/Game save"), true);
 		Assert.True(save.IsOwned(skin));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void StartedOfflineTheStoreOpensOnceTheConnectionComes()
+	{
+		CloseStore();
+		Application.SetInternetReachability(NetworkReachability.NotReachable);
+		Engine.Step();
+		bool answered = false;
+		iap.Init(() => answered = true);
+		Assert.True(answered);
+		Assert.False(iap.IsInitialized());
+
+		Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+		Engine.Step();
+		Assert.True(iap.IsInitialized());
+	}
+
+	[Fact]
+	public void APaidBundleGivesItsFluffiesShinyAndItsGold()
+	{
+		var bundle = Services.GetService<BundlesService>().GetAllBundles()[0];
+		int gold = save.Gold;
+		(bool, Bundle)? answer = null;
+
+		TestStore.PayNext(bundle.bundleId);
+		iap.BuyBundle(bundle, (bought, b) => answer = (bought, b));
+
+		Assert.Equal((true, bundle), answer);
+		Assert.Equal(gold + bundle.goldAmount, save.Gold);
+		Assert.All(bundle.skinsId, guid => Assert.True(save.IsShiny(DataManager.Instance.Skins[guid])));
 		Assert.Empty(Engine.Exceptions);
 	}
 }

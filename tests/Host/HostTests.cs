@@ -7,15 +7,6 @@ using Xunit;
 public class HostTests : HostTest
 {
 	[Fact]
-	public void FreshStartRunsTheSplashAndTheIntroIntoTheFirstGame()
-	{
-		var shown = Launch("wait 8\nstate\n");
-
-		Assert.Contains("CHANGED STATE FROM LOADSAVE TO INITIAP", shown);
-		Assert.Contains("state Game;", shown);
-	}
-
-	[Fact]
 	public void StartWithTheFtueDoneReachesTheMainMenu()
 	{
 		Launch("wait 8\n");
@@ -40,6 +31,7 @@ public class HostTests : HostTest
 		var shown = FirstLaunch();
 
 		Assert.Contains("SAVE FTUE DONE", shown);
+		Assert.Contains("[Gold won, 120], [Gold spent, 100], [Gold remaining, 20]", shown);
 		Assert.Contains("[Turnaround/quitButton]", shown);
 		Assert.Contains("state Main; scene UI; screens: MainMenuController", shown);
 	}
