@@ -17,8 +17,10 @@ public class NotificationsTests : ComponentTest
 		Make<ApplicationCloseHandler>();
 		Engine.Step();
 
-		Engine.SendApplicationPause(true);
+		// The daily reward just used: due again later, whatever an earlier test left in the save.
 		var daily = rewards.GetReward(NotificationsManager.DAILY_REWARD);
+		daily.Use();
+		Engine.SendApplicationPause(true);
 		var reminder = NPBinding.NotificationService.Scheduled.First();
 		Assert.Equal("DailyReward", reminder.UserInfo["target"]);
 		Assert.InRange((reminder.FireDate - daily.AvailabilityTime.ToLocalTime()).TotalSeconds, -1, 1);

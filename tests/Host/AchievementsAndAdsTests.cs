@@ -18,7 +18,7 @@ public class AchievementsAndAdsTests : HostTest
 	public void AGameEndShowsAnInterstitialOnceAMinutePassedAndTheMenuOffersMoreGames()
 	{
 		FirstLaunch();
-		var shown = Launch("wait 8\npress Calendar/Claim\nwait 1\npress winReward/okButton\nwait 1\nbuttons\npress Main Menu/ClassicMoreGamesButton\n"
+		var shown = Launch(ToMenu + "buttons\npress Main Menu/ClassicMoreGamesButton\n"
 			+ "press Main Menu/playButton\nwait 3\nhit Obstacle\nwait 6\npress End Menu/playAgainButton\nwait 3\nhit Obstacle\nwait 67\npress End Menu/playAgainButton\nwait 1\n");
 
 		Assert.Contains("[Main Menu/ClassicMoreGamesButton]", shown);

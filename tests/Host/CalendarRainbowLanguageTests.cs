@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 /// <summary>The reward calendar, rainbow day and the language, played from a finished first launch.</summary>
@@ -21,8 +20,7 @@ public class CalendarRainbowLanguageTests : HostTest
 	public void ARainbowDayDoublesTheShinyChanceAndShowsItsPopupOnTheFirstMenuOfTheDay()
 	{
 		// Every day at midnight: today is a rainbow day.
-		var remote = Path.Combine(dataPath, "remote.json");
-		File.WriteAllText(remote, "{ \"RainbowDaysRemoteData\": \"{\\\"RainbowCrontab\\\": \\\"0 0 * * *\\\"}\" }");
+		var remote = "{ \"RainbowDaysRemoteData\": \"{\\\"RainbowCrontab\\\": \\\"0 0 * * *\\\"}\" }";
 
 		var first = FirstLaunch(remote);
 		var later = Launch("wait 8\nbuttons\npress Main Menu/gatchaButton\nwait 3\ntexts\npress Rainbow Button/button\nwait 1\nbuttons\n", "", remote);

@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>The daily challenge offered at the start of a round.</summary>
-public class ChallengeTests : LaterLaunchTest
+public class ChallengeTests : HostTest
 {
 	[Fact]
 	public void AnAcceptedChallengeFailedIsRetriedByAnAdAndWonForItsFluffy()
@@ -12,7 +12,7 @@ public class ChallengeTests : LaterLaunchTest
 
 		var shown = Launch(ToMenu + Round("Main Menu/playButton", 3) + "press End Menu/playAgainButton\nwait 1\npress challengeHUD/button\nwait 2\n"
 			+ "drag 500 1000 520 1000 1\nwait 3\nhit Saw\nwait 3\npress challengeHUD/retryButton\nwait 3\n"
-			+ "drag 500 1000 520 1000 1\nwait 20\ntexts\n", "");
+			+ "drag 500 1000 520 1000 1\nwait 20\ntexts\n");
 
 		Assert.Contains("STARTING CHALLENGE GAMEPLAY First", shown);
 		Assert.Contains("Analytics: Pointcut [Pointcut, challenge_retry], [Triggered, True], [Video skipped, False]", shown);

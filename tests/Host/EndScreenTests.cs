@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The end screen's offers.</summary>
-public class EndScreenTests : LaterLaunchTest
+public class EndScreenTests : HostTest
 {
 	[Fact]
 	public void ASecondRoundWithoutTheMissionDoneOffersToSwitchItByAnAd()
@@ -12,7 +12,7 @@ public class EndScreenTests : LaterLaunchTest
 		FirstLaunch();
 
 		var shown = Launch(ToMenu + Round("Main Menu/playButton", 3, "Saw") + Round("End Menu/playAgainButton", 3, "Saw")
-			+ "buttons\npress mainBigButton/button\nwait 3\nbuttons\n", "");
+			+ "buttons\npress mainBigButton/button\nwait 3\nbuttons\n");
 
 		var lists = shown.Split("> buttons").Skip(1).ToArray();
 		var missions = lists.Select(l => Regex.Match(l, @"\[(main|secondary)MissionBigButton/button\] (.*)").Groups[2].Value).ToArray();

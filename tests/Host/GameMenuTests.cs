@@ -3,7 +3,7 @@ using telvivik.fluffyfall.data;
 using Xunit;
 
 /// <summary>The in-game menu: pause (by its button, the back key or the app going to the background), resume, restart, quit to the main menu.</summary>
-public class GameMenuTests : LaterLaunchTest
+public class GameMenuTests : HostTest
 {
 	[Fact]
 	public void PauseHoldsTheRoundSavesChangedSettingsOnlyAndRestartAndQuitLeaveIt()

@@ -1,5 +1,3 @@
-using quarefen.core;
-using quarefen.saver;
 using telvivik.fluffyfall.data;
 using Xunit;
 
@@ -10,15 +8,10 @@ public class HostTests : HostTest
 	public void StartWithTheFtueDoneReachesTheMainMenu()
 	{
 		Launch("wait 8\n");
-		var saver = new BinaryFileSaver<GlobalData.Content>();
-		saver.Load(AgentManager.GetAgent(), "global_data", (ok, global) =>
-		{
-			global.FTUEStep = GlobalData.FTUEStep.GatchaDone;
-			saver.Save(AgentManager.GetAgent(), "global_data", global, _ => { });
-		});
+		SavedGlobal(global => global.FTUEStep = GlobalData.FTUEStep.GatchaDone);
 
 		// The daily reward is due on a later day: claimed, then the menu shows.
-		var shown = Launch("wait 8\npress Calendar/Claim\nwait 1\npress winReward/okButton\nwait 1\nstate\n");
+		var shown = Launch(ToMenu + "state\n");
 
 		Assert.Contains("REWARD CLAIMED", shown);
 		Assert.Contains("state Main;", shown);

@@ -1,18 +1,13 @@
-using quarefen.core;
-using quarefen.saver;
-using telvivik.fluffyfall.data;
 using Xunit;
 
 /// <summary>The splash's legal popups, shown where the global data says they are not accepted yet.</summary>
-public class LegalPopupsTests : LaterLaunchTest
+public class LegalPopupsTests : HostTest
 {
 	[Fact]
 	public void TheSplashWaitsForTheEulaNotAcceptedYetThenGoesOnAndKeepsItAccepted()
 	{
 		Launch("wait 8\n");
-		var global = SavedGlobal();
-		global.isEULAAccepted = false;
-		new BinaryFileSaver<GlobalData.Content>().Save(AgentManager.GetAgent(), "global_data", global, ok => { });
+		SavedGlobal(global => global.isEULAAccepted = false);
 
 		var shown = Launch("wait 8\nstate\nbuttons\npress consentPopup/acceptButton\nwait 8\nstate\n");
 

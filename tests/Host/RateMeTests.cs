@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>The rate-me prompt, on after a record's screen once enough games were played since the last prompt.</summary>
-public class RateMeTests : LaterLaunchTest
+public class RateMeTests : HostTest
 {
 	const string Buttons = "press bestScore/okButton\nwait 2\nbuttons\n";
 
@@ -14,8 +14,8 @@ public class RateMeTests : LaterLaunchTest
 		string Remote(int games) => "{ \"RateMeRemoteData\": \"{\\\"RateMeActivated\\\": true, \\\"GamesBetweenTwoRateMe\\\": " + games + "}\" }";
 
 		var shown = Launch(ToMenu + Round("Main Menu/playButton", 14) + Buttons + Round("End Menu/playAgainButton", 18) + Buttons
-			+ "press rateMe/storeButton\nwait 1\nbuttons\n", Remote(4), "");
-		var later = Launch(ToMenu + Round("Main Menu/playButton", 22) + Buttons, Remote(1), "");
+			+ "press rateMe/storeButton\nwait 1\nbuttons\n", "", Remote(4));
+		var later = Launch(ToMenu + Round("Main Menu/playButton", 22) + Buttons, "", Remote(1));
 
 		var lists = shown.Split("> buttons").Skip(1).Append(later.Split("> buttons").Last()).ToArray();
 		Assert.DoesNotContain("[rateMe/storeButton]", lists[0]);

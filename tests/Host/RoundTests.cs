@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>What a round sends and keeps: its analytics event and the best score.</summary>
-public class RoundTests : LaterLaunchTest
+public class RoundTests : HostTest
 {
 	[Fact]
 	public void EachRoundSendsItsScoreDeathAndFluffyAndOnlyABeatenBestScoreIsKept()
@@ -12,7 +12,7 @@ public class RoundTests : LaterLaunchTest
 		FirstLaunch();
 
 		var shown = Launch(ToMenu + Round("Main Menu/playButton", 14, "Laser") + "press bestScore/okButton\nwait 1\ntexts\n"
-			+ Round("End Menu/playAgainButton", 3, "Saw") + "texts\n", "");
+			+ Round("End Menu/playAgainButton", 3, "Saw") + "texts\n");
 
 		var games = Regex.Matches(shown, @"Analytics: Game \[Time, [^\]]*\], \[Score, (\d+)\], \[Death type, (\w+)\], \[Fluffy, (\w+)\]").Select(m => m.Groups).ToArray();
 		var scores = shown.Split("> texts").Skip(1).Select(t => Regex.Match(t, @"\n  scoreText: (\d+)").Groups[1].Value).ToArray();
