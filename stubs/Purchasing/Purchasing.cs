@@ -164,22 +164,18 @@ namespace UnityEngine.Purchasing
     public static class TestStore
     {
         static readonly HashSet<string> toPay = new HashSet<string>();
-        static readonly HashSet<string> toMarkInvalid = new HashSet<string>();
         static readonly HashSet<string> validReceipts = new HashSet<string>();
         static int receiptCount;
 
         /// <summary>The next purchase of this product is paid: it gets a receipt and ProcessPurchase is called.</summary>
         public static void PayNext(string productId) { toPay.Add(productId); }
 
-        /// <summary>The receipt issued for this product's next paid purchase fails validation (IAPSecurityException).</summary>
-        public static void MarkInvalid(string productId) { toMarkInvalid.Add(productId); }
-
         internal static bool TakePayment(string productId) { return toPay.Remove(productId); }
 
         internal static string IssueReceipt(string productId)
         {
             string receipt = "{\"Store\":\"TestStore\",\"TransactionID\":\"" + ++receiptCount + "\",\"Payload\":\"" + productId + "\"}";
-            if (!toMarkInvalid.Remove(productId)) validReceipts.Add(receipt);
+            validReceipts.Add(receipt);
             return receipt;
         }
 

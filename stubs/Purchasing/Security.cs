@@ -1,7 +1,7 @@
 // Stand-in for Unity IAP's receipt validation (UnityEngine.Purchasing.Security): CrossPlatformValidator
-// accepts only a receipt the stand-in store issued for a purchase a test paid (TestStore.PayNext) and
-// did not mark invalid (TestStore.MarkInvalid); any other receipt throws IAPSecurityException. The
-// obfuscated key classes GooglePlayTangle and AppleTangle hold no keys.
+// accepts only a receipt the stand-in store issued for a purchase a test paid (TestStore.PayNext); any
+// other receipt throws IAPSecurityException. The obfuscated key classes GooglePlayTangle and AppleTangle
+// hold no keys.
 using System;
 
 namespace UnityEngine.Purchasing.Security

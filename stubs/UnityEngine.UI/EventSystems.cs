@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, EventSystem, the pointer event data and
 // the handler interfaces. No input is read and nothing is raycast: the host builds a PointerEventData
-// and calls the handlers itself; RaycastAll answers what SetRaycastResults gave it.
+// and calls the handlers itself; RaycastAll answers nothing under the pointer.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -13,14 +13,11 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		static readonly List<EventSystem> systems = new List<EventSystem>();
-		readonly List<RaycastResult> results = new List<RaycastResult>();
 		/// <summary>The first enabled EventSystem, or null.</summary>
 		public static EventSystem current => systems.Count > 0 ? systems[0] : null;
 		void OnEnable() { systems.Add(this); }
 		void OnDisable() { systems.Remove(this); }
-		/// <summary>Stand-in: what the next RaycastAll calls report as under the pointer (empty by default).</summary>
-		public void SetRaycastResults(params RaycastResult[] hits) { results.Clear(); results.AddRange(hits); }
-		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); raycastResults.AddRange(results); }
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
 	}
 
 	public abstract class AbstractEventData { }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Analytics (Analytics.CustomEvent, Analytics.Transaction,
-// AnalyticsResult): nothing leaves the process; each event and transaction is recorded in
-// Analytics.Sent, logged with Debug.Log, and answered Ok.
+// AnalyticsResult): nothing leaves the process; each event and transaction is logged with Debug.Log
+// and answered Ok.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -9,9 +9,6 @@ namespace UnityEngine.Analytics
 
     public static class Analytics
     {
-        /// <summary>What the game sent, in order: the event name ("Transaction" for a transaction) and its data.</summary>
-        public static readonly List<KeyValuePair<string, IDictionary<string, object>>> Sent = new List<KeyValuePair<string, IDictionary<string, object>>>();
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             return Record(customEventName, eventData);
@@ -26,7 +23,6 @@ namespace UnityEngine.Analytics
 
         static AnalyticsResult Record(string name, IDictionary<string, object> data)
         {
-            Sent.Add(new KeyValuePair<string, IDictionary<string, object>>(name, data));
             Debug.Log("Analytics: " + name + (data == null ? "" : " " + string.Join(", ", data)));
             return AnalyticsResult.Ok;
         }

@@ -2,9 +2,8 @@
 // no Java VM; it answers the Java names the game reaches and throws for any other, as a missing Java
 // class or member would:
 // - com.unity3d.player.UnityPlayer.currentActivity: the game's activity, with the ad network behind
-//   it: isAdAvailable(location) answers TestAdsAvailable (true unless a test sets it false);
-//   showRewardedAd / showInterstitialAd answer on a later frame the way UnitySendMessage does, by
-//   sending RewardedAdDone / InterstitialAdDone ("true" when an ad was available, else "false") to
+//   it: isAdAvailable(location) answers true; showRewardedAd / showInterstitialAd answer on a later
+//   frame the way UnitySendMessage does, by sending RewardedAdDone / InterstitialAdDone ("true") to
 //   the GameObject whose script declares that method.
 // - com.ixtarex.PublishingSDK.UnitySupport.Init(activity): accepted, does nothing.
 using System;
@@ -15,9 +14,6 @@ namespace UnityEngine
 {
     public class AndroidJavaObject
     {
-        /// <summary>For tests: whether the ad network has an ad to show. True unless a test says otherwise.</summary>
-        public static bool TestAdsAvailable { get; set; } = true;
-
         static readonly AndroidJavaObject currentActivity = new AndroidJavaObject("currentActivity");
 
         readonly string javaName;
@@ -41,16 +37,16 @@ namespace UnityEngine
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
             if (this == currentActivity && methodName == "isAdAvailable")
-                return (ReturnType)(object)TestAdsAvailable;
+                return (ReturnType)(object)true;
             throw Missing(methodName);
         }
 
         public void Call(string methodName, params object[] args)
         {
             if (this == currentActivity && methodName == "showRewardedAd")
-                UnitySendMessage.Later("RewardedAdDone", TestAdsAvailable ? "true" : "false");
+                UnitySendMessage.Later("RewardedAdDone", "true");
             else if (this == currentActivity && methodName == "showInterstitialAd")
-                UnitySendMessage.Later("InterstitialAdDone", TestAdsAvailable ? "true" : "false");
+                UnitySendMessage.Later("InterstitialAdDone", "true");
             else
                 throw Missing(methodName);
         }

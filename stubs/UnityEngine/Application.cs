@@ -9,7 +9,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		static string dataPath;
-		static SystemLanguage? language;
 
 		public static string persistentDataPath
 		{
@@ -22,7 +21,7 @@ namespace UnityEngine
 			}
 		}
 		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		public static SystemLanguage systemLanguage => language ?? FromCulture(CultureInfo.CurrentCulture);
+		public static SystemLanguage systemLanguage => FromCulture(CultureInfo.CurrentCulture);
 		public static string version => "1.0.13"; // the current save version (services/save/v1_0_13)
 		public static string identifier => "com.example.game";
 		public static RuntimePlatform platform => RuntimePlatform.Android;
@@ -33,7 +32,6 @@ namespace UnityEngine
 
 		// Stand-in setters for the host and tests.
 		public static void SetPersistentDataPath(string path) => dataPath = path;
-		public static void SetSystemLanguage(SystemLanguage value) => language = value;
 		public static void SetInternetReachability(NetworkReachability value) => internetReachability = value;
 
 		static SystemLanguage FromCulture(CultureInfo c) => c.TwoLetterISOLanguageName switch

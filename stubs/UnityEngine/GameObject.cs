@@ -43,7 +43,6 @@ namespace UnityEngine
 		{
 			get { return active && !destroyed && (transform.parent == null ? scene != null : transform.parent.gameObject.activeInHierarchy); }
 		}
-		public SceneManagement.Scene sceneHandle { get { return new SceneManagement.Scene(transform.root.gameObject.scene); } }
 		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public void SetActive(bool value)
@@ -163,8 +162,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList().ForEach(c => c.Stop()); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, at = Time.time + time }); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
 	}
 
 	public class Transform : Component, IEnumerable

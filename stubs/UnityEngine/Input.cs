@@ -14,7 +14,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && pressed;
 		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-		public static int touchCount { get; private set; }
+		public static int touchCount { get; }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Gyroscope gyro { get; } = new Gyroscope();
 
@@ -22,7 +22,6 @@ namespace UnityEngine
 		public static void SetMouse(Vector3 position, bool down) { mousePosition = position; pressed |= down && !held; held = down; }
 		public static void SetKeyDown(KeyCode key) => keysDown.Add(key);
 		public static void SetKeyUp(KeyCode key) => keysUp.Add(key);
-		public static void SetTouchCount(int count) => touchCount = count;
 		public static void EndFrame() { pressed = false; keysDown.Clear(); keysUp.Clear(); }
 	}
 

@@ -25,7 +25,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
 		public int GetInstanceID() { return instanceId; }
-		internal bool IsAlive { get { return !destroyed; } }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static bool operator ==(Object a, Object b)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Random: one shared generator (System.Random), reseeded by InitState.
+// Stand-in for Unity's UnityEngine.Random: one shared generator (System.Random).
 using System;
 
 namespace UnityEngine
@@ -6,7 +6,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		public static void InitState(int seed) => rng = new System.Random(seed);
 
 		// In [0, 1], both ends included.
 		public static float value => rng.Next(0x1000001) / (float)0x1000000;

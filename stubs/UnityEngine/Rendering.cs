@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering types: Camera, Material, Texture, RenderTexture, Sprite, Font, Mesh,
-// the Renderers, ShaderVariantCollection, RenderSettings and Gizmos. They keep the values the game sets
-// and give them back; nothing is drawn.
+// the Renderers, ShaderVariantCollection, RenderSettings and Gizmos. They keep the values the game reads
+// back; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -14,7 +14,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		// A list of plain structs, so that Instantiate (a serialized-field copy) copies the values.
-		[Serializable] struct Property { public string name; public float number; public Color color; public Texture texture; }
+		[Serializable] struct Property { public string name; public float number; }
 		List<Property> properties = new List<Property>();
 
 		public Material() { }
@@ -23,12 +23,8 @@ namespace UnityEngine
 		Property Get(string name) { return properties.Find(p => p.name == name); }
 		public void SetFloat(string name, float value) { int i = Index(name); var p = properties[i]; p.number = value; properties[i] = p; }
 		public float GetFloat(string name) { return Get(name).number; }
-		public void SetColor(string name, Color value) { int i = Index(name); var p = properties[i]; p.color = value; properties[i] = p; }
-		/// <summary>Read-back of SetColor (for the host).</summary>
-		public Color GetColor(string name) { return Get(name).color; }
-		public void SetTexture(string name, Texture value) { int i = Index(name); var p = properties[i]; p.texture = value; properties[i] = p; }
-		/// <summary>Read-back of SetTexture (for the host).</summary>
-		public Texture GetTexture(string name) { return Get(name).texture; }
+		public void SetColor(string name, Color value) { }
+		public void SetTexture(string name, Texture value) { }
 	}
 
 	public class Texture : Object { }

@@ -3,7 +3,7 @@
 // inside the call. The service keeps the player's achievements (the highest percent reported) and best
 // scores across launches, in social.json in Application.persistentDataPath; LoadAchievements answers with
 // each achievement the game has on the service (SetAchievementIds) or was reported, at its kept percent
-// (0 if none). Reported scores are also listed in Social.ReportedScores.
+// (0 if none).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,12 +67,8 @@ namespace UnityEngine
             callback?.Invoke(true);
         }
 
-        /// <summary>Every ReportScore call, in order: leaderboard id and score.</summary>
-        public static readonly List<KeyValuePair<string, long>> ReportedScores = new List<KeyValuePair<string, long>>();
-
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            ReportedScores.Add(new KeyValuePair<string, long>(board, score));
             var scores = Player.scores;
             scores[board] = Math.Max(score, scores.TryGetValue(board, out long best) ? best : long.MinValue);
             Keep();

@@ -1,7 +1,7 @@
 // Stand-in for VoxelBusters Cross-Platform Native Plugins' local notifications (NPBinding,
 // NotificationService, CrossPlatformNotification, eNotificationRepeatInterval): nothing is shown;
 // scheduled notifications are kept in NotificationService.Scheduled (CancelAllLocalNotifications
-// empties it), and the launch event is raised only by a test (NotificationService.TestLaunchWith).
+// empties it), and the launch event is never raised.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,7 +38,7 @@ namespace VoxelBusters.NativePlugins
     {
         public delegate void ReceivedNotificationResponse(CrossPlatformNotification notification);
 
-        public static event ReceivedNotificationResponse DidLaunchWithLocalNotificationEvent;
+        public static event ReceivedNotificationResponse DidLaunchWithLocalNotificationEvent { add { } remove { } }
 
         /// <summary>The scheduled notifications, in order; a notification's id is its position here plus one.</summary>
         public readonly List<CrossPlatformNotification> Scheduled = new List<CrossPlatformNotification>();
@@ -52,12 +52,6 @@ namespace VoxelBusters.NativePlugins
         public void CancelAllLocalNotifications()
         {
             Scheduled.Clear();
-        }
-
-        /// <summary>For tests only: the app was launched from this notification.</summary>
-        public static void TestLaunchWith(CrossPlatformNotification notification)
-        {
-            DidLaunchWithLocalNotificationEvent?.Invoke(notification);
         }
     }
 
