@@ -1,5 +1,5 @@
 // Stand-in for Unity's Animator, AnimatorStateInfo and StateMachineBehaviour. The Animator keeps the
-// parameters the game sets (a trigger reads as a true bool until reset) and plays nothing; the host
+// bools and triggers the game sets (a trigger reads as a true bool until reset) and plays nothing; the host
 // says when a state enters or exits (EnterState/ExitState), which calls the behaviours attached to it.
 using System.Collections.Generic;
 
@@ -8,7 +8,6 @@ namespace UnityEngine
 	public sealed class Animator : Behaviour
 	{
 		readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
-		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 		readonly List<KeyValuePair<string, StateMachineBehaviour>> behaviours = new List<KeyValuePair<string, StateMachineBehaviour>>();
 
 		public static int StringToHash(string name) { int h = 17; foreach (char c in name) h = h * 31 + c; return h; }
@@ -19,8 +18,7 @@ namespace UnityEngine
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { bools[id] = true; }
 		public void ResetTrigger(int id) { bools[id] = false; }
-		public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
-		public float GetFloat(string name) { return floats.TryGetValue(StringToHash(name), out var v) ? v : 0f; }
+		public void SetFloat(string name, float value) { }
 
 		/// <summary>Stand-in: attaches a behaviour to the state named (to every state when null).</summary>
 		public void AddBehaviour(StateMachineBehaviour behaviour, string state = null) { behaviours.Add(new KeyValuePair<string, StateMachineBehaviour>(state, behaviour)); }

@@ -62,11 +62,8 @@ namespace UnityEngine
 
 	public static class Engine
 	{
-		internal struct PendingInvoke { public MonoBehaviour owner; public string method; public float at; }
-
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 		static readonly HashSet<Component> awoken = new HashSet<Component>();
 		static readonly HashSet<Component> started = new HashSet<Component>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
@@ -123,11 +120,6 @@ namespace UnityEngine
 				if (!started.Contains(mb) && awoken.Contains(mb)) { started.Add(mb); SendMessage(mb, "Start"); }
 			Broadcast("Update");
 			ResumeCoroutines(Ready);
-			foreach (var inv in invokes.Where(i => i.at <= Time.time).ToList())
-			{
-				invokes.Remove(inv);
-				if (inv.owner) CallMethod(inv.owner, inv.method);
-			}
 			Broadcast("LateUpdate");
 			ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
 			foreach (var d in pendingDestroy.Where(p => p.Value <= Time.time).ToList())
@@ -152,7 +144,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			SceneManagement.SceneManager.UnloadAll();
-			behaviours.Clear(); coroutines.Clear(); invokes.Clear(); awoken.Clear(); started.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
+			behaviours.Clear(); coroutines.Clear(); awoken.Clear(); started.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
 			ScriptableObject.live.Clear();
 			Resources.UnloadAll();
 			Purchasing.TestStore.Clear();
@@ -290,7 +282,6 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				StopCoroutines(mb);
-				invokes.RemoveAll(i => i.owner == mb);
 				if (awoken.Contains(mb))
 				{
 					if (wasActive && mb.enabled) SendMessage(mb, "OnDisable");

@@ -1,6 +1,6 @@
 // Stand-in for Unity's GameObject, Component, Behaviour, MonoBehaviour, Transform and RectTransform:
 // the hierarchy, active state with Awake/OnEnable/OnDisable by Unity's rules, component lookup,
-// SendMessage, coroutines and Invoke. Every transform is a RectTransform here, as UI and 3D objects
+// SendMessage and coroutines. Every transform is a RectTransform here, as UI and 3D objects
 // share one kind of object in this stand-in.
 using System;
 using System.Collections;
@@ -18,7 +18,6 @@ namespace UnityEngine
 		bool active = true;
 		Transform transformComponent;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true, typeof(RectTransform)) { }
 		public GameObject(string name, params Type[] components) : this(name)
 		{
@@ -89,7 +88,6 @@ namespace UnityEngine
 				foreach (var g in child.gameObject.SelfAndDescendants()) yield return g;
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -108,17 +106,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
 		public Transform transform { get { return owner != null ? owner.transform : null; } }
 		public override string name { get { return owner != null ? owner.name : base.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -161,7 +154,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) { Engine.coroutines.Where(c => c.owner == this && c.root == routine).ToList().ForEach(c => c.Stop()); }
 		public void StopCoroutine(string methodName) { Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList().ForEach(c => c.Stop()); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, at = Time.time + time }); }
 	}
 
 	public class Transform : Component, IEnumerable

@@ -93,7 +93,6 @@ namespace UnityEngine
 		{
 			return (T)Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
 		}
-		public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
 
 		static Object Clone(Object original, Transform parent, bool worldPositionStays, Action<Transform> place)
 		{

@@ -1,22 +1,18 @@
-// Stand-in for Unity's ParticleSystem: Play/Stop/Pause are kept as isPlaying (on the system and, as in
-// Unity, its child systems), the start colour and emission rate as values. No particle is emitted.
-using System;
+// Stand-in for Unity's ParticleSystem: Play/Stop/Pause are accepted; the start colour and emission rate
+// are kept as values. No particle is emitted.
 
 namespace UnityEngine
 {
 	public sealed class ParticleSystem : Component
 	{
-		[NonSerialized] bool playing;
 		MinMaxGradient startColorValue;
 
-		public bool isPlaying => playing;
 		public float emissionRate { get; set; } = 10f;
 		public MainModule main => new MainModule(this);
-		void SetPlaying(bool value) { foreach (var ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = value; }
-		public void Play() { SetPlaying(true); }
-		public void Pause() { SetPlaying(false); }
-		public void Stop() { SetPlaying(false); }
-		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { if (withChildren) SetPlaying(false); else playing = false; }
+		public void Play() { }
+		public void Pause() { }
+		public void Stop() { }
+		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { }
 
 		public struct MainModule
 		{

@@ -18,7 +18,6 @@ namespace UnityEngine
 		List<Property> properties = new List<Property>();
 
 		public Material() { }
-		public Material(Material source) { name = source.name; properties = new List<Property>(source.properties); }
 		int Index(string name) { int i = properties.FindIndex(p => p.name == name); if (i < 0) { properties.Add(new Property { name = name }); i = properties.Count - 1; } return i; }
 		Property Get(string name) { return properties.Find(p => p.name == name); }
 		public void SetFloat(string name, float value) { int i = Index(name); var p = properties[i]; p.number = value; properties[i] = p; }

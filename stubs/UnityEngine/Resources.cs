@@ -25,10 +25,9 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
 		/// <summary>The asset folder (stand-in setting): Resources beside the program unless set.</summary>
-		public static string RootFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		static string RootFolder { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type)
 		{
 			var asset = LoadAsset(Normalize(path));

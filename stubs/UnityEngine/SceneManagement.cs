@@ -8,7 +8,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 
@@ -79,7 +78,6 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			var op = new AsyncOperation();
@@ -92,7 +90,6 @@ namespace UnityEngine.SceneManagement
 			pending.Add(new KeyValuePair<AsyncOperation, Action>(op, () => { var s = loaded.FirstOrDefault(x => x.name == sceneName); if (s != null) Unload(s); }));
 			return op;
 		}
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
 		public static void MergeScenes(Scene sourceScene, Scene destinationScene)
 		{
