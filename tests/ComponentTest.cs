@@ -15,6 +15,8 @@ public abstract class ComponentTest : EngineTest
 		// The save's settings push the sound levels to the AudioManager as the save service starts.
 		Make<AudioManager>();
 		saveService = Services.GetService<SaveService>();
+		// Earlier tests may leave skins of their own catalogues in it, owned by IAP: each test starts from the shipped save.
+		saveService.Save.CopyContent(Resources.Load<telvivik.fluffyfall.services.save.v1_0_13.Save>("Data/Game save"), false);
 		global = JsonUtility.ToJson(saveService.Global.content);
 	}
 
