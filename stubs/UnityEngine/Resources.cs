@@ -24,7 +24,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		/// <summary>The asset folder (stand-in setting): Resources beside the program unless set.</summary>
+		/// <summary>The asset folder: Resources beside the program.</summary>
 		static string RootFolder { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
