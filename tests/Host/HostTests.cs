@@ -24,6 +24,8 @@ public class HostTests : HostTest
 		var shown = FirstLaunch();
 
 		Assert.Contains("SAVE FTUE DONE", shown);
+		// The spin's fixed slot shows the 100 G it credits; with the calendar's 20 G, the session won 120 G.
+		Assert.Contains("Show reward screen g100", shown);
 		Assert.Contains("[Gold won, 120], [Gold spent, 100], [Gold remaining, 20]", shown);
 		Assert.Contains("[Turnaround/quitButton]", shown);
 		Assert.Contains("state Main; scene UI; screens: MainMenuController", shown);

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using telvivik.fluffyfall.data;
 using Xunit;
 
@@ -34,19 +35,30 @@ public class MenuTests : HostTest
 	}
 
 	[Fact]
-	public void TheMenuDailySpinWhenDueSpinsAndSavesItsGoldThenIsOff()
+	public void TheMenuDailySpinWhenDueShowsTheGoldItCreditsThenIsOff()
 	{
 		LaterLaunchWith(0);
 		// The spin is due ten minutes after the first launch: its date an hour back.
 		SavedGame(save => save.rewards.ForEach(r => r.lastDateBinary = System.DateTime.UtcNow.AddHours(-1).ToBinary()));
 
-		var shown = Launch(ToMenu + "press Daily Spin/spinButton\nwait 1\npress luckySpin/spinButton\nwait 8\nbuttons\n");
+		var shown = Launch(ToMenu + "press Daily Spin/spinButton\nwait 1\npress luckySpin/spinButton\nwait 8\nbuttons\npress winReward/okButton\nwait 2\ntexts\nstate\n");
 
 		Assert.Contains("[Daily Spin/spinButton] (off)", shown);
 		var save = SavedGame();
 		Assert.Equal(1, save.rewards.Single(r => r.rewardId == "reward-daily").iteration);
-		// The calendar's 20 G and the wheel's random slot: 20, 50 or 100 G (none on its second-gatcha slot).
-		// That the wheel shows the slot it credits is PlayTests' FTUE spin, whose slot is fixed.
-		Assert.Contains(save.gold, new[] { 40, 70, 120, 20 });
+		// After the calendar's 20 G, the wheel's random slot: the gold the reward screen shows is saved and the menu's
+		// label shows it; the gatcha slot (one in eight) opens the free gatcha instead.
+		var prize = Regex.Match(shown.Substring(shown.IndexOf("> press luckySpin")), @"Show reward screen (g(\d+)|SecondGatcha)");
+		var after = shown.Substring(shown.LastIndexOf("> texts"));
+		if (prize.Groups[2].Success)
+		{
+			Assert.Equal(20 + int.Parse(prize.Groups[2].Value), save.gold);
+			Assert.Contains("Gold: " + save.gold + " G", after);
+		}
+		else
+		{
+			Assert.Equal(20, save.gold);
+			Assert.Contains("state Gatcha", after);
+		}
 	}
 }

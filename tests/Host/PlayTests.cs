@@ -38,17 +38,4 @@ public class PlayTests : HostTest
 		Assert.Matches(@"Show reward screen g?" + gold + @"\s", shown);
 		Assert.Contains("[Gold won, " + gold + "], [Gold spent, 0], [Gold remaining, " + (before + gold) + "]", shown);
 	}
-
-	[Fact]
-	public void TheWheelShowsThePrizeItCredits()
-	{
-		var shown = FirstLaunch();
-
-		// The FTUE spin stops on slot 6; the session's gold won is the spin's and the calendar's.
-		var prize = Regex.Match(shown, @"Show reward screen g(\d+)").Groups[1].Value;
-		var calendar = int.Parse(Regex.Match(shown, @"Calendar \[Reward type, Gold\], \[Gold won, (\d+)\]").Groups[1].Value);
-		var won = int.Parse(Regex.Match(shown, @"Session .*\[Gold won, (\d+)\]").Groups[1].Value);
-		Assert.Equal("100", prize);
-		Assert.Equal(won - calendar, int.Parse(prize));
-	}
 }

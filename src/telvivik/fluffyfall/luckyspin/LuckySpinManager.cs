@@ -96,7 +96,7 @@ namespace telvivik.fluffyfall.luckyspin
 
 		/// <summary>
 		/// onPrizeSet fires before any motion with the precomputed sector, and callback fires after
-		/// the glow flashes with the sector the arrow actually ended on.
+		/// the glow flashes on that same sector.
 		/// </summary>
 		public IEnumerator Spin(Action<SpinReward> callback, Action<SpinReward> onPrizeSet, bool tweaked)
 		{
@@ -191,6 +191,9 @@ namespace telvivik.fluffyfall.luckyspin
 				yield return new WaitForEndOfFrame();
 			}
 
+			// The arrow's z read back on a sector's edge can fall just short of it, so the stop
+			// takes the credited sector.
+			frameSlot = index;
 			this.SlotMachineWin.Play();
 			// Rotates the glow onto the final sector, then flashes it three times over 0.6 s.
 			this.GlowPivot.transform.localEulerAngles = new Vector3(0, 0, frameSlot * 45);

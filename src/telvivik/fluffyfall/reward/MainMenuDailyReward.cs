@@ -3,6 +3,10 @@ using UnityEngine.UI;
 
 using DG.Tweening;
 using quarefen.core;
+using quarefen.services.analytics;
+using quarefen.talvetia.commons;
+using telvivik.fluffyfall.ads;
+using telvivik.fluffyfall.analytics;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.luckyspin;
 using telvivik.fluffyfall.services.save;
@@ -75,9 +79,46 @@ namespace telvivik.fluffyfall.reward
             }, true);
         }
 
+        // Shows the prize and offers its double, as the end screen's spin does.
         void OnLuckySpinComplete(SpinReward spinRward)
         {
+            var analytics = Services.GetService<AnalyticsService>();
+            bool adAvailable = AdsManager.Instance.IsAdAvailable(AdsVideoEnum.lucky_wheel_double_reward);
+            var pointcutEvent = adAvailable ? new PointcutEvent() { pointcut = AdsVideoEnum.lucky_wheel_double_reward.ToString() } : null;
 
+            UIManager.Instance.WinReward.Show(spinRward, adAvailable, (doubleReward) =>
+            {
+                if (spinRward == SpinReward.SecondGatcha)
+                {
+                    analytics.SendEvent(new SpinEvent() { doubled = false, goldWon = 0, rewardType = "Gatcha" });
+                    ApplicationManager.Instance.OpenFreeGatcha();
+                }
+                else if (doubleReward)
+                {
+                    AdsManager.Instance.ShowRewardedAd((success) =>
+                    {
+                        analytics.SendEvent(new SpinEvent() { doubled = success, goldWon = (int)spinRward * (success ? 2 : 1), rewardType = "Gold" });
+                        pointcutEvent.triggered = true;
+                        pointcutEvent.skipped = !success;
+                        analytics.SendEvent(pointcutEvent);
+                        // OnSpinRewardSet already added the prize once.
+                        if (success)
+                        {
+                            OnSpinRewardSet(spinRward);
+                        }
+                        FindObjectOfType<GoldMainMenuManager>().UpdateGold();
+                    }, AdsVideoEnum.lucky_wheel_double_reward);
+                }
+                else
+                {
+                    if (pointcutEvent != null)
+                    {
+                        analytics.SendEvent(pointcutEvent);
+                    }
+                    analytics.SendEvent(new SpinEvent() { doubled = false, goldWon = (int)spinRward, rewardType = "Gold" });
+                    FindObjectOfType<GoldMainMenuManager>().UpdateGold();
+                }
+            });
         }
 
         /// <UI>
