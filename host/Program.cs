@@ -84,7 +84,7 @@ public static class Program
 		{
 			case "wait": Engine.RunFor(Number(words, 1, 1f), Frame); break;
 			case "tap":
-				Input.SetMouse(new Vector3(Number(words, 1, Screen.width / 2f), Number(words, 2, Screen.height / 2f), 0), true);
+				Input.SetMouse(new Vector3(Number(words, 1, Screen.width / 2f), Number(words, 2, Screen.height / 2f), 0), true, (int)Number(words, 3, 1));
 				Engine.Step(Frame);
 				Input.SetMouse(Input.mousePosition, false);
 				Engine.Step(Frame);
@@ -136,7 +136,7 @@ public static class Program
 			case "resume": Engine.SendApplicationPause(false); Engine.SendApplicationFocus(true); Engine.Step(Frame); break;
 			case "state": output.WriteLine("  " + Scenes.Describe()); break;
 			case "quit": return false;
-			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, key NAME, tilt X Y Z, buttons, texts, press NAME, hit TAG, load NAME, pause, resume, state, quit"); break;
+			default: output.WriteLine("  commands: wait S, tap X Y [N], drag X1 Y1 X2 Y2 [S], back, key NAME, tilt X Y Z, buttons, texts, press NAME, hit TAG, load NAME, pause, resume, state, quit"); break;
 		}
 		return true;
 	}

@@ -14,12 +14,12 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && pressed;
 		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-		public static int touchCount { get; }
+		public static int touchCount { get; private set; }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Gyroscope gyro { get; } = new Gyroscope();
 
-		// Stand-in setters for the host. SetMouse moves the pointer and holds/releases the left button.
-		public static void SetMouse(Vector3 position, bool down) { mousePosition = position; pressed |= down && !held; held = down; }
+		// Stand-in setters for the host. SetMouse moves the pointer and holds/releases the left button, with the fingers touching.
+		public static void SetMouse(Vector3 position, bool down, int fingers = 1) { mousePosition = position; pressed |= down && !held; held = down; touchCount = down ? fingers : 0; }
 		public static void SetKeyDown(KeyCode key) => keysDown.Add(key);
 		public static void SetKeyUp(KeyCode key) => keysUp.Add(key);
 		public static void EndFrame() { pressed = false; keysDown.Clear(); keysUp.Clear(); }

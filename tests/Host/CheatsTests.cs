@@ -4,16 +4,16 @@ using Xunit;
 public class CheatsTests : HostTest
 {
 	[Fact]
-	public void SpaceAddsAndSavesGoldInADebugBuildOnly()
+	public void SpaceAndThreeFingersAddAndSaveGoldInADebugBuildOnly()
 	{
 		FirstLaunch();
 
-		var debug = Launch("wait 8\ntexts\nkey space\n", "--debug");
+		var debug = Launch("wait 8\ntexts\nkey space\ntap 540 960 3\n", "--debug");
 		var release = Launch("wait 8\ntexts\nkey space\n");
 
 		Assert.Contains("Gold: 20 G", debug);
 		Assert.Contains("CHEAT : ADD 100 GOLDS SAVED : True", debug);
-		Assert.Contains("Gold: 120 G", release);
+		Assert.Contains("Gold: 220 G", release);
 		Assert.DoesNotContain("CHEAT", release);
 		Assert.Contains("[Gold won, 0]", release);
 	}
