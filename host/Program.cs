@@ -73,8 +73,19 @@ public static class Program
 		return true;
 	}
 
-	/// <summary>The buttons a player can touch: active, enabled and on screen.</summary>
-	static System.Collections.Generic.List<Button> Touchable() { return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && OnScreen(b)).ToList(); }
+	/// <summary>The buttons a player can touch: active, enabled and on screen; while a popup is open, only its own, as its full-screen backdrop takes the other touches.</summary>
+	static System.Collections.Generic.List<Button> Touchable()
+	{
+		var popup = Scenes.OpenPopup();
+		return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && OnScreen(b) && (popup == null || Under(b, popup))).ToList();
+	}
+
+	/// <summary>Whether it hangs from the root, or is it.</summary>
+	static bool Under(Component c, Transform root)
+	{
+		for (var t = c.transform; t != null; t = t.parent) if (t == root) return true;
+		return false;
+	}
 
 	static float Number(string[] words, int index, float fallback) { return words.Length > index ? float.Parse(words[index], System.Globalization.CultureInfo.InvariantCulture) : fallback; }
 

@@ -16,7 +16,7 @@ public class BundlesTests : HostTest
 
 		// Two games played: the menu shows no bundle. A third, then back to the menu: the popup; then the menu again.
 		var shown = Launch(ToMenu + Round("Main Menu/playButton", 3) + "press End Menu/backButton\nwait 3\ntexts\n"
-			+ "press Bundle/buyButton\nwait 2\npress Bundle/closeButton\nwait 1\n"
+			+ "press Bundle/buyButton\nwait 2\npress popupTemplate(Clone)/dialogOk\nwait 1\npress Bundle/closeButton\nwait 1\n"
 			+ "press Main Menu/playButton\nwait 5\ndrag 500 1000 520 1000 1\npress Game UI/pauseButton\npress Game UI/quitButton\nwait 3\n", "", remote);
 
 		Assert.Contains("BUNDLES SERVICE :: INSPECTING BUNDLE Gold\nLog: [DEBUG] BUNDLES SERVICE :: REJECTING : NO CONFIG", shown);
