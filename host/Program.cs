@@ -61,6 +61,15 @@ public static class Program
 
 	static string Label(Button b) { return b.transform.parent != null ? b.transform.parent.name + "/" + b.name : b.name; }
 
+	/// <summary>A button's labels, else the texts beside it that belong to no other button.</summary>
+	static System.Collections.Generic.IEnumerable<string> Labels(Button b)
+	{
+		var own = Texts(b.transform);
+		return own.Any() ? own : b.transform.parent.Cast<Transform>().Where(t => t != b.transform && t.GetComponentsInChildren<Button>().Length == 0).SelectMany(Texts).Distinct();
+	}
+
+	static System.Collections.Generic.IEnumerable<string> Texts(Transform t) { return t.GetComponentsInChildren<Text>().Select(x => x.text).Where(x => !string.IsNullOrEmpty(x)).Distinct(); }
+
 	/// <summary>Shown and touchable: neither it nor a panel above it is scaled to nothing, faded out or lets touches through.</summary>
 	internal static bool OnScreen(Component c)
 	{
@@ -120,7 +129,7 @@ public static class Program
 			case "tilt": Input.gyro.SetAttitude(Quaternion.Euler(Number(words, 1, 0), Number(words, 2, 0), Number(words, 3, 0))); Engine.Step(Frame); break;
 			case "buttons":
 				foreach (var b in Touchable())
-					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", (b.GetComponentsInChildren<Text>().Any(t => !string.IsNullOrEmpty(t.text)) ? b.transform : b.transform.parent).GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
+					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", Labels(b)));
 				break;
 			case "texts":
 				foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t)))
