@@ -61,6 +61,15 @@ public static class Program
 
 	static string Label(Button b) { return b.transform.parent != null ? b.transform.parent.name + "/" + b.name : b.name; }
 
+	/// <summary>A button's labels, else the texts beside it that belong to no other button.</summary>
+	static System.Collections.Generic.IEnumerable<string> Labels(Button b)
+	{
+		var own = Texts(b.transform);
+		return own.Any() ? own : b.transform.parent.Cast<Transform>().Where(t => t != b.transform && t.GetComponentsInChildren<Button>().Length == 0).SelectMany(Texts).Distinct();
+	}
+
+	static System.Collections.Generic.IEnumerable<string> Texts(Transform t) { return t.GetComponentsInChildren<Text>().Select(x => x.text).Where(x => !string.IsNullOrEmpty(x)).Distinct(); }
+
 	/// <summary>Shown and touchable: neither it nor a panel above it is scaled to nothing, faded out or lets touches through.</summary>
 	internal static bool OnScreen(Component c)
 	{
@@ -73,8 +82,19 @@ public static class Program
 		return true;
 	}
 
-	/// <summary>The buttons a player can touch: active, enabled and on screen.</summary>
-	static System.Collections.Generic.List<Button> Touchable() { return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && OnScreen(b)).ToList(); }
+	/// <summary>The buttons a player can touch: active, enabled and on screen; while a popup is open, only its own, as its full-screen backdrop takes the other touches.</summary>
+	static System.Collections.Generic.List<Button> Touchable()
+	{
+		var popup = Scenes.OpenPopup();
+		return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && OnScreen(b) && (popup == null || Under(b, popup))).ToList();
+	}
+
+	/// <summary>Whether it hangs from the root, or is it.</summary>
+	static bool Under(Component c, Transform root)
+	{
+		for (var t = c.transform; t != null; t = t.parent) if (t == root) return true;
+		return false;
+	}
 
 	static float Number(string[] words, int index, float fallback) { return words.Length > index ? float.Parse(words[index], System.Globalization.CultureInfo.InvariantCulture) : fallback; }
 
@@ -84,7 +104,7 @@ public static class Program
 		{
 			case "wait": Engine.RunFor(Number(words, 1, 1f), Frame); break;
 			case "tap":
-				Input.SetMouse(new Vector3(Number(words, 1, Screen.width / 2f), Number(words, 2, Screen.height / 2f), 0), true);
+				Input.SetMouse(new Vector3(Number(words, 1, Screen.width / 2f), Number(words, 2, Screen.height / 2f), 0), true, (int)Number(words, 3, 1));
 				Engine.Step(Frame);
 				Input.SetMouse(Input.mousePosition, false);
 				Engine.Step(Frame);
@@ -109,7 +129,7 @@ public static class Program
 			case "tilt": Input.gyro.SetAttitude(Quaternion.Euler(Number(words, 1, 0), Number(words, 2, 0), Number(words, 3, 0))); Engine.Step(Frame); break;
 			case "buttons":
 				foreach (var b in Touchable())
-					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", (b.GetComponentsInChildren<Text>().Any(t => !string.IsNullOrEmpty(t.text)) ? b.transform : b.transform.parent).GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).Distinct()));
+					output.WriteLine("  [" + Label(b) + "]" + (b.interactable ? "" : " (off)") + " " + string.Join(" | ", Labels(b)));
 				break;
 			case "texts":
 				foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t)))
@@ -136,7 +156,7 @@ public static class Program
 			case "resume": Engine.SendApplicationPause(false); Engine.SendApplicationFocus(true); Engine.Step(Frame); break;
 			case "state": output.WriteLine("  " + Scenes.Describe()); break;
 			case "quit": return false;
-			default: output.WriteLine("  commands: wait S, tap X Y, drag X1 Y1 X2 Y2 [S], back, key NAME, tilt X Y Z, buttons, texts, press NAME, hit TAG, load NAME, pause, resume, state, quit"); break;
+			default: output.WriteLine("  commands: wait S, tap X Y [N], drag X1 Y1 X2 Y2 [S], back, key NAME, tilt X Y Z, buttons, texts, press NAME, hit TAG, load NAME, pause, resume, state, quit"); break;
 		}
 		return true;
 	}
