@@ -26,9 +26,13 @@ public class PublishingSDKOrientationHelper
         m_autorotateToLandscapeRight = Screen.autorotateToLandscapeRight;
         m_autorotateToPortrait = Screen.autorotateToPortrait;
         m_autorotateToPortraitUpsideDown = Screen.autorotateToPortraitUpsideDown;
-        // Only the width/height ratio is checked, so a landscape start is always restored as
-        // LandscapeLeft, and a square screen as Portrait.
-        if (Screen.width > Screen.height)
+        // An auto-rotating start is restored as AutoRotation. Otherwise only the width/height
+        // ratio is checked, so a landscape start is always restored as LandscapeLeft, and a
+        // square screen as Portrait.
+        if (Screen.orientation == ScreenOrientation.AutoRotation)
+        {
+            m_orientation = ScreenOrientation.AutoRotation;
+        } else if (Screen.width > Screen.height)
         {
             m_orientation = ScreenOrientation.LandscapeLeft;
         } else

@@ -300,5 +300,6 @@ namespace UnityEngine
 		public byte[] bytes { get; }
 		public string error { get; }
 		public override bool keepWaiting { get { return false; } }
+		public void Dispose() { }
 	}
 }

@@ -60,6 +60,23 @@ public class AdsTests : AdsSceneTest
 		Assert.True(UIManager.Instance.canBackButton);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void AnAutoRotatingScreenLockedForAnAdAutoRotatesAgainOnRestore()
+	{
+		Screen.orientation = ScreenOrientation.AutoRotation;
+		try
+		{
+			var helper = new PublishingSDKOrientationHelper();
+			helper.LockOrientation(PublishingSDKOrientationHelper.Orientation.Landscape);
+			Assert.False(Screen.autorotateToPortrait);
+
+			helper.RestoreOrientation();
+			Assert.True(Screen.autorotateToPortrait);
+			Assert.Equal(ScreenOrientation.AutoRotation, Screen.orientation);
+		}
+		finally { Screen.orientation = ScreenOrientation.Portrait; }
+	}
 }
 
 public class InterstitialTests : ComponentTest

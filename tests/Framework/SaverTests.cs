@@ -16,6 +16,14 @@ public class SaverTests : EngineTest
 		public List<int> scores = new List<int>();
 	}
 
+	[Serializable]
+	public class Note
+	{
+		public static bool read;
+		[System.Runtime.Serialization.OnDeserialized]
+		void Read(System.Runtime.Serialization.StreamingContext context) { read = true; }
+	}
+
 	static Progress Load(Saver<Progress> saver)
 	{
 		Progress loaded = null;
@@ -54,6 +62,17 @@ public class SaverTests : EngineTest
 		File.WriteAllText(Path.Combine(dataPath, typeof(Progress).FullName + ".ff"), "{ not json");
 
 		Assert.Equal(1, Load(saver).gold);
+	}
+
+	[Fact]
+	public void BinarySaveReadsNoTypeItDoesNotHold()
+	{
+		using (var file = File.Create(Path.Combine(dataPath, typeof(Progress).FullName + ".ff")))
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new Note());
+		Note.read = false;
+
+		Assert.Null(Load(new BinaryFileSaver<Progress>()));
+		Assert.False(Note.read);
 	}
 
 	[Fact]

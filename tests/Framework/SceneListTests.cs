@@ -27,4 +27,21 @@ public class SceneListTests : EngineTest
 		Assert.Equal(1, calls);
 		Assert.Equal("hud", SceneManager.GetActiveScene().name);
 	}
+
+	[Fact]
+	public void ASceneOutsideTheListLoadingMeanwhileIsIgnored()
+	{
+		Engine.RegisterScene("menu", () => new GameObject("menu root"));
+		Engine.RegisterScene("other", () => new GameObject("other root"));
+		var list = ScriptableObject.CreateInstance<SceneList>();
+		list.scenesToLoad = new List<SceneItem> { new SceneItem { scene = "menu", enabled = true } };
+		int calls = 0;
+
+		SceneManager.LoadScene("other", LoadSceneMode.Additive);
+		SceneList.Load(list, true, () => calls++);
+		Engine.RunFor(0.2f);
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal(1, calls);
+	}
 }

@@ -15,6 +15,9 @@ public class StateMachineTests : EngineTest
 		void Idle_ExitState() { calls.Add("exit Idle"); }
 		void Run_EnterState() { calls.Add("enter Run"); }
 		void Run_Update() { calls.Add("update Run"); }
+		void Run_OnCollisionStay(Collision c) { calls.Add("stay Run"); }
+		void Default_OnCollisionStay(Collision c) { calls.Add("stay Default"); }
+		void AnyState_OnCollisionStay(Collision c) { calls.Add("stay Any"); }
 		IEnumerator Slow_EnterState()
 		{
 			calls.Add("enter Slow");
@@ -40,6 +43,17 @@ public class StateMachineTests : EngineTest
 		Engine.Step();
 
 		Assert.Equal(new[] { "exit Idle", "enter Run", "update Run" }, m.calls);
+	}
+
+	[Fact]
+	public void CollisionStayReachesTheStateTheDefaultAndTheAnyStateHandlers()
+	{
+		var m = Create();
+		m.gameObject.SendMessage("OnCollisionStay", new Collision(null, Vector3.zero));
+		m.Go(Phase.Run);
+		m.gameObject.SendMessage("OnCollisionStay", new Collision(null, Vector3.zero));
+
+		Assert.Equal(new[] { "stay Any", "stay Default", "exit Idle", "enter Run", "stay Any", "stay Run" }, m.calls);
 	}
 
 	[Fact]

@@ -67,6 +67,9 @@ public class ShippedDataTests : GameTest
 			RemoteSettings.LoadFile(remote);
 			RemoteModels.FetchAll();
 			Assert.Equal(25, cards.Card1Reward);
+			File.WriteAllText(remote, "{ \"LuckyCardsRemoteData\": \"{\\\"Card1Reward\\\": 30}\" }");
+			RemoteSettings.LoadFile(remote);
+			Assert.Equal(30, cards.Card1Reward);
 		}
 		finally { cards.Card1Reward = 20; RemoteSettings.LoadFile(null); }
 	}

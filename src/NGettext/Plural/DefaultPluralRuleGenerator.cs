@@ -21,7 +21,7 @@ namespace NGettext.Plural
             return new PluralRule( 1, ( number ) => 0 );
 
           case "ar":
-            return new PluralRule( 6, ( number ) => number == 0 ? 0 : number == 1 ? 1 : number == 2 ? 2 : number >= 3 && number <= 10 ? 3 : number >= 11 && number <= 99 ? 4 : 5 );
+            return new PluralRule( 6, ( number ) => number == 0 ? 0 : number == 1 ? 1 : number == 2 ? 2 : number % 100 >= 3 && number % 100 <= 10 ? 3 : number % 100 >= 11 && number % 100 <= 99 ? 4 : 5 );
 
           case "asa": case "af": case "bem": case "bez": case "bg": case "bn": case "brx": case "ca": case "cgg": case "chr":
           case "da": case "de": case "dv": case "ee": case "el": case "en": case "eo": case "es": case "et": case "eu":

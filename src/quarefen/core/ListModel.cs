@@ -35,8 +35,8 @@ namespace quarefen.core
 			get => items[index];
 			set
 			{
-				OnElementChanged?.Invoke(index);
 				items[index] = value;
+				OnElementChanged?.Invoke(index);
 			}
 		}
 
@@ -202,9 +202,10 @@ namespace quarefen.core
 
 		public void Insert(int index, T item)
 		{
+			items.Insert(index, item);
+			TriggerUpdate();
 			if (index < Count && index >= 0)
 				OnElementAdded?.Invoke(item);
-			items.Insert(index, item);
 		}
 
 		public bool Contains(T item)

@@ -57,6 +57,14 @@ namespace quarefen.core
 			OnUnwireListModel();
 		}
 
+		protected virtual void OnDestroy()
+		{
+			// Unsubscribing stops a list that outlives this component from calling into the
+			// destroyed view.
+			if (this.listModel != null)
+				UnwireListModel();
+		}
+
 		protected abstract void OnElementRemoved(M model);
 		protected abstract void OnElementAdded(M model);
 		protected abstract void OnListDestroyed();

@@ -180,6 +180,7 @@ namespace quarefen.core
 		void UnwireModel()
 		{
 			Model.OnDestroyed -= OnModelDestroyed;
+			Model.OnUpdated -= OnModelUpdated;
 			Model.OnFieldsUpdated -= OnFieldsUpdated;
 			OnUnwireModel();
 		}
@@ -187,6 +188,7 @@ namespace quarefen.core
 		void WireModel()
 		{
 			Model.OnDestroyed += OnModelDestroyed;
+			Model.OnUpdated += OnModelUpdated;
 			Model.OnFieldsUpdated += OnFieldsUpdated;
 			OnWireModel();
 		}

@@ -154,6 +154,7 @@ namespace quarefen.core
         void UnwireModel()
         {
             Model.OnDestroyed -= OnModelDestroyed;
+            Model.OnUpdated -= OnModelUpdated;
             Model.OnFieldsUpdated -= OnFieldsUpdated;
 
             OnUnwireModel();
@@ -162,6 +163,7 @@ namespace quarefen.core
         void WireModel()
         {
             Model.OnDestroyed += OnModelDestroyed;
+            Model.OnUpdated += OnModelUpdated;
             Model.OnFieldsUpdated += OnFieldsUpdated;
 
             OnWireModel();

@@ -116,13 +116,16 @@ private class SceneListLoader {
 		}
 
 		private void OnSceneLoaded(Scene s, LoadSceneMode loadMode) {
-			// Matches by scene name, so two items with the same scene resolve to the first one.
-			var si = sceneList.scenesToLoad.Find(item => item.scene == s.name);
+			// Matches by scene name among the tracked items not loaded yet, so two items with the
+			// same scene are marked one load each.
+			var si = sceneList.scenesToLoad.Find(item => item.scene == s.name && scenesToLoad.ContainsKey(item) && !scenesToLoad[item]);
+			// Runs for any scene loaded while subscribed; a scene not tracked here is ignored.
+			if (si == null) {
+				return;
+			}
 			if (si.isMainScene) {
 				SceneManager.SetActiveScene(s);
 			}
-			// Runs for any scene loaded while subscribed; a scene not in the list gives a null
-			// item.
 			scenesToLoad[si] = true;
 			if (AreAllSceneLoaded) {
 				// Unsubscribes once every tracked item is marked, then fires the callback once.

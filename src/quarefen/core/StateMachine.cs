@@ -223,7 +223,7 @@ namespace quarefen.core
             DefaultOnTriggerStayDelegate = GetDelegate<Action<Collider>>(DEFAULT_STATE, "OnTriggerStay", DoNothingCollider);
             DefaultOnTriggerExitDelegate = GetDelegate<Action<Collider>>(DEFAULT_STATE, "OnTriggerExit", DoNothingCollider);
             DefaultOnCollisionEnterDelegate = GetDelegate<Action<Collision>>(DEFAULT_STATE, "OnCollisionEnter", DoNothingCollision);
-            DefaultOnCollisionStayDelegate = GetDelegate<Action<Collision>>(DEFAULT_STATE, "OnCollidionStay", DoNothingCollision);
+            DefaultOnCollisionStayDelegate = GetDelegate<Action<Collision>>(DEFAULT_STATE, "OnCollisionStay", DoNothingCollision);
             DefaultOnCollisionExitDelegate = GetDelegate<Action<Collision>>(DEFAULT_STATE, "OnCollisionExit", DoNothingCollision);
             DefaultOnMouseEnterDelegate = GetDelegate<Action>(DEFAULT_STATE, "OnMouseEnter", DoNothing);
             DefaultOnMouseStayDelegate = GetDelegate<Action>(DEFAULT_STATE, "OnMouseStay", DoNothing);
@@ -253,7 +253,7 @@ namespace quarefen.core
             AnyOnTriggerStayDelegate = GetDelegate<Action<Collider>>(ANY_STATE, "OnTriggerStay", DoNothingCollider);
             AnyOnTriggerExitDelegate = GetDelegate<Action<Collider>>(ANY_STATE, "OnTriggerExit", DoNothingCollider);
             AnyOnCollisionEnterDelegate = GetDelegate<Action<Collision>>(ANY_STATE, "OnCollisionEnter", DoNothingCollision);
-            AnyOnCollisionStayDelegate = GetDelegate<Action<Collision>>(ANY_STATE, "OnCollidionStay", DoNothingCollision);
+            AnyOnCollisionStayDelegate = GetDelegate<Action<Collision>>(ANY_STATE, "OnCollisionStay", DoNothingCollision);
             AnyOnCollisionExitDelegate = GetDelegate<Action<Collision>>(ANY_STATE, "OnCollisionExit", DoNothingCollision);
             AnyOnMouseEnterDelegate = GetDelegate<Action>(ANY_STATE, "OnMouseEnter", DoNothing);
             AnyOnMouseStayDelegate = GetDelegate<Action>(ANY_STATE, "OnMouseStay", DoNothing);
@@ -299,7 +299,7 @@ namespace quarefen.core
             OnTriggerStayDelegate = GetDelegate(currentState.ToString(), "OnTriggerStay", DefaultOnTriggerStayDelegate);
             OnTriggerExitDelegate = GetDelegate(currentState.ToString(), "OnTriggerExit", DefaultOnTriggerExitDelegate);
             OnCollisionEnterDelegate = GetDelegate(currentState.ToString(), "OnCollisionEnter", DefaultOnCollisionEnterDelegate);
-            OnCollisionStayDelegate = GetDelegate(currentState.ToString(), "OnCollidionStay", DefaultOnCollisionStayDelegate);
+            OnCollisionStayDelegate = GetDelegate(currentState.ToString(), "OnCollisionStay", DefaultOnCollisionStayDelegate);
             OnCollisionExitDelegate = GetDelegate(currentState.ToString(), "OnCollisionExit", DefaultOnCollisionExitDelegate);
             OnMouseEnterDelegate = GetDelegate(currentState.ToString(), "OnMouseEnter", DefaultOnMouseEnterDelegate);
             OnMouseStayDelegate = GetDelegate(currentState.ToString(), "OnMouseStay", DefaultOnMouseStayDelegate);

@@ -54,6 +54,10 @@ namespace quarefen.localization
             if (GetCatalog(language) != null)
             {
                 Kilogger.Warn("LOCALIZATION SERVICE :: LANGUAGE " + language + " IS ALREADY LOADED");
+                if (callback != null)
+                {
+                    callback();
+                }
                 return;
             }
 
@@ -66,8 +70,16 @@ namespace quarefen.localization
             WWW www = new WWW(Path.Combine(Application.streamingAssetsPath, language + MO_EXT));
             yield return www;
 
-            MemoryStream stream = new MemoryStream(www.bytes);
-            catalogs[language] = new Catalog(stream);
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Kilogger.Error("LOCALIZATION SERVICE :: LANGUAGE " + language + " COULD NOT BE LOADED : " + www.error);
+            }
+            else
+            {
+                MemoryStream stream = new MemoryStream(www.bytes);
+                catalogs[language] = new Catalog(stream);
+            }
+            www.Dispose();
 
             if (callback != null)
             {

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using System;
@@ -7,6 +10,53 @@ namespace quarefen.saver
 {
     public class BinaryFileSaver<T> : FileSaver<T> where T: new()
     {
+        /// <summary>
+        /// Lets through only T and the types its serialized fields hold, their elements and type
+        /// arguments, so a save file cannot name any other type.
+        /// </summary>
+        private sealed class SaveContentBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> allowed = new HashSet<Type>();
+
+            public SaveContentBinder()
+            {
+                Allow(typeof(T));
+            }
+
+            private void Allow(Type type)
+            {
+                if (type == null || !allowed.Add(type))
+                {
+                    return;
+                }
+                Allow(type.GetElementType());
+                foreach (Type argument in type.GetGenericArguments())
+                {
+                    Allow(argument);
+                }
+                for (Type declaring = type; declaring != null; declaring = declaring.BaseType)
+                {
+                    foreach (FieldInfo field in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!field.IsNotSerialized)
+                        {
+                            Allow(field.FieldType);
+                        }
+                    }
+                }
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type != null && allowed.Contains(type))
+                {
+                    return type;
+                }
+                throw new SerializationException("Unexpected type in save file: " + typeName);
+            }
+        }
+
         public BinaryFileSaver()
         {
         }
@@ -21,6 +71,7 @@ namespace quarefen.saver
                 using (FileStream file = File.OpenRead(filepath))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new SaveContentBinder();
                     data = (T)bf.Deserialize(file);
                 }
 

@@ -21,13 +21,14 @@ namespace quarefen.saver
 			try
 			{
 				string json = File.ReadAllText(filepath, Encoding.UTF8);
-				data = JsonUtility.FromJson<T>(json);
+				T read = JsonUtility.FromJson<T>(json);
 				// A null result is treated as a failure so that FileSaver falls back to the
 				// backup.
-				if (data == null)
+				if (read == null)
 				{
 					throw new NullReferenceException("Read file was empty");
 				}
+				data = read;
 				success = true;
 			}
 			catch (Exception e)

@@ -57,7 +57,7 @@ namespace quarefen.virtualinput {
         /// Clamped to magnitude 1, since OnDrag clamps joystickPosition to scaledRadius.
         /// </summary>
         public Vector2 Value => joystickPosition / scaledRadius;
-        public Vector2 SmoothedValue => joystickPosition / scaledRadius;
+        public Vector2 SmoothedValue => (smooth ? joystickSmoothedPosition : joystickPosition) / scaledRadius;
 
         public event Action<Vector2> JoystickUpdate;
         public event Action OnTap;
@@ -177,9 +177,14 @@ namespace quarefen.virtualinput {
             Debug.Log("POINTER UP");
             if (eventData.pointerId != touchId) return;
 
-            // A release after a long press is not a tap.
+            // A release after a long press is not a tap, but frees the stick unless a drag
+            // ends it in OnEndDrag.
             if (ReleaseLongPress())
+            {
+                if (eventData.dragging == false)
+                    ResetJoystick();
                 return;
+            }
             
             // A release with no drag is a tap; a dragged release is left to OnEndDrag, which
             // resets the stick.

@@ -77,13 +77,12 @@ namespace quarefen.core.remote
 		}
 
 		private static void RegisterToUnityRemotes() {
-			// If settings are already cached they are applied at once; otherwise the handler waits
-			// for the next Updated event.
+			// If settings are already cached they are applied at once; either way the handler
+			// applies each later Updated event.
 			if (UnityEngine.RemoteSettings.GetKeys().Length > 0) {
 				HandleUnityRemoteUpdate();
-			} else {
-				UnityEngine.RemoteSettings.Updated += HandleUnityRemoteUpdate;
 			}
+			UnityEngine.RemoteSettings.Updated += HandleUnityRemoteUpdate;
 		}
 
 		private static void HandleUnityRemoteUpdate() {
