@@ -32,6 +32,38 @@ public class FluffyTests : ComponentTest
 	}
 
 	[Fact]
+	public void AFluffyFadedBackToOwnedBlinksAgain()
+	{
+		var face = new Material();
+		var look = Make<FluffyAppearanceController>("faceMaterial", face, "galleryMaterial", new Material());
+		look.SetOwned(true);
+
+		look.FadeUnOwned();
+		Engine.RunFor(1f);
+		Assert.Equal(5f, face.GetFloat("_FaceState"));
+
+		// The first blink comes within four seconds; the face then smiles, or blinks, not sleeps.
+		look.FadeOwned();
+		Engine.RunFor(5f);
+		Assert.NotEqual(5f, face.GetFloat("_FaceState"));
+	}
+
+	[Fact]
+	public void IdleBodyAndBonesEachSlowFromTheirOwnSpeed()
+	{
+		var go = Go("Fluffy");
+		var body = go.AddComponent<Rigidbody>();
+		var bone = Go("Bone").AddComponent<Rigidbody>();
+		body.velocity = bone.velocity = new Vector3(10, 0, 0);
+		Make<FluffyIdleController>(go, "bones", new List<Rigidbody> { bone }, "timeToIdle", 0.5f);
+
+		Engine.RunFor(0.2f);
+
+		Assert.True(body.velocity.x > 1f);
+		Assert.Equal(body.velocity.x, bone.velocity.x, 4);
+	}
+
+	[Fact]
 	public void GyroTiltMovesTheFluffyWhenTheSettingSaysGyroscope()
 	{
 		saveService.Global.content.settings.ControlType = Settings.Control.gyroscope;

@@ -84,6 +84,45 @@ public class ScreensTests : GameTest
 
 		Assert.Equal("Win a new fluffy", Scenes.Get<Text>(button, "subText").text);
 	}
+
+	[Fact]
+	public void GalleryThemesInitAgainKeepsOnlyTheNewPanels()
+	{
+		var themes = Object.FindObjectOfType<GalleryThemes>();
+
+		themes.Init();
+		Engine.Step();
+
+		// The shipped themes: one, enabled.
+		var panels = Scenes.Get<System.Collections.Generic.List<ThemePanel>>(themes, "themePanels");
+		Assert.Single(panels);
+		Assert.True(panels[0]);
+	}
+
+	[Fact]
+	public void GalleryWorldTellsALaterListenerOfABorderHitAndLeavesAPreviewWithNoFluffyShown()
+	{
+		var world = Object.FindObjectOfType<GalleryWorldManager>();
+		bool? rightBorder = null;
+		world.OnHitBorder += right => rightBorder = right;
+		ui.OpenGalleryFromMenu();
+		Engine.RunFor(1f);
+
+		// A swipe toward the one before the first fluffy, past the row's start.
+		var touch = new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(800, 0) };
+		world.ControlPanel.OnPointerDown(touch);
+		world.ControlPanel.OnBeginDrag(touch);
+		world.ControlPanel.OnDrag(touch);
+		Engine.Step();
+		world.ControlPanel.OnEndDrag(touch);
+		Engine.RunFor(2f);
+		Assert.False(rightBorder);
+
+		// The focused item hidden, as Hide leaves the selected one: its display holds no fluffy, and leaving the
+		// preview does not throw.
+		Scenes.Get<GalleryItems>(world, "items").FocusedItem.Hide();
+		world.ExitPreview();
+	}
 }
 
 /// <summary>The reward screen the spin, the mission and the bundle show.</summary>

@@ -100,8 +100,10 @@ namespace telvivik.fluffyfall.gallery
 
         public void ExitPreview()
         {
-            // Unlike EnterPreview, this has no null check on Fluffy.
-            itemDisplay.Fluffy.ExitPreview();
+            if (itemDisplay.Fluffy != null)
+            {
+                itemDisplay.Fluffy.ExitPreview();
+            }
         }
 
         public void OnDrawGizmos()

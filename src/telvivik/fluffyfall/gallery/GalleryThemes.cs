@@ -76,6 +76,7 @@ namespace telvivik.fluffyfall.gallery {
 					continue;
 				Destroy(t.gameObject);
 			}
+			themePanels.Clear();
 			var count = 0;
 			activatedThemesByValue = new Dictionary<ThemeId, int>();
 			activatedThemesByIndex = new Dictionary<int, ThemeId>();

@@ -34,7 +34,7 @@ namespace telvivik.fluffyfall.gallery {
 		public void Init(FluffiesSkins skins) {
 			dragManager.OnFocusChange += OnFocusChange;
 			dragManager.OnMove += OnDragMove;
-			dragManager.OnGalleryHitBorder += OnHitBorder;
+			dragManager.OnGalleryHitBorder += rightLimit => { if (OnHitBorder != null) OnHitBorder(rightLimit); };
 			controlPanel.OnTap += TapAction;
 			pool.Generate();
 		}

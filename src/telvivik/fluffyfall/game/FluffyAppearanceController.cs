@@ -345,6 +345,7 @@ namespace telvivik.fluffyfall.game
         void Sleep()
         {
             StopAllCoroutines();
+            blinkCoroutine = null;
             faceMaterial.SetFloat(FLUFFY_FACE, SLEEP);
         }
         

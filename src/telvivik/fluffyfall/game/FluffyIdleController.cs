@@ -11,6 +11,7 @@ namespace telvivik.fluffyfall.game
     {
         Rigidbody fluffyRgbd;
         Vector3 acceleration;
+        Vector3[] bonesAcceleration;
 
         [SerializeField] float timeToIdle;
 
@@ -25,6 +26,7 @@ namespace telvivik.fluffyfall.game
         private void Awake()
         {
             fluffyRgbd = GetComponent<Rigidbody>();
+            bonesAcceleration = new Vector3[bones.Count];
         }
 
         /// <summary>
@@ -60,13 +62,15 @@ namespace telvivik.fluffyfall.game
 
         private void FixedUpdate()
         {
-            // The same acceleration reference is shared by the body and all bones, so each damping
-            // call alters the state the next one starts from.
+            // The body and each bone keep their own damping velocity, so each one comes to rest
+            // from its own speed.
             fluffyRgbd.velocity = Vector3.SmoothDamp(fluffyRgbd.velocity, Vector3.zero, ref acceleration, timeToIdle);
 
+            var i = 0;
             foreach (Rigidbody bone in bones)
             {
-                bone.velocity = Vector3.SmoothDamp(bone.velocity, Vector3.zero, ref acceleration, timeToIdle);
+                bone.velocity = Vector3.SmoothDamp(bone.velocity, Vector3.zero, ref bonesAcceleration[i], timeToIdle);
+                i++;
             }
         }
 

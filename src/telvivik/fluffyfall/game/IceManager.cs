@@ -51,7 +51,7 @@ namespace telvivik.fluffyfall.game
         }
 
         /// <summary>
-        /// Stop ice fade out coroutine and set the ice fill value to 0
+        /// Stop ice fade in and fade out coroutines and set the ice fill value to 0
         /// </summary>
         public void ResetIce()
         {
@@ -59,6 +59,11 @@ namespace telvivik.fluffyfall.game
             {
                 StopCoroutine(IceFadeOutCoroutine);
                 IceFadeOutCoroutine = null;
+            }
+            if (IceFadeInCoroutine != null)
+            {
+                StopCoroutine(IceFadeInCoroutine);
+                IceFadeInCoroutine = null;
             }
             UpdateIceLevel(0);
         }
