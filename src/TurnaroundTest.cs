@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Cycles through every skin: each quit advances the index and shows the next skin. Past the last
-/// skin the index runs out of the list's range.
+/// skin it starts over with the first.
 /// </summary>
 public class TurnaroundTest : MonoBehaviour
 {
@@ -18,7 +18,7 @@ public class TurnaroundTest : MonoBehaviour
     void Start( )
     {
         screen.PrepareIAPUI(() => {
-            index++;
+            index = (index + 1) % skins.skins.Count;
             Start( );
         });
         screen.Show(skins.skins[index]);

@@ -53,11 +53,12 @@ public class luckcalculator : MonoBehaviour
             TotalCounter = 0;
             for (int y = 0; y < Value.Count; y++)
             {
-                // Integer division is applied per term. Passes of 5 and 6 sum to 2 + 3 = 5 rather
-                // than 5.5.
-                TotalCounter += (Value[y] / Value.Count);
+                // The passes are summed, then divided once: passes of 5 and 5 give 10 / 2 = 5
+                // rather than 2 + 2.
+                TotalCounter += Value[y];
 
             }
+            TotalCounter /= Value.Count;
              RightFluffy = 0;
             Counter = 0;
         }

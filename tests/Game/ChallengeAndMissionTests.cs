@@ -144,13 +144,13 @@ public class MissionsTests : SavedGameTest
 	}
 
 	[Fact]
-	public void AnAchievementStepIsEarnedOnlyOnceProgressPassesItsTarget()
+	public void AnAchievementStepIsEarnedOnlyOnceProgressReachesItsTarget()
 	{
 		manager.Init();
 		var gold = Resources.Load<Achievements>("Data/Achievements").objectives.Find(o => o.objective == Achievements.ObjectiveType.WinGold);
 		var step = save.GetAchievementObjectiveSave(gold).steps[0];
 
-		manager.OnWinGold(1000);
+		manager.OnWinGold(999);
 		Assert.False(step.completed);
 		manager.OnWinGold(1);
 		Assert.True(step.completed);

@@ -34,6 +34,19 @@ public class CalendarRainbowLanguageTests : HostTest
 	}
 
 	[Fact]
+	public void ARuleFiringOnYesterdaysWeekdayCountsDownToItsNextWeek()
+	{
+		// Every minute of yesterday's weekday: yesterday was one, the next is six days from today.
+		var remote = "{ \"RainbowDaysRemoteData\": \"{\\\"RainbowCrontab\\\": \\\"* * * * " + (int)System.DateTime.Now.AddDays(-1).DayOfWeek + "\\\"}\" }";
+		Launch("wait 8\n");
+		SavedGlobal(global => global.FTUEStep = telvivik.fluffyfall.data.GlobalData.FTUEStep.GatchaDone);
+
+		var shown = Launch(ToMenu + "press Main Menu/gatchaButton\nwait 3\ntexts\n", "", remote);
+
+		Assert.Contains("text: Next rainbow day in 6 days", shown);
+	}
+
+	[Fact]
 	public void ALanguageChosenInTheSettingsShowsOnTheMenu()
 	{
 		FirstLaunch();

@@ -84,13 +84,29 @@ public class ScreensTests : GameTest
 
 		Assert.Equal("Win a new fluffy", Scenes.Get<Text>(button, "subText").text);
 	}
+
+	[Fact]
+	public void TheGatchaTellsAWonSkinNewOnlyWhenItWasNotOwned()
+	{
+		SceneManager.LoadScene("Gatcha", LoadSceneMode.Additive);
+		Engine.Step();
+		var machine = Object.FindObjectOfType<telvivik.fluffyfall.gatcha.GatchaManager>();
+
+		machine.GlassClicked(out var won, true, out var isNew, out _, null);
+		Assert.True(isNew);
+
+		// Every skin owned: the next one won is a duplicate.
+		DataManager.Instance.Skins.skins.ForEach(s => Save.AddSkin(s, false));
+		machine.GlassClicked(out won, true, out isNew, out _, won);
+		Assert.False(isNew);
+	}
 }
 
 /// <summary>The reward screen the spin, the mission and the bundle show.</summary>
 public class WinRewardScreenTests : ComponentTest
 {
 	[Fact]
-	public void GoldScreenClosesWithoutAnEarlierCallersContinuation()
+	public void EachScreenClosesByOKWithOnlyItsOwnCallersContinuation()
 	{
 		var root = Go("WinReward");
 		var gold = Make<GoldEffect>(Go("Gold"), "goldText", Go("Text").AddComponent<Text>());
@@ -113,6 +129,16 @@ public class WinRewardScreenTests : ComponentTest
 		Engine.RunFor(1f);
 
 		Assert.Equal(1, spinClosed);
+
+		// A calendar reward that is not gold shows no amount, yet offers OK.
+		int calendarClosed = 0;
+		screen.Show(telvivik.fluffyfall.calendar.RewardCalendarData.RewardValue.Fluffy, _ => calendarClosed++);
+		Engine.RunFor(1f);
+		Assert.True(ok.gameObject.activeSelf);
+		ok.onClick.Invoke();
+		Engine.RunFor(1f);
+
+		Assert.Equal(1, calendarClosed);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

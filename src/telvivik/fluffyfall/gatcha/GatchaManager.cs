@@ -157,8 +157,8 @@ namespace telvivik.fluffyfall.gatcha {
                 wonSkin = randomService.PickRandomSkin(out isShiny, false, excludedSkins: avoids);
             }
             // isNew is set from IsOwned as read before AddSkin below.
-            isNew = wonSkin.IsOwned;
-            if (!isNew) {
+            isNew = !wonSkin.IsOwned;
+            if (isNew) {
                 removefluffyWhenRetry = true;
             }
 
@@ -204,7 +204,7 @@ namespace telvivik.fluffyfall.gatcha {
         }
 
         /// <summary>
-        /// Undoes the previous grant: removes a duplicate-flagged skin and saves, or strips
+        /// Undoes the previous grant: removes a skin that roll newly granted and saves, or strips
         /// shininess that this roll added.
         /// </summary>
         public void ReleaseFluffy(Skin skin)

@@ -400,6 +400,7 @@ namespace telvivik.fluffyfall.gatcha
 							}
 							else
 							{
+								StartCoroutine(DelayCall(() => { LuckyCardLauncher.UnloadMiniGame(); }, 0.3f));
 								UIManager.Instance.WinReward.Show(SpinReward.g20, false, (doubleReward) => { Init(false, true); });
 							}
 						});

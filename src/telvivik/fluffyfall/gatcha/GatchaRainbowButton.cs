@@ -52,8 +52,8 @@ namespace telvivik.fluffyfall.gatcha
 
         IEnumerator UpdateRainbowDayCoroutine(bool timeToEnd, TimeSpan timeLeft, Action callback)
         {
-            // The loop never ends by itself and keeps counting below zero; it stops only by the
-            // yield break above or when this object is disabled or destroyed.
+            // The loop ends once the countdown has shown zero, calling the callback; else it stops
+            // only by the yield break above or when this object is disabled or destroyed.
             while (true)
             {
                 string key;
@@ -81,12 +81,12 @@ namespace telvivik.fluffyfall.gatcha
                     }
                 }
 
-                // A whole-day remainder is shown rounded up, e.g. 2 days 5 hours displays "3";
-                // under one day it switches to hh:mm:ss.
+                // A whole-day remainder is shown rounded up, e.g. 2 days 5 hours displays "3" and
+                // 2 days exactly "2"; under one day it switches to hh:mm:ss.
                 if (timeLeft.Days > 0)
                 {
                     text.text = DataManager.Instance.Translation.GetTranslation(key,
-                        (timeLeft.Days + 1).ToString()
+                        Math.Ceiling(timeLeft.TotalDays).ToString()
                     );
                 }
                 else
@@ -96,6 +96,12 @@ namespace telvivik.fluffyfall.gatcha
                         timeLeft.Minutes.ToString("d2") + ":" +
                         timeLeft.Seconds.ToString("d2")
                     );
+                }
+
+                if (timeLeft <= TimeSpan.Zero)
+                {
+                    callback();
+                    yield break;
                 }
 
                 yield return new WaitForSeconds(1);

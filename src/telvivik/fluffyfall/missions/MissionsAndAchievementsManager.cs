@@ -100,9 +100,8 @@ namespace telvivik.fluffyfall.missions
 
                     bool wasCompleted = stepSave.completed;
 
-                    // A step completes only when progress is strictly above its target. Progress
-                    // equal to the target does not complete it.
-                    if (save.progress > stepObjective.objective)
+                    // A step completes once progress reaches its target.
+                    if (save.progress >= stepObjective.objective)
                     {
                         stepSave.completed = true;
                     }
@@ -303,7 +302,7 @@ namespace telvivik.fluffyfall.missions
                         }
                         else
                         {
-                            if (save.progress > stepObjective.objective)
+                            if (save.progress >= stepObjective.objective)
                             {
                                 Kilogger.Debug("ACHIEVEMENTS :: MARKING " + stepObjective.name + " COMPLETED");
                                 stepSave.completed = true;
@@ -941,7 +940,7 @@ namespace telvivik.fluffyfall.missions
             }
 
             // Completion is checked against the target of the current iteration. Reaching it
-            // exactly is enough, unlike achievement steps.
+            // exactly is enough, as for achievement steps.
             if (Progession >= Objective)
             {
                 MissionCompleted();
@@ -1109,6 +1108,7 @@ namespace telvivik.fluffyfall.missions
         }
 
         [Header("Rotation")]
+        [SerializeField]
         private float rotationFloor;
 
         private void SetupDoRotationMission()

@@ -81,9 +81,9 @@ namespace telvivik.fluffyfall.rainbowday
                 {
                     var data = RemoteModels.GetRemoteModel<RainbowDaysRemoteData>();
                     var schedule = CrontabSchedule.Parse(data.RainbowCrontab);
-                    // Starting from yesterday's midnight lets today count as an occurrence; a rule
-                    // matching today at midnight gives today.
-                    var cronDate = schedule.GetNextOccurrence(DateTime.Now.AddDays(-1).Date).Date;
+                    // Starting from the minute before today's midnight lets today count as an
+                    // occurrence, from its midnight on, and no time of yesterday does.
+                    var cronDate = schedule.GetNextOccurrence(DateTime.Now.Date.AddMinutes(-1)).Date;
 
                     // The cron date wins only when strictly earlier, so an equal specific date is
                     // kept.

@@ -90,10 +90,13 @@ namespace telvivik.fluffyfall.reward
             switch (reward) {
                 case RewardCalendarData.RewardValue.Fluffy:
                 case RewardCalendarData.RewardValue.Shiny:
-                // Non-gold calendar rewards show no amount, effect or buttons, so this screen
-                // offers no way to close.
+                // Non-gold calendar rewards show no amount or effect, only the OK button.
                 case RewardCalendarData.RewardValue.Error:
                 {
+                    StartCoroutine(DelayAction(() => {
+                        okButton.gameObject.SetActive(true);
+                        buttonPanel.transform.DOMove(buttonPanelInPos, 0.2f).SetEase(Ease.OutBack);
+                    }, showButtonsDelay));
                     break;
                 }
                 default:
@@ -233,8 +236,7 @@ namespace telvivik.fluffyfall.reward
             yield return new WaitForSeconds(0.5f);
 
             fluffyRewardGO.SetActive(false);
-            // goldRewardGO is not deactivated here, so it stays active inside the hidden root
-            // until the next showing.
+            goldRewardGO.SetActive(false);
             activationGO.SetActive(false);
         }
     }

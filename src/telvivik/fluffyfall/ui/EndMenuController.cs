@@ -1356,6 +1356,10 @@ namespace telvivik.fluffyfall.ui
                             }
                             else
                             {
+                                StartCoroutine(DelayCall(() =>
+                                {
+                                    LuckyCardLauncher.UnloadMiniGame();
+                                }, 0.3f));
                                 UIManager.Instance.WinReward.Show(SpinReward.g20, false, (doubleReward) =>
                                 {
                                     parameters.goldAdWatched = true;
