@@ -53,6 +53,24 @@ public class ChallengeServiceTests : SavedGameTest
 	}
 
 	[Fact]
+	public void AStartDateInTheFutureStillServesAChallengeADay()
+	{
+		var remote = RemoteModels.GetRemoteModel<ChallengesRemoteData>();
+		for (int i = 0; i < 3; i++) save.AddGamePlayed();
+		service.challenges.firstChallenge.Save.completed = true;
+		try
+		{
+			remote.ChallengeStartDate = DateTime.Now.AddDays(1).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+			Assert.Equal("challenge-big", service.GetChallenge().Id);
+		}
+		finally
+		{
+			remote.ChallengeStartDate = "09/03/2018";
+			service.challenges.firstChallenge.Save.completed = false;
+		}
+	}
+
+	[Fact]
 	public void LivesRefillEachDayAndOnceTheDelayHasPassedAndEachStartUsesOne()
 	{
 		for (int i = 0; i < 3; i++) save.AddGamePlayed();

@@ -5,9 +5,11 @@ using quarefen.saver;
 using telvivik.fluffyfall;
 using telvivik.fluffyfall.achievements;
 using telvivik.fluffyfall.missions;
+using telvivik.fluffyfall.services.save;
 using UnityEngine;
 using Xunit;
 using Legacy = telvivik.fluffyfall.data;
+using Save = telvivik.fluffyfall.services.save.v1_0_13.Save;
 
 public class SaveTests : GameTest
 {
@@ -25,6 +27,30 @@ public class SaveTests : GameTest
 		Assert.False(Save.AddSkin(a, true));
 		Save.SetSkinOld(a);
 		Assert.True(a.IsShiny && !a.IsNew);
+	}
+
+	[Fact]
+	public void AShinySkinAddedAgainIsNoUpgradeOnASaveOtherThanTheCurrentOne()
+	{
+		var a = AddSkin("a");
+		var other = Asset<Save>("{\"content\":{\"skins\":[{\"skinId\":\"a\",\"isShiny\":true}]}}");
+
+		Assert.False(other.AddSkin(a, true));
+		Assert.Equal(1, other.GetShinyCount());
+	}
+
+	[Fact]
+	public void AchievementAndMissionProgressDoNotSurviveAReset()
+	{
+		var objective = Resources.Load<Achievements>("Data/Achievements").objectives[0];
+		saveService.ResetSave();
+		Save.GetAchievementObjectiveSave(objective).progress = 5;
+		Save.Mission.progress = 3;
+
+		saveService.ResetSave();
+
+		Assert.Equal(0, Save.GetAchievementObjectiveSave(objective).progress);
+		Assert.Equal(0, Save.Mission.progress);
 	}
 
 	[Fact]
@@ -60,6 +86,41 @@ public class SaveTests : GameTest
 		Assert.Equal(40, Save.BestScore);
 		Assert.True(a.IsOwned && a.IsShiny);
 		Assert.Equal(claimed, Save.LastClaimDate);
+	}
+
+	[Fact]
+	public void AnOldGlobalSaveIsLoadedOnceAndKeptUnderTheNewName()
+	{
+		var kept = saveService.Global.content;
+		try
+		{
+			new BinaryFileSaver<Legacy.GlobalData.Content>().Save(AgentManager.GetAgent(), new Legacy.GlobalData.Content { FTUEStep = Legacy.GlobalData.FTUEStep.GatchaDone }, ok => { });
+
+			int answers = 0;
+			saveService.LoadGlobal(() => answers++);
+
+			Assert.Equal(1, answers);
+			Legacy.GlobalData.Content saved = null;
+			new BinaryFileSaver<Legacy.GlobalData.Content>().Load(AgentManager.GetAgent(), "global_data", (ok, data) => saved = data);
+			Assert.Equal(Legacy.GlobalData.FTUEStep.GatchaDone, saved.FTUEStep);
+		}
+		finally
+		{
+			saveService.Global.content = kept;
+		}
+	}
+
+	[Fact]
+	public void TheDefaultGlobalDataIsCopiedWithItsConsentsAndFirstMission()
+	{
+		var settings = ScriptableObject.CreateInstance<SaveServiceData>();
+		settings.defaultGlobalData = Asset<Legacy.GlobalData>("{\"content\":{\"firstMissionCollected\":true,\"isEULAAccepted\":false,\"isGDPRAccepted\":false,\"settings\":{}}}");
+		settings.defaultSave = Asset<Save>("{\"content\":{}}");
+		var service = new SaveService();
+		service.Init(settings);
+
+		Assert.True(service.Global.content.firstMissionCollected);
+		Assert.False(service.Global.content.isEULAAccepted || service.Global.content.isGDPRAccepted);
 	}
 }
 

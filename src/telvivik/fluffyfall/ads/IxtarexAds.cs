@@ -132,15 +132,18 @@ namespace telvivik.fluffyfall.ads {
             Kilogger.Warn($"IXTAREX ADS :: THE LOCATION {location} WAS NOT FOUND IN LOCATIONS ENUM");
          }
          finally {
-            // A rewarded close reports shouldReward but leaves callbackAction set, so a later
-            // OnError can call the same callback a second time.
+            // Either close answers the caller once: the field is cleared before the call, so a later
+            // OnError can't answer again and the callback can start another ad without that request
+            // being wiped out.
             if (adType == AdType.INCENTIVIZED) {
-               if (callbackAction != null) { callbackAction(shouldReward); }
+               if (callbackAction != null) {
+                  Action<bool> ca = callbackAction;
+                  callbackAction = null;
+                  ca(shouldReward);
+               }
             }
             else {
                if (callbackAction != null) {
-                  // Clearing the field before the call lets the callback start another ad without
-                  // that request being wiped out.
                   Action<bool> ca = callbackAction;
                   callbackAction = null;
                   ca(true);
@@ -210,8 +213,12 @@ namespace telvivik.fluffyfall.ads {
 
          shouldReward = false;
 
-         // The callback stays set after this call, so a close that follows can call it again.
-         if (callbackAction != null) { callbackAction(false); }
+         // The callback is cleared before the call, so a close that follows can't call it again.
+         if (callbackAction != null) {
+            Action<bool> ca = callbackAction;
+            callbackAction = null;
+            ca(false);
+         }
       }
 
       public void ReceivedAdAvailableStatus(string location, AdAvailableStatus status) {
@@ -253,7 +260,7 @@ namespace telvivik.fluffyfall.ads {
 
 
          // Each SDKReady adds another handler here and another below; a reconnect starts a new
-         // polling coroutine and keeps only the latest handle for stopping.
+         // polling coroutine, which replaces the one still running.
          InternetConnectivityChecker.Instance.OnConnectionStatusChanged += (connected) => {
             if (connected) {
                behavior.StartCoroutine(AskAdAvailabilityCoroutineStarter());
@@ -300,6 +307,8 @@ namespace telvivik.fluffyfall.ads {
          // Waits 5 scaled seconds before the first poll, so it pauses while Time.timeScale is 0.
          yield return new WaitForSeconds(5f);
 
+         // A polling loop still running is stopped first, so only one runs and its handle is kept.
+         if (adAvailaibilityCheckerCoroutine != null) { behavior.StopCoroutine(adAvailaibilityCheckerCoroutine); }
          adAvailaibilityCheckerCoroutine = behavior.StartCoroutine(AskAdAvailability());
       }
 

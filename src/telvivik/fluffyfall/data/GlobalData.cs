@@ -40,12 +40,13 @@ namespace telvivik.fluffyfall.data
 				};
 			}
 			
-			// Fields not listed here, such as firstMissionCollected, isEULAAccepted and
-			// isGDPRAccepted, fall back to their defaults.
 			content = new Content()
 			{
 				authenticationRefused = globalData.content.authenticationRefused,
 				FTUEStep = globalData.content.FTUEStep,
+				firstMissionCollected = globalData.content.firstMissionCollected,
+				isEULAAccepted = globalData.content.isEULAAccepted,
+				isGDPRAccepted = globalData.content.isGDPRAccepted,
 				lastCloudSaveVersion = globalData.content.lastCloudSaveVersion,
 				lastLocalSaveVersion = globalData.content.lastLocalSaveVersion,
 				timeBetweenRateMePopups = globalData.content.timeBetweenRateMePopups,

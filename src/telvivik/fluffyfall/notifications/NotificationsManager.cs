@@ -37,11 +37,11 @@ namespace telvivik.fluffyfall.notifications {
 
 		/// <summary>
 		/// A second instance destroys its whole GameObject, so the launch event is subscribed only
-		/// once, by the instance that stays.
+		/// once, by the instance that stays, even if Instance found it before its Awake.
 		/// </summary>
 		void Awake()
 		{
-			if(instance != null)
+			if(instance != null && instance != this)
 			{
 				if(instance != this)
 				{

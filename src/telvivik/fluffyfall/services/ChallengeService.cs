@@ -197,9 +197,9 @@ namespace telvivik.fluffyfall.services
             {
                 daysSinceStart = settings.debugNumberOfDaysSinceStart;
             }
-            // A start date in the future gives a negative count and thus a negative index; an
-            // empty rotation divides by zero.
-            Challenge challengeOfTheDay = challenges[daysSinceStart % challenges.Count];
+            // A start date in the future gives a negative count, which wraps backwards over the
+            // rotation; an empty rotation divides by zero.
+            Challenge challengeOfTheDay = challenges[(daysSinceStart % challenges.Count + challenges.Count) % challenges.Count];
             return challengeOfTheDay;
         }
 

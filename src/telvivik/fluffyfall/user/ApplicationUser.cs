@@ -21,10 +21,13 @@ namespace telvivik.fluffyfall.user
     
         public void Authenticate(MonoBehaviour parent, Action<bool, string> callback)
         {
+            if (timeoutCoroutine != null) { this.parent.StopCoroutine(timeoutCoroutine); }
             this.parent = parent;
             this.callback = callback;
         
             Kilogger.Info("APPLICATION USER :: Starting user authentication");
+            // Started first, as the platform may answer at once; AuthenticateCallback stops it.
+            timeoutCoroutine = parent.StartCoroutine(AuthenticationTimeout());
             // Each call replaces the stored callback, so only the most recent caller is notified.
             Social.localUser.Authenticate(AuthenticateCallback);
         }
@@ -39,6 +42,7 @@ namespace telvivik.fluffyfall.user
         {
             Kilogger.Info("APPLICATION USER :: Authentication callback with result : " 
                           + success + ", message : " + message);
+            if (timeoutCoroutine != null) { parent.StopCoroutine(timeoutCoroutine); }
             HasBeenAuthenticated = success;
             // Reports success if either the callback or the local user state says authenticated,
             // covering a callback that reports failure for an already signed-in user.

@@ -57,8 +57,8 @@ namespace telvivik.fluffyfall.services.save
                 else
                 {
                     Kilogger.Info("SAVE SERVICE :: LOAD OLD GLOBAL SAVE");
-                    // Fallback load without a file name. The default save below runs at the same
-                    // time, and callback can be invoked twice: once here and once by SaveGlobal.
+                    // Fallback load without a file name. What it finds, else the default, is then
+                    // saved under the new name, and SaveGlobal invokes callback once.
                     globalSaver.Load(agent, (oldSuccess, oldData) =>
                     {
                         Kilogger.Info("SAVE SERVICE :: GLOBAL OLD LOAD SUCCESS");
@@ -68,12 +68,10 @@ namespace telvivik.fluffyfall.services.save
                             Global.content = oldData;
                         }
                         
-                        callback?.Invoke();
+                        SaveGlobal(callback);
                     });
                     Kilogger.Warn(
                         "DATAMANAGER :: LOADGLOBALDATA :: NO GLOBAL DATA FOUND, TAKING DEFAULT");
-                    
-                    SaveGlobal(callback);
                 }
             });
         }
@@ -91,8 +89,7 @@ namespace telvivik.fluffyfall.services.save
                             "DATAMANAGER :: SAVE GLOBALDATA :: FAILED TO SAVE GLOBAL DATA");
                     }
 
-                    // Invoked unconditionally, so a null callback throws here.
-                    callback();
+                    callback?.Invoke();
                 });
         }
 
@@ -209,10 +206,9 @@ namespace telvivik.fluffyfall.services.save
                         Kilogger.Warn("DATAMANAGER :: LOCAL SAVE FAILED");
                     }
                     
-                    // Achievements are reported only when a callback is supplied.
+                    if (reportAchivements) MissionsAndAchievementsManager.Instance.ReportAchievements();
                     if (callback != null)
                     {
-                        if (reportAchivements) MissionsAndAchievementsManager.Instance.ReportAchievements();
                         callback(localSuccess);
                     }
                 });
@@ -221,8 +217,7 @@ namespace telvivik.fluffyfall.services.save
             {
                 Kilogger.Warn(e);
                 Kilogger.Warn("DATAMANAGER :: LOCAL SAVE FAILED");
-                // callback can be null here, which would throw inside the catch.
-                callback(false);
+                callback?.Invoke(false);
             }
         }
 

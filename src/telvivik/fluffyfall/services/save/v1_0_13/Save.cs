@@ -125,12 +125,16 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
 
         /// <summary>
         /// Replaces this save with a copy of another. With keepIAP, skins this save owns through
-        /// purchases are appended to the copied list, so a reset keeps paid skins. Those skins can
-        /// appear twice if the source already owns them.
+        /// purchases replace the source's entries for them in the copied list, so a reset keeps paid
+        /// skins once each.
         /// </summary>
         public void CopyContent(Save save, bool keepIAP)
         {
             List<SkinSave> skinsToSave = new List<SkinSave>(save.content.skins);
+            // Rewards, achievements and mission are taken from a copy made the way the save file is
+            // written, so progress made on this save never changes the source, such as the default
+            // save that a reset copies again.
+            Content copy = JsonUtility.FromJson<Content>(JsonUtility.ToJson(save.content));
 
             if (keepIAP)
             {
@@ -138,6 +142,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                 {
                     if (skinSave.isOwnedByIAP)
                     {
+                        skinsToSave.RemoveAll(s => s.skinId == skinSave.skinId);
                         skinsToSave.Add(skinSave);
                     }
                 }
@@ -155,11 +160,11 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                 gatchaTurns = save.content.gatchaTurns,
                 startPlayDate = save.content.startPlayDate,
                 totalPlayTime = save.content.totalPlayTime,
-                rewards = new List<RewardSave>(save.content.rewards),
+                rewards = copy.rewards,
                 userID = save.content.userID,
-                achievementObjectivesSaves = save.content.achievementObjectivesSaves,
-                globalAchievementsObjectivesSave = save.content.globalAchievementsObjectivesSave,
-                mission = save.content.mission,
+                achievementObjectivesSaves = copy.achievementObjectivesSaves,
+                globalAchievementsObjectivesSave = copy.globalAchievementsObjectivesSave,
+                mission = copy.mission,
                 lastClaimDate = save.content.lastClaimDate,
                 lastRewardIndex = save.content.lastRewardIndex,
                 rateUpDayPopupDisplayed = save.content.rateUpDayPopupDisplayed
@@ -295,8 +300,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
 
         /// <summary>
         /// Returns true only when something changed: a new skin, or a shiny upgrade of one already
-        /// owned. The upgrade check reads skin.IsShiny from the definition, not from the saved
-        /// entry.
+        /// owned, as this save's entry shows it.
         /// </summary>
         public bool AddSkin(Skin skin, bool isShiny, bool isFromIAP = false)
         {
@@ -309,7 +313,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                     .newFluffiesCount++;
                 return true;
             }
-            else if (isShiny && !skin.IsShiny)
+            else if (isShiny && !IsShiny(skin))
             {
                 SetSkinShiny(skin);
                 (Services.GetService<AnalyticsService>()
