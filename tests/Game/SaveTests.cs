@@ -111,16 +111,20 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
-	public void TheDefaultGlobalDataIsCopiedWithItsConsentsAndFirstMission()
+	public void TheGlobalDataIsCopiedWithItsConsentsFirstMissionAndNotificationChoice()
 	{
 		var settings = ScriptableObject.CreateInstance<SaveServiceData>();
-		settings.defaultGlobalData = Asset<Legacy.GlobalData>("{\"content\":{\"firstMissionCollected\":true,\"isEULAAccepted\":false,\"isGDPRAccepted\":false,\"settings\":{}}}");
+		settings.defaultGlobalData = Asset<Legacy.GlobalData>("{\"content\":{\"firstMissionCollected\":true,\"isEULAAccepted\":false,\"isGDPRAccepted\":false,\"settings\":{\"notificationActivated\":1}}}");
 		settings.defaultSave = Asset<Save>("{\"content\":{}}");
 		var service = new SaveService();
 		service.Init(settings);
 
 		Assert.True(service.Global.content.firstMissionCollected);
 		Assert.False(service.Global.content.isEULAAccepted || service.Global.content.isGDPRAccepted);
+		Assert.Equal(Legacy.Settings.Notifications.Off, service.Global.content.settings.NotificationActivated);
+
+		service.ResetGlobalSave();
+		Assert.Equal(Legacy.Settings.Notifications.Off, service.Global.content.settings.NotificationActivated);
 	}
 }
 

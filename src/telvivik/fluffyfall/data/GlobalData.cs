@@ -27,7 +27,8 @@ namespace telvivik.fluffyfall.data
 					ControlType = content.settings.ControlType,
 					FxLevel = content.settings.FxLevel,
 					MusicLevel = content.settings.MusicLevel,
-					language = content.settings.language
+					language = content.settings.language,
+					NotificationActivated = content.settings.NotificationActivated
 				};
 			}
 			else
@@ -36,7 +37,8 @@ namespace telvivik.fluffyfall.data
 					ControlType = globalData.content.settings.ControlType,
 					FxLevel = globalData.content.settings.FxLevel,
 					MusicLevel = globalData.content.settings.MusicLevel,
-					language = globalData.content.settings.language
+					language = globalData.content.settings.language,
+					NotificationActivated = globalData.content.settings.NotificationActivated
 				};
 			}
 			
