@@ -27,7 +27,8 @@ namespace telvivik.fluffyfall.data
 					ControlType = content.settings.ControlType,
 					FxLevel = content.settings.FxLevel,
 					MusicLevel = content.settings.MusicLevel,
-					language = content.settings.language
+					language = content.settings.language,
+					NotificationActivated = content.settings.NotificationActivated
 				};
 			}
 			else
@@ -36,16 +37,18 @@ namespace telvivik.fluffyfall.data
 					ControlType = globalData.content.settings.ControlType,
 					FxLevel = globalData.content.settings.FxLevel,
 					MusicLevel = globalData.content.settings.MusicLevel,
-					language = globalData.content.settings.language
+					language = globalData.content.settings.language,
+					NotificationActivated = globalData.content.settings.NotificationActivated
 				};
 			}
 			
-			// Fields not listed here, such as firstMissionCollected, isEULAAccepted and
-			// isGDPRAccepted, fall back to their defaults.
 			content = new Content()
 			{
 				authenticationRefused = globalData.content.authenticationRefused,
 				FTUEStep = globalData.content.FTUEStep,
+				firstMissionCollected = globalData.content.firstMissionCollected,
+				isEULAAccepted = globalData.content.isEULAAccepted,
+				isGDPRAccepted = globalData.content.isGDPRAccepted,
 				lastCloudSaveVersion = globalData.content.lastCloudSaveVersion,
 				lastLocalSaveVersion = globalData.content.lastLocalSaveVersion,
 				timeBetweenRateMePopups = globalData.content.timeBetweenRateMePopups,
