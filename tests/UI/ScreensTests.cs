@@ -15,6 +15,7 @@ using telvivik.fluffyfall.reward;
 using telvivik.fluffyfall.skins;
 using telvivik.fluffyfall.themes;
 using telvivik.fluffyfall.ui;
+using telvivik.fluffyfall.challenges.ui;
 using telvivik.fluffyfall.world;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -83,6 +84,132 @@ public class ScreensTests : GameTest
 		ui.ShowEndGameUI();
 
 		Assert.Equal("Win a new fluffy", Scenes.Get<Text>(button, "subText").text);
+	}
+
+	[Fact]
+	public void EndScreenOffersTheLeaderboardOnEveryShow()
+	{
+		var leaderboard = Scenes.Get<Button>(end, "LeaderboardButton");
+
+		ui.ShowEndGameUI();
+		bool first = leaderboard.gameObject.activeSelf;
+		ui.ShowGameUI();
+		ui.ShowEndGameUI();
+
+		Assert.True(first);
+		Assert.True(leaderboard.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void MenuGatchaButtonComesBackWithGoldAndStopsShakingOnARainbowDay()
+	{
+		var button = Scenes.Get<GatchaButton>(Object.FindObjectOfType<MainMenuController>(), "gatchaButton");
+		var shaken = Scenes.Get<Image>(button, "gatchaButtonImageSecondary").transform;
+		Scenes.Set(button, "hideWhenCantAfford", true);
+		// A button without a countdown text.
+		Scenes.Set(button, "timeText", null);
+
+		int errors = Engine.Exceptions.Count;
+		button.Show();
+		bool hiddenWithoutGold = !button.gameObject.activeSelf;
+		Save.AddGold(100);
+		button.Show();
+		Engine.RunFor(1.2f);
+
+		var rainbow = quarefen.core.remote.RemoteModels.GetRemoteModel<telvivik.fluffyfall.rainbowday.RainbowDaysRemoteData>();
+		rainbow.RainbowCrontab = "0 0 * * *";
+		try
+		{
+			button.Show();
+			var at = shaken.position;
+			Engine.RunFor(3f);
+
+			Assert.True(hiddenWithoutGold);
+			Assert.True(button.gameObject.activeSelf);
+			Assert.Equal(at, shaken.position);
+			Assert.Equal(errors, Engine.Exceptions.Count);
+		}
+		finally
+		{
+			rainbow.RainbowCrontab = string.Empty;
+		}
+	}
+
+	[Fact]
+	public void ARevivedOffersTimerDoesNotCloseTheNextOffer()
+	{
+		var revive = Object.FindObjectOfType<ReviveScreenController>();
+		var first = new System.Collections.Generic.List<bool>();
+		var second = new System.Collections.Generic.List<bool>();
+
+		// The first offer's timer runs from 0.5 s for 3 s; the player revives at 2 s and the next offer opens.
+		revive.Model = new ReviveScreenVM { callback = first.Add, score = 12, bestScore = 20 };
+		Engine.RunFor(2f);
+		Scenes.Get<Button>(revive, "reviveButton").onClick.Invoke();
+		revive.Model = new ReviveScreenVM { callback = second.Add, score = 30, bestScore = 20 };
+		Engine.RunFor(2f);
+		bool open = Scenes.Get<GameObject>(revive, "activation").activeSelf;
+		var beforeItsTimeout = second.ToArray();
+		Engine.RunFor(2f);
+
+		Assert.Equal(new[] { true }, first);
+		Assert.True(open);
+		Assert.Empty(beforeItsTimeout);
+		Assert.Equal(new[] { false }, second);
+	}
+
+	[Fact]
+	public void AChallengeAdNotWatchedDeclinesTheOfferOnce()
+	{
+		// A challenge offered with no life left: its button is the ad's.
+		SceneManager.LoadScene("Game", LoadSceneMode.Additive);
+		Engine.Step();
+		GameManager.Instance.Init();
+		var hud = ui.GameUI.ChallengeHUD;
+		Save.ChallengeRemainingLifes = 0;
+		var challenge = new telvivik.fluffyfall.services.Challenge(new telvivik.fluffyfall.services.ChallengeConfig { name = "First", id = "challenge-first", descritpionKey = "OK", objectives = new[] { 100 } }, new telvivik.fluffyfall.services.ChallengeSave { id = "challenge-first" });
+		var answers = new System.Collections.Generic.List<bool>();
+		int errors = Engine.Exceptions.Count;
+
+		hud.Prepare(challenge);
+		hud.Show();
+		hud.ShowChallengeButton(answers.Add);
+		Engine.RunFor(1f);
+		Scenes.Get<ChallengeGameplayHUD.ChallengeButton>(hud, "challengeButtonAds").button.onClick.Invoke();
+		// The ad network answers that the ad was not watched, in place of the stand-in's answer.
+		Object.FindObjectsOfType<MonoBehaviour>().Single(m => m.GetType().Name == "UnitySendMessage").StopAllCoroutines();
+		AdsManager.Instance.RewardedAdDone("false");
+		Engine.RunFor(8f);
+
+		Assert.Equal(new[] { false }, answers);
+		Assert.Equal(errors, Engine.Exceptions.Count);
+	}
+
+	[Fact]
+	public void AGalleryPressHeldLongIsNoTapAfterTheGameWasPaused()
+	{
+		// The gallery's touch panel, on screen.
+		var panel = new GameObject("Touch Panel").AddComponent<GalleryControlPanel>();
+		panel.gameObject.AddComponent<Touches>();
+		int taps = 0;
+		panel.OnTap += () => taps++;
+		var at = new Vector3(540, 1000, 0);
+
+		// A game paused for 3 seconds.
+		Time.timeScale = 0;
+		Engine.RunFor(3f);
+		Time.timeScale = 1;
+		// A press held for 2 seconds, then a tap.
+		Input.SetMouse(at, true);
+		Engine.RunFor(2f);
+		Input.SetMouse(at, false);
+		Engine.Step();
+		Input.SetMouse(at, true);
+		Engine.Step();
+		Input.SetMouse(at, false);
+		Engine.Step();
+
+		Assert.Equal(1, taps);
 	}
 }
 

@@ -168,9 +168,8 @@ namespace telvivik.fluffyfall.ui
             // Animates
             endMenuAnimator.SetBool(MENU_IN, true);
 
-            // The leaderboard button is hidden on every show, and nothing in this class shows it
-            // again.
-            LeaderboardButton.gameObject.SetActive(false);
+            // The leaderboard button is shown on every show, like replay and back.
+            LeaderboardButton.gameObject.SetActive(true);
 
             // Init dynamic scene elemtents
             GetEndScreenParameters();

@@ -52,8 +52,8 @@ namespace telvivik.fluffyfall.ui
             OnEndTouch?.Invoke();
 
             // A tap is a single click, not part of a drag, released within tapTime seconds of the
-            // press.
-            if (OnTap != null && !eventData.dragging && Time.time - eventData.clickTime < tapTime && eventData.clickCount == 1)
+            // press. The press time is unscaled, as the event system stamps it.
+            if (OnTap != null && !eventData.dragging && Time.unscaledTime - eventData.clickTime < tapTime && eventData.clickCount == 1)
             {
                 OnTap?.Invoke();
             }

@@ -65,6 +65,7 @@ using telvivik.fluffyfall.effects;
         
         private bool isPaused = false;
         private bool canPause = false;
+        private Coroutine pauseExitCountDown;
 
 
         private bool hintEnabled = false;
@@ -151,8 +152,10 @@ using telvivik.fluffyfall.effects;
 
             isPaused = true;
             // Stops a running unpause countdown so the game is not unpaused by it while the pause
-            // panel is open.
-            StopAllCoroutines ();
+            // panel is open. The gold count-up and the delayed text change go on.
+            if (pauseExitCountDown != null) {
+                StopCoroutine (pauseExitCountDown);
+            }
             // Resets the countdown animation so the next unpause starts it from the beginning.
             this.pauseCountDownAnimator.SetTrigger (RESET_COUNTDOWN);
             hintPanel.gameObject.SetActive (false);
@@ -171,7 +174,7 @@ using telvivik.fluffyfall.effects;
             isPaused = false;
             pausePanel.Hide ();
 
-            StartCoroutine (PauseExitCountDown ());
+            pauseExitCountDown = StartCoroutine (PauseExitCountDown ());
 
             pauseButton.onClick.RemoveAllListeners ();
             pauseButton.onClick.AddListener (() => DoPause ());
@@ -204,6 +207,7 @@ using telvivik.fluffyfall.effects;
         }
 
         void DoQuit() {
+            isPaused = false;
             pausePanel.Hide ();
 
             pauseButton.onClick.RemoveAllListeners ();

@@ -62,6 +62,12 @@ namespace telvivik.fluffyfall.ui {
         {
             SaveService saveService = quarefen.core.Services.GetService<SaveService> ();
             bool isRainbow = RainbowDayManager.Instance.IsRainbowDay;
+            // Shown again on each call; only the path that cannot afford with hideWhenCantAfford
+            // set hides it below.
+            this.gameObject.SetActive(true);
+            // Any running shake is killed first so repeated Show calls never stack shakes on the
+            // same transform, and a button that can no longer afford or turns rainbow stops shaking.
+            DOTween.Kill(gatchaButtonImageSecondary.transform);
 
             if (timeText)
             {
@@ -77,8 +83,13 @@ namespace telvivik.fluffyfall.ui {
             {
                 newgatcha.gameObject.SetActive(false);
                 // The countdown shows hh:mm:ss; Hours ignores whole days, so 1 day 2 h shows as
-                // 02:00:00.
-                StartCoroutine(UpdateRainbowDayCoroutine(RainbowDayManager.Instance.TimeToRainbowEnd, ()=> {}));
+                // 02:00:00. A countdown from an earlier show is stopped first, and none runs
+                // without a time text.
+                StopAllCoroutines();
+                if (timeText)
+                {
+                    StartCoroutine(UpdateRainbowDayCoroutine(RainbowDayManager.Instance.TimeToRainbowEnd, ()=> {}));
+                }
                 gatchaButtonImage.material = GatchaButtonMaterialRainbow;
                 gatchaButtonImageSecondary.material = GatchaButtonMaterialRainbow;
                 gatchaButtonImage.color = gatchaButtonColorRainbow;
@@ -98,9 +109,6 @@ namespace telvivik.fluffyfall.ui {
                 newgatcha.gameObject.SetActive(saveService.Save.CanSpend(GatchaManager.GATCHA_COST));
                 if (saveService.Save.CanSpend(GatchaManager.GATCHA_COST))
                 { // Si on a suffisament de budget
-                    // Any running shake is killed first so repeated Show calls never stack shakes
-                    // on the same transform.
-                    DOTween.Kill(gatchaButtonImageSecondary.transform);
                     Shake();
                     gatchaButtonImage.color = gatchaButtonColor;
                     gatchaButtonImageSecondary.color = gatchaButtonColorSecondary;
@@ -136,7 +144,7 @@ namespace telvivik.fluffyfall.ui {
                 else
                 {
                     // With hideWhenCantAfford set, the whole button is disabled when the cost
-                    // cannot be paid, and only the rainbow or affordable path changes that.
+                    // cannot be paid, until a later Show takes the rainbow or affordable path.
                     this.gameObject.SetActive(false);
                 }
             }

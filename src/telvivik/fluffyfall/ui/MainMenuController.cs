@@ -128,8 +128,8 @@ namespace telvivik.fluffyfall.ui
         }
 
         /// <summary>
-        /// Removes both handlers because only one was added. Removing one that was never added does
-        /// nothing.
+        /// Removes both more-games handlers because only one was added. Removing one that was never
+        /// added does nothing. The no-ads handler leaves the remote config and the IAP manager too.
         /// </summary>
         private void OnDestroy()
         {
@@ -137,6 +137,11 @@ namespace telvivik.fluffyfall.ui
             {
                 AdsManager.Instance.OnMoreGameStatusChanged -= HandleMoreGamesStatusChangedClassic;
                 AdsManager.Instance.OnMoreGameStatusChanged -= HandleMoreGamesStatusChangedIphoneX;
+            }
+            RemoteModels.GetRemoteModel<AdsRemoteConfig>().OnUpdated -= HandleNoAdsButton;
+            if (IAPManager.Instance)
+            {
+                IAPManager.Instance.OnIAPManagerInitialized -= HandleNoAdsButton;
             }
         }
 

@@ -53,7 +53,9 @@ namespace telvivik.fluffyfall.ui
 
         private void InGameResetMissionProgress()
         {
-            // Flashes the counter red, then fades it back to its previous color over 0.5 s.
+            // Flashes the counter red, then fades it back to its previous color over 0.5 s. A fade
+            // still running is completed first, so its color is the one kept.
+            DOTween.Kill(ingameProgressText, true);
             var oldColor = ingameProgressText.color;
             ingameProgressText.color = Color.red;
             ingameProgressText.text = "0";

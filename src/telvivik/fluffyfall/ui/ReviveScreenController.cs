@@ -71,8 +71,10 @@ namespace telvivik.fluffyfall.ui
 
         private void Hide()
         {
-            // Only kills tweens whose target is this component, not the fill tween on timerImage.
+            // Kills the tweens whose target is this component, and the fill tween on timerImage,
+            // so an earlier offer's timeout cannot close a later offer.
             DOTween.Kill(this);
+            DOTween.Kill(timerImage);
             // Stops the back-button polling and any pending delayed start of the timer.
             StopAllCoroutines();
             activation.SetActive(false);

@@ -249,6 +249,9 @@ namespace telvivik.fluffyfall.challenges.ui
                                 .SendEvent(startChallengePointcut);
                             startChallengePointcut = null;
 
+                            // Stops the countdown so its completion does not decline a second
+                            // time.
+                            challengeButtonAds.time.DOKill();
                             OnChallengeAccepted?.Invoke(false);
                         }
                     }, AdsVideoEnum.challenge_retry);
