@@ -43,11 +43,8 @@ namespace telvivik.fluffyfall.notifications {
 		{
 			if(instance != null && instance != this)
 			{
-				if(instance != this)
-				{
-					Destroy(this.gameObject);
-					return;
-				}
+				Destroy(this.gameObject);
+				return;
 			}
 			else
 			{
