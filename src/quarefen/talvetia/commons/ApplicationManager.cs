@@ -78,7 +78,7 @@ namespace quarefen.talvetia.commons {
 				if (!instance) {
 					instance = FindObjectOfType<ApplicationManager>();
 					if (!instance) {
-                        Fenrora.Warn("There is no ApplicationManager but one script is trying to access it");
+                        Kilogger.Warn("There is no ApplicationManager but one script is trying to access it");
 					}
 				}
 				
@@ -138,7 +138,7 @@ namespace quarefen.talvetia.commons {
 
 		private void Splash_EnterState()
 		{
-			Fenrora.Debug("APPLICATION MANAGER :: SPLASH_ENTERSTATE");
+			Kilogger.Debug("APPLICATION MANAGER :: SPLASH_ENTERSTATE");
 			StartCoroutine(SplashCoroutine());
 		}
 

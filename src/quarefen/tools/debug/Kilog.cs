@@ -1,5 +1,4 @@
 global using Kilogger = quarefen.tools.debug.Kilog;
-global using Fenrora = quarefen.tools.debug.Kilog;
 
 namespace quarefen.tools.debug
 {
