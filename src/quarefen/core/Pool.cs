@@ -48,7 +48,7 @@ namespace quarefen.core
 
 			item.gameObject.SetActive(activate);
 
-			return item as MBH;
+			return item;
 		}
 
 		public MBH GetItem(bool activateItem = true) {

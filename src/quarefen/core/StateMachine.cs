@@ -402,7 +402,7 @@ namespace quarefen.core
                 }
             }
 
-            return defaultMethod as T;
+            return defaultMethod;
         }
 
         void FixedUpdate()

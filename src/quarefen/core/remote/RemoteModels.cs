@@ -51,7 +51,7 @@ namespace quarefen.core.remote
 			}
 
 			foreach(var received in remotes) {
-				var type = Type.GetType(received.Key) as Type;
+				var type = Type.GetType(received.Key);
 
 				if (typesDico.ContainsKey(received.Key)) {
 					type = typesDico[received.Key];
