@@ -55,15 +55,15 @@ namespace quarefen.core
 
 		public static void DestroyAllChildren(this Transform t)
 		{
-			foreach (Transform go in t)
+			foreach (Transform child in t)
 			{
-				if (go == t) // Avoid destroying self
+				if (child == t) // Avoid destroying self
 				{
 					continue;
 				}
 				// Destroy is deferred to the end of the frame, so the children stay in the
 				// hierarchy and in childCount until then.
-				Object.Destroy(go.gameObject);
+				Object.Destroy(child.gameObject);
 			}
 		}
 
@@ -269,14 +269,14 @@ namespace quarefen.core
 
 			// layerName must be an existing layer. Every descendant is given the same layer.
 			go.layer = LayerMask.NameToLayer(layerName);
-			foreach (Transform go2 in go.transform)
+			foreach (Transform child in go.transform)
 			{
-				if (go2 == go.transform)
+				if (child == go.transform)
 				{
 					// Layers any childs other than that of itself
 					continue;
 				}
-				SetLayerRecursive(go2.gameObject, layerName);
+				SetLayerRecursive(child.gameObject, layerName);
 			}
 		}
 		#endregion
