@@ -44,11 +44,11 @@ namespace quarefen.core.remote
 		}
 
 		public static List<RemoteModel> LoadRemoteModels() {
-			var l = Resources.LoadAll<RemoteModel>(INSTANCE_NAME).ToList();
+			var allRemoteModels = Resources.LoadAll<RemoteModel>(INSTANCE_NAME).ToList();
 			
 			List<RemoteModel> finalListToUse = new List<RemoteModel>();
 			
-			foreach (var remoteModel in l) {
+			foreach (var remoteModel in allRemoteModels) {
 				if (remoteModel.IsEnabled) {
 					// Clones so runtime overwrites do not modify the asset; the name is copied
 					// back because OnReceiveData matches on name.
