@@ -36,15 +36,15 @@ namespace quarefen.services.analytics
         protected override void DoInit()
         {
             RemoteSettingsService remoteSettingsService = Services.GetService<RemoteSettingsService>();
-            settings.useFirebaseAnalytics = remoteSettingsService["USE_FIREBASE_ANALYTICS"] == null
+            settings.useFirebaseAnalytics = remoteSettingsService[AnalyticsServiceData.USE_FIREBASE_ANALYTICS] == null
                 ? settings.useFirebaseAnalytics
-                : remoteSettingsService["USE_FIREBASE_ANALYTICS"].GetBool();
-            settings.useUnityAnalytics = remoteSettingsService["USE_UNITY_ANALYTICS"] == null
+                : remoteSettingsService[AnalyticsServiceData.USE_FIREBASE_ANALYTICS].GetBool();
+            settings.useUnityAnalytics = remoteSettingsService[AnalyticsServiceData.USE_UNITY_ANALYTICS] == null
                 ? settings.useUnityAnalytics
-                : remoteSettingsService["USE_UNITY_ANALYTICS"].GetBool();
-            settings.useAmplitudeAnalytics = remoteSettingsService["USE_AMPLITUDE_ANALYTICS"] == null
+                : remoteSettingsService[AnalyticsServiceData.USE_UNITY_ANALYTICS].GetBool();
+            settings.useAmplitudeAnalytics = remoteSettingsService[AnalyticsServiceData.USE_AMPLITUDE_ANALYTICS] == null
                 ? settings.useAmplitudeAnalytics
-                : remoteSettingsService["USE_AMPLITUDE_ANALYTICS"].GetBool();
+                : remoteSettingsService[AnalyticsServiceData.USE_AMPLITUDE_ANALYTICS].GetBool();
 
             // Provider setup runs only after the remote overrides, so a remote switch counts from
             // the first init.
