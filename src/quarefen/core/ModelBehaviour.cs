@@ -114,13 +114,13 @@ namespace quarefen.core
 
 		private void CreateFieldUpdateDelegates()
 		{
-			var @class = GetType();
+			var handlerType = GetType();
 			var modelType = typeof(M);
 			// Only fields declared on M are read. Private fields of M's base classes and
 			// properties are not included.
 			FieldInfo[] fields = modelType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 			// Methods come from the runtime type. Private methods of base classes are not found.
-			List<MethodInfo> methods = new List<MethodInfo>(@class.GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance));
+			List<MethodInfo> methods = new List<MethodInfo>(handlerType.GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance));
 
 			foreach (FieldInfo field in fields)
 			{
