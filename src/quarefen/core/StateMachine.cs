@@ -211,11 +211,6 @@ namespace quarefen.core
 
         }
 
-        public State? GetState()
-        {
-            return currentState;
-        }
-
         void ConfigureDefaultState()
         {
             DefaultFixedUpdateDelegate = GetDelegate<Action>(DEFAULT_STATE, "FixedUpdate", DoNothing);
