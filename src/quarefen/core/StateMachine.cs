@@ -211,11 +211,6 @@ namespace quarefen.core
 
         }
 
-        public State? GetState()
-        {
-            return currentState;
-        }
-
         void ConfigureDefaultState()
         {
             DefaultFixedUpdateDelegate = GetDelegate<Action>(DEFAULT_STATE, "FixedUpdate", DoNothing);
@@ -402,7 +397,7 @@ namespace quarefen.core
                 }
             }
 
-            return defaultMethod as T;
+            return defaultMethod;
         }
 
         void FixedUpdate()
