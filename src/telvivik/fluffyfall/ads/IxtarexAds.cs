@@ -121,12 +121,12 @@ namespace telvivik.fluffyfall.ads {
             // The location string is the AdsVideoEnum name that was passed to the SDK; parsing
             // ignores case. An unknown name throws ArgumentException, and the finally block still
             // answers the caller.
-            AdsVideoEnum adType_ = ParseEnum<AdsVideoEnum>(location);
+            AdsVideoEnum adLocation = ParseEnum<AdsVideoEnum>(location);
 
-            availabilityList[adType_] = false;
+            availabilityList[adLocation] = false;
             // Marks this location unavailable at once and asks the SDK again, so a new status can
             // come back before the next polling round.
-            sdk.CheckIncentivizedAdAvailable(adType_.ToString());
+            sdk.CheckIncentivizedAdAvailable(adLocation.ToString());
          }
          catch (ArgumentException) {
             Kilogger.Warn($"IXTAREX ADS :: THE LOCATION {location} WAS NOT FOUND IN LOCATIONS ENUM");
@@ -160,11 +160,11 @@ namespace telvivik.fluffyfall.ads {
          Kilogger.Debug($"IXTAREX ADS :: AdWillDisplay location:{location} adType:{adType}");
 
          try {
-            AdsVideoEnum adType_ = ParseEnum<AdsVideoEnum>(location);
+            AdsVideoEnum adLocation = ParseEnum<AdsVideoEnum>(location);
 
             // An ad that is showing can't be shown again, so its location is unavailable until the
             // SDK reports it ready.
-            availabilityList[adType_] = false;
+            availabilityList[adLocation] = false;
          }
          catch (ArgumentException) {
             Kilogger.Warn($"IXTAREX ADS :: THE LOCATION {location} WAS NOT FOUND IN LOCATIONS ENUM");
@@ -186,9 +186,9 @@ namespace telvivik.fluffyfall.ads {
          Kilogger.Debug($"IXTAREX ADS :: AdWillNotDisplay location:{location} reason:{reason} adType:{adType}");
 
          try {
-            AdsVideoEnum adType_ = ParseEnum<AdsVideoEnum>(location);
+            AdsVideoEnum adLocation = ParseEnum<AdsVideoEnum>(location);
 
-            availabilityList[adType_] = false;
+            availabilityList[adLocation] = false;
          }
          catch (ArgumentException) {
             Kilogger.Warn($"IXTAREX ADS :: THE LOCATION {location} WAS NOT FOUND IN LOCATIONS ENUM");
@@ -226,14 +226,14 @@ namespace telvivik.fluffyfall.ads {
          Kilogger.Debug($"IXTAREX ADS :: ReceivedAdAvailableStatus location:{location} status:{status}");
 
          try {
-            AdsVideoEnum adType_ = ParseEnum<AdsVideoEnum>(location);
+            AdsVideoEnum adLocation = ParseEnum<AdsVideoEnum>(location);
 
             // Any status other than AVAILABLE counts as unavailable.
             if (status == AdAvailableStatus.AVAILABLE) {
-               availabilityList[adType_] = true;
+               availabilityList[adLocation] = true;
             }
             else {
-               availabilityList[adType_] = false;
+               availabilityList[adLocation] = false;
             }
          }
          catch (ArgumentException) {
