@@ -96,12 +96,12 @@ namespace telvivik.fluffyfall.ads
 
 			priorities = new List<AdsAgency>();
 
-			IxtarexAds gAds = new IxtarexAds(this,false);
-			gAds.OnAdClosed += AdClosed;
-			gAds.OnAdDisplayed += AdDisplayed;
-			gAds.OnAdWillNotDisplay += AdWillNotDisplay;
-			gAds.OnMoreGamesStatusChanged += MoreGamesStatusChanged;
-			priorities.Add(gAds);
+			IxtarexAds ixtarexAds = new IxtarexAds(this,false);
+			ixtarexAds.OnAdClosed += AdClosed;
+			ixtarexAds.OnAdDisplayed += AdDisplayed;
+			ixtarexAds.OnAdWillNotDisplay += AdWillNotDisplay;
+			ixtarexAds.OnMoreGamesStatusChanged += MoreGamesStatusChanged;
+			priorities.Add(ixtarexAds);
 
 			ApplicationCloseHandler.Instance.OnPause += (bool pause) => { if(pause) Pause(); else Resume(); };
 			ApplicationCloseHandler.Instance.OnQuit += () => { Quit(); };
