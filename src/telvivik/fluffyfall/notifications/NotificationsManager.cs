@@ -129,9 +129,9 @@ namespace telvivik.fluffyfall.notifications {
 
 				// All three reminders are scheduled on every call, and nothing shown here cancels
 				// earlier ones.
-				CreateDailyNotification((double)timer, header, body);
-				CreateDaily24Notification((double)timer, header, body);
-				CreateDaily96Notification((double)timer, header, body);
+				CreateDailyNotification(timer, header, body);
+				CreateDaily24Notification(timer, header, body);
+				CreateDaily96Notification(timer, header, body);
 			}
 		}
 
