@@ -174,9 +174,9 @@ namespace telvivik.fluffyfall.notifications {
 		{
 			// The delay came from UTC but is added to local Now; the result is the same instant,
 			// expressed in local time.
-			DateTime dtd = System.DateTime.Now.AddSeconds(timer);
-			Kilogger.Debug("NOTIFICATION SERVICE :: Set for " + dtd);
-			GenericNotification(dtd, header, body, "DailyReward");
+			DateTime fireDate = System.DateTime.Now.AddSeconds(timer);
+			Kilogger.Debug("NOTIFICATION SERVICE :: Set for " + fireDate);
+			GenericNotification(fireDate, header, body, "DailyReward");
 		}
 
         /// <summary>
@@ -189,11 +189,11 @@ namespace telvivik.fluffyfall.notifications {
 		{
 			// The timer argument is not used here. The fire time is 72 hours from now, minus the
 			// seconds since the app started.
-			var dtd = System.DateTime.Now
+			var fireDate = System.DateTime.Now
 				.AddHours(72)			// add 72 hours to today's exact time
 				.AddSeconds(-Time.time);
-			Kilogger.Debug("NOTIFICATION SERVICE :: Set for " + dtd);
-			GenericNotification(dtd, header, body, "DailyReward+1");
+			Kilogger.Debug("NOTIFICATION SERVICE :: Set for " + fireDate);
+			GenericNotification(fireDate, header, body, "DailyReward+1");
 		}
 
         /// <summary>
@@ -206,11 +206,11 @@ namespace telvivik.fluffyfall.notifications {
 		{
 			// As above, this fires 168 hours from now, minus the app's running time, whatever the
 			// timer argument is.
-			DateTime dtd = System.DateTime.Now
+			DateTime fireDate = System.DateTime.Now
 				.AddHours(168)			// add 168 hours to today's exact time
 				.AddSeconds(-Time.time);
-			Kilogger.Debug("NOTIFICATION SERVICE :: Set for " + dtd);
-			GenericNotification(dtd, header, body, "DailyReward+4");
+			Kilogger.Debug("NOTIFICATION SERVICE :: Set for " + fireDate);
+			GenericNotification(fireDate, header, body, "DailyReward+4");
 		}
 
         /// <summary>
