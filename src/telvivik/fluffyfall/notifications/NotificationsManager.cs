@@ -130,8 +130,8 @@ namespace telvivik.fluffyfall.notifications {
 				// All three reminders are scheduled on every call, and nothing shown here cancels
 				// earlier ones.
 				CreateDailyNotification(timer, header, body);
-				CreateDaily24Notification(timer, header, body);
-				CreateDaily96Notification(timer, header, body);
+				CreateDaily72Notification(timer, header, body);
+				CreateDaily168Notification(timer, header, body);
 			}
 		}
 
@@ -185,7 +185,7 @@ namespace telvivik.fluffyfall.notifications {
         /// <param name="timer">Notification's timer</param>
         /// <param name="header">Notification's header</param>
         /// <param name="body">Notification's body</param>
-		private void CreateDaily24Notification(double timer, string header, string body)
+		private void CreateDaily72Notification(double timer, string header, string body)
 		{
 			// The timer argument is not used here. The fire time is 72 hours from now, minus the
 			// seconds since the app started.
@@ -202,7 +202,7 @@ namespace telvivik.fluffyfall.notifications {
         /// <param name="timer">Notification's timer</param>
         /// <param name="header">Notification's header</param>
         /// <param name="body">Notification's body</param>
-		private void CreateDaily96Notification(double timer, string header, string body)
+		private void CreateDaily168Notification(double timer, string header, string body)
 		{
 			// As above, this fires 168 hours from now, minus the app's running time, whatever the
 			// timer argument is.
