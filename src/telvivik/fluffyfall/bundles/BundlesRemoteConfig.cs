@@ -17,8 +17,7 @@ namespace telvivik.fluffyfall.bundles {
         /// </summary>
         public BundleRemoteConfig this[string bundleId] {
             get {
-                var config = bundles.Find(b => b.bundleId == bundleId);
-                return config;
+                return bundles.Find(b => b.bundleId == bundleId);
             }
         }
     }

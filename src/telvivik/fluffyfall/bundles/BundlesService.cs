@@ -50,8 +50,7 @@ namespace telvivik.fluffyfall.bundles {
                 );
 
             // All qualifying bundles are equally likely to be chosen.
-            var bundleToDisplay = availableBundles.GetRandom();
-            return bundleToDisplay;
+            return availableBundles.GetRandom();
         }
 
         List<Bundle> GetActiveBundles() {

@@ -199,8 +199,7 @@ namespace telvivik.fluffyfall.services
             }
             // A start date in the future gives a negative count, which wraps backwards over the
             // rotation; an empty rotation divides by zero.
-            Challenge challengeOfTheDay = challenges[(daysSinceStart % challenges.Count + challenges.Count) % challenges.Count];
-            return challengeOfTheDay;
+            return challenges[(daysSinceStart % challenges.Count + challenges.Count) % challenges.Count];
         }
 
         /// <summary>
