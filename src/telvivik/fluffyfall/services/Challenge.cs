@@ -41,9 +41,9 @@ namespace telvivik.fluffyfall.services
             get {
                 var ss = Services.GetService<telvivik.fluffyfall.services.save.SaveService>();
                 // Remaining wait equals the restore duration minus the time since the last try.
-                var rt = TimeToRestoreLifes - (DateTime.Now - ss.Save.LastChallengeDatetime);
+                var timeLeft = TimeToRestoreLifes - (DateTime.Now - ss.Save.LastChallengeDatetime);
                 // Never returns less than 1 minute, even after the wait has passed.
-                return Mathf.Clamp((int)rt.TotalMinutes, 1, (int)TimeToRestoreLifes.TotalMinutes);
+                return Mathf.Clamp((int)timeLeft.TotalMinutes, 1, (int)TimeToRestoreLifes.TotalMinutes);
             }
         }
 
@@ -94,13 +94,13 @@ namespace telvivik.fluffyfall.services
                 RemainingLifes--;
             }
 
-            var analyticsCustom = Services.GetService<telvivik.fluffyfall.services.ChallengeService>().ChallengeEvent;
-            if(analyticsCustom != null) 
+            var challengeEvent = Services.GetService<telvivik.fluffyfall.services.ChallengeService>().ChallengeEvent;
+            if(challengeEvent != null) 
             {
-                analyticsCustom.triesCount++;
+                challengeEvent.triesCount++;
                 if (Save.currentStep == 0)
                 {
-                    analyticsCustom.firstStepTriesCount++;
+                    challengeEvent.firstStepTriesCount++;
                 }
             }
 
