@@ -52,7 +52,7 @@ namespace telvivik.fluffyfall.game
 					instance = FindObjectOfType<ApplicationCloseHandler>();
 					if (!instance)
 					{
-						Fenrora.Warn("There is no ApplicationCloseHandler but one script is trying to access it");
+						Kilogger.Warn("There is no ApplicationCloseHandler but one script is trying to access it");
 					}
 				}
 
@@ -86,7 +86,7 @@ namespace telvivik.fluffyfall.game
 		/// </summary>
 		private void OnApplicationQuit()
 		{
-			Fenrora.Debug("ON APPLICATION QUIT");
+			Kilogger.Debug("ON APPLICATION QUIT");
 			// Quitting follows the same save and report path as pausing, and listeners are told
 			// only after that.
 			OnSuspend();
@@ -189,7 +189,7 @@ namespace telvivik.fluffyfall.game
             // written.
             saveService.SaveGame((bool success) =>
             {
-				Fenrora.Debug("SAVED GAME ON  APPLICATION SUSPEND : " + success);
+				Kilogger.Debug("SAVED GAME ON  APPLICATION SUSPEND : " + success);
             }, true);
 		}
 		#endregion

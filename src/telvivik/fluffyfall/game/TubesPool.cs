@@ -235,7 +235,7 @@ namespace telvivik.fluffyfall.game {
         /// otherwise new tubes keep chaining from the last one.
         /// </summary>
         public void SwitchPool(GameplaySetup setup, bool reset) {
-            Fenrora.Debug("TUBE POOLING :: SWITCHING TO POOL " + setup.name);
+            Kilogger.Debug("TUBE POOLING :: SWITCHING TO POOL " + setup.name);
             if (reset) {
                 foreach (TubeInstance usedTube in usedTubes) {
                     usedTube.instance.Release();

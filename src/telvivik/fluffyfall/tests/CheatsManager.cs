@@ -29,7 +29,7 @@ namespace telvivik.fluffyfall.tests
 					saveService.Save.AddGold(100);
 					saveService.SaveGame((bool success) =>
 					{
-						Fenrora.Debug("CHEAT : ADD 100 GOLDS SAVED : " + success);
+						Kilogger.Debug("CHEAT : ADD 100 GOLDS SAVED : " + success);
 					}, false);
 				}
             }
