@@ -59,10 +59,10 @@ namespace telvivik.fluffyfall.game {
 
             private TubeInstance LoadTube(TubeSetup tubeTemplate)
             {
-                TubeInstance temp = new TubeInstance();
-                temp.template = tubeTemplate;
-                temp.instance = Instantiate(tubeTemplate.tubeTemplate, ununsedPos, false);
-                return temp;
+                TubeInstance tube = new TubeInstance();
+                tube.template = tubeTemplate;
+                tube.instance = Instantiate(tubeTemplate.tubeTemplate, ununsedPos, false);
+                return tube;
             }
 
             /// <summary>
@@ -91,7 +91,7 @@ namespace telvivik.fluffyfall.game {
             public TubeInstance SelectTube(TubeInstance lastTube)
             {
                 float totalWeight = 0f;
-                var availableTemps = new List<TubeInstance>();
+                var candidateTubes = new List<TubeInstance>();
 
                 foreach (var i in availableTubes)
                 {
@@ -104,10 +104,10 @@ namespace telvivik.fluffyfall.game {
                     if (weight == 0f)
                         continue;
                     totalWeight += weight;
-                    availableTemps.Add(i);
+                    candidateTubes.Add(i);
                 }
 
-                // If every candidate was filtered out, availableTemps is empty and the lookup
+                // If every candidate was filtered out, candidateTubes is empty and the lookup
                 // below throws.
                 float random = UnityEngine.Random.Range(0.0f, totalWeight);
 
@@ -115,15 +115,15 @@ namespace telvivik.fluffyfall.game {
                 // Stays 0 if rounding leaves no cumulative total above random.
                 int selectedIndex = 0;
 
-                for (int i = 0; i < availableTemps.Count; i++) {
-                    totalWeight += availableTemps[i].template.GetProbability(GameManager.Instance.currentScore);
+                for (int i = 0; i < candidateTubes.Count; i++) {
+                    totalWeight += candidateTubes[i].template.GetProbability(GameManager.Instance.currentScore);
                     if (totalWeight > random) {
                         selectedIndex = i;
                         break;
                     }
                 }
 
-                var selectedTube = availableTemps[selectedIndex];
+                var selectedTube = candidateTubes[selectedIndex];
                 // The release callback puts this instance back in availableTubes and parks it at
                 // the pool position.
                 selectedTube.instance.OnReleased = () => OnTubeReleased(selectedTube);
