@@ -58,8 +58,7 @@ namespace telvivik.fluffyfall.game
 
             if (!forceGold) {
                 float randomProba = UnityEngine.Random.value;
-                float probabilityLine = 0f;
-                probabilityLine = GameManager.Instance.CurrentGameplay.goldPopProbability;
+                float probabilityLine = GameManager.Instance.CurrentGameplay.goldPopProbability;
                 if (saveService.Save.Skin.HasAttribute(Attribute.goldProbaUp)) {
                     probabilityLine *= DataManager.Instance.Skins.goldProbaMultiplier;
                 }
