@@ -10,20 +10,20 @@ namespace telvivik.fluffyfall.camera {
         /// </summary>
         public game.FluffyGameController fgc;
 
-        private game.CameraFollow cf;
+        private game.CameraFollow cameraFollow;
 
         // Start is called before the first frame update
         void Start()
         {
             // CameraFollow must sit on the same GameObject.
-            cf = GetComponent<game.CameraFollow>(); 
+            cameraFollow = GetComponent<game.CameraFollow>(); 
             fgc.OnHitObstacle += TriggerShaking;
             fgc.OnCollideObstacle += TriggerShaking;
         }
 
         private void TriggerShaking()
         {
-           cf.ShakeCam();
+           cameraFollow.ShakeCam();
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace telvivik.fluffyfall.camera {
         /// </summary>
         private void TriggerShaking(game.ObstacleType type)
         {
-            cf.ShakeCam();
+            cameraFollow.ShakeCam();
         }
 
     }
