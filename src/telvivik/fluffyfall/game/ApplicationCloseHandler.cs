@@ -103,16 +103,16 @@ namespace telvivik.fluffyfall.game
         private void ReportSessionAnalytics(float timeReport)
         {
             //analytics
-			var _saveService = Services.GetService<SaveService>();
+			var saveService = Services.GetService<SaveService>();
 			var analyticsService = Services.GetService<AnalyticsService>();
 			
 			SessionEvent sessionEvent = analyticsService.SessionEvent as SessionEvent;
 			// Time and gold are filled in only when both the session event and the save exist, but
 			// the event is still sent either way.
-			if (sessionEvent && _saveService.Save)
+			if (sessionEvent && saveService.Save)
 			{
 				sessionEvent.time = timeReport;
-				sessionEvent.goldRemaining = _saveService.Save.Gold;
+				sessionEvent.goldRemaining = saveService.Save.Gold;
 			}
 			
 			analyticsService.SendSessionEvent();	
