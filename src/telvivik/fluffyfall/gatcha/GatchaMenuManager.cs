@@ -33,7 +33,7 @@ namespace telvivik.fluffyfall.gatcha
 		private                         bool            canBackButton = false;
 		private GatchaEvent             gatchaEvent;
 		private PointcutEvent           goldPointcutEvent = null;
-		private              Skin                   previousSlyWonWin;
+		private              Skin                   previouslyWonSkin;
  
 		
 		[Header("Gold")] [SerializeField] private Text gold;
@@ -81,7 +81,7 @@ namespace telvivik.fluffyfall.gatcha
 				gatchaEvent = new GatchaEvent();
 				gatchaEvent.isFree = freeGatcha;
 			}
-			previousSlyWonWin = previousSkin;
+			previouslyWonSkin = previousSkin;
 
 			isPerformingGatchaAnim = false;
 			this.freeGatcha        = freeGatcha;
@@ -503,7 +503,7 @@ namespace telvivik.fluffyfall.gatcha
 			glassButton.onClick.RemoveAllListeners();
 			glassButton.gameObject.SetActive(false);
 
-			var isNewOrNewlyShiny = gatchaManager.GlassClicked(out wonSkin, freeGatcha, out var isNew, out var isShiny, previousSlyWonWin);
+			var isNewOrNewlyShiny = gatchaManager.GlassClicked(out wonSkin, freeGatcha, out var isNew, out var isShiny, previouslyWonSkin);
 
 			GatchaCoroutine = StartCoroutine(FlushCompleted(isNewOrNewlyShiny));
 			// reroll is set by RetryGatcha before the second pull, so this pull fills the second
