@@ -8,9 +8,9 @@ namespace telvivik.fluffyfall.gatcha
 		{
 			// Takes the first GatchaMenuManager found in the scene; if there is none, the next
 			// line throws.
-			GatchaMenuManager GatchaManager = FindObjectOfType<GatchaMenuManager> ();
+			GatchaMenuManager menuManager = FindObjectOfType<GatchaMenuManager> ();
 
-			GatchaManager.GlassFull ();
+			menuManager.GlassFull ();
 		}
 	}
 }
