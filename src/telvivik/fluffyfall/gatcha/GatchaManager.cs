@@ -184,14 +184,14 @@ namespace telvivik.fluffyfall.gatcha {
                 save.Global.content.FTUEStep = GlobalData.FTUEStep.GatchaDone;
                 save.SaveGlobal(() =>
                 {
-                    Fenrora.Debug("SAVE FTUE DONE");
+                    Kilogger.Debug("SAVE FTUE DONE");
                 });
             }
 
             save.Save.RollGatcha();
             save.SaveGame((b) =>
             {
-                Fenrora.Debug("SAVE AFTER GATCHA " + b);
+                Kilogger.Debug("SAVE AFTER GATCHA " + b);
             });
             machineAnimator.SetTrigger(TAPPED);
             return validated;
@@ -214,7 +214,7 @@ namespace telvivik.fluffyfall.gatcha {
                 save.Save.RemoveSKin(skin);
                 save.SaveGame((b) =>
                 {
-                    Fenrora.Debug("SAVE AFTER RETRY GATCHA " + b);
+                    Kilogger.Debug("SAVE AFTER RETRY GATCHA " + b);
                 }, false);
             }
             else if (removeShinynessWhenRetry)
