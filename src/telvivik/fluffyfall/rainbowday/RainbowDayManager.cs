@@ -61,10 +61,10 @@ namespace telvivik.fluffyfall.rainbowday
                 try
                 {
                     var data = RemoteModels.GetRemoteModel<RainbowDaysRemoteData>();
-                    var cronSpecificRainbowDays = JsonUtility.FromJson<SpecificRainbowDays>(data.SpecificRainbowDays);
+                    var specificRainbowDays = JsonUtility.FromJson<SpecificRainbowDays>(data.SpecificRainbowDays);
                     // Keeps the earliest date that is today or later; past dates in the list are
                     // ignored.
-                    foreach (var rainbowday in cronSpecificRainbowDays.RainbowDays)
+                    foreach (var rainbowday in specificRainbowDays.RainbowDays)
                         if (rainbowday <= returnValue)
                             if (rainbowday >= DateTime.Now.Date)
                                 returnValue = rainbowday;
