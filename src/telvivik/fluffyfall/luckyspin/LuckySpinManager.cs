@@ -110,7 +110,7 @@ namespace telvivik.fluffyfall.luckyspin
 			int randomRotation = (!tweaked ? Random.Range(0, 360) : TWEAKED_FTUE_REWARD);
 
 			// Reward index
-			int index = (int)((360 - randomRotation) % 360) / 45;
+			int index = (360 - randomRotation) % 360 / 45;
 
 			// Send chosen index/score multiplier
 			if (onPrizeSet != null)
