@@ -24,14 +24,14 @@ namespace telvivik.fluffyfall.luckcards
                         SceneManager.sceneLoaded -= onSceneLoaded;
                         try
                         {
-                            System.Action<SpinReward> retVal =
+                            System.Action<SpinReward> onCardSelected =
                             (SpinReward reward) =>
                             {
                                 callback(reward);
                             };
                             // Uses the first LuckyCardManager found. If there is none, the
                             // exception is caught below.
-                            Object.FindObjectOfType<LuckyCardManager>().LaunchScreen(retVal);
+                            Object.FindObjectOfType<LuckyCardManager>().LaunchScreen(onCardSelected);
                         }
                         catch (System.Exception e)
                         {
