@@ -89,7 +89,7 @@ namespace telvivik.fluffyfall.luckcards
                 StartCoroutine(AnimCardCoroutine(cards[cardIndex]));
                 yield return new WaitForSeconds(0.5f);
                 // Cards pulse in order, one every 0.5 s, wrapping back to the first card.
-                cardIndex = (cardIndex += 1) % cards.Length;
+                cardIndex = (cardIndex + 1) % cards.Length;
             }
         }
 
