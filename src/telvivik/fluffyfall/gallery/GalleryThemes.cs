@@ -184,14 +184,12 @@ namespace telvivik.fluffyfall.gallery {
 			}
 			destination = newThemeIndex / (activeThemesCount - 1f);
 			destination = Mathf.Clamp01(destination);
-			var tempPos = scrollRect.horizontalNormalizedPosition;
 
 			while (true) {
 				yield return new WaitForEndOfFrame();
 				// SmoothDamp keeps writing velocity back, and the snap ends once it drops under
 				// 0.0001.
-				tempPos = Mathf.SmoothDamp(scrollRect.horizontalNormalizedPosition, destination, ref velocity, snapSmoothTime);
-				scrollRect.horizontalNormalizedPosition = tempPos;
+				scrollRect.horizontalNormalizedPosition = Mathf.SmoothDamp(scrollRect.horizontalNormalizedPosition, destination, ref velocity, snapSmoothTime);
 				scrollRect.velocity = new Vector2(velocity, 0);
 				if (Mathf.Abs(velocity) < 0.0001f) {
 					// After a swipe the event fires only here; a tap has already set
