@@ -89,7 +89,7 @@ namespace telvivik.fluffyfall.reward
                 t.transform.localScale = new Vector3(1, 1, 1);
                 // For 1080x1920 this is 0.5625 * 2 = 1.125, so the target distance falls between
                 // 250 and 800.
-                float distanceCamera = (float)Screen.width / (float)Screen.height * 2;
+                float distanceCamera = (float)Screen.width / Screen.height * 2;
 
                 GoldDistance.Add(Random.Range(250, 900 / distanceCamera));
             }
