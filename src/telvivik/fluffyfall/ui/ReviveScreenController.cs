@@ -82,8 +82,6 @@ namespace telvivik.fluffyfall.ui
 
         public void Timer()
         {
-            var duration = timerDuration;
-            var endOfFrame = new WaitForEndOfFrame();
             timerImage.fillAmount = 1f;
 
             // Unscaled delay and SetUpdate(true) let the countdown run while the game is paused.
