@@ -159,13 +159,11 @@ namespace telvivik.fluffyfall.loca {
         // Placeholders are "#n", where n is a zero-based index into vars. For example "#0 of #1"
         // with ("3","5") gives "3 of 5". A placeholder index of vars.Length or more throws.
         Regex rx = new Regex( @"#(\d+)" );
-        translation = rx.Replace( translation , m => {
+        return rx.Replace( translation , m => {
           return vars[int.Parse( m.Groups[1].Value )];
         } );
-        return translation;
       } else {
-        var currentTrans = currentLanguage.GetTranslation( key );
-        return currentTrans;
+        return currentLanguage.GetTranslation( key );
       }
     }
 
