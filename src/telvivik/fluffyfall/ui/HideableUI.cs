@@ -28,7 +28,6 @@ namespace telvivik.fluffyfall.ui
         {
             // Starting hidden lets the first Show call go through.
             Hidden = true;
-            Hidden = true;
             group = GetComponent<CanvasGroup>();
             canvas = GetComponent<Canvas>();
             group.interactable = false;
