@@ -107,10 +107,6 @@ namespace telvivik.fluffyfall.challenges.ui
 
         public void Prepare(Challenge challenge)
         {
-            if (Model)
-            {
-            }
-
             Model = challenge;
             
             // Resets the score tracker so the first positive score of the new challenge triggers
