@@ -183,7 +183,7 @@ namespace telvivik.fluffyfall.ui {
 		/// </summary>
 		IEnumerator	GetBackButtonCoroutine()
 		{
-			while (!false)
+			while (true)
 			{
 				yield return null;
 
