@@ -11,7 +11,6 @@ using telvivik.fluffyfall.effects;
 
         private static int TOGGLE_SHOW_BEST_SCORE = Animator.StringToHash("ShowBestScore");
         private static int TOGGLE_SHOW_END_SCORE = Animator.StringToHash("ShowEndScore");
-        private static int SHOW_BEST_SCORE = Animator.StringToHash("ShowBestScore");
         private static int SHOW_END_SCORE = Animator.StringToHash("EndScore");
         private static int HIDE_MENU = Animator.StringToHash("CloseMenu");
         private static int SHOW_GOLD = Animator.StringToHash("ShowGold");
