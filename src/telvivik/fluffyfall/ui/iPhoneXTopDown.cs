@@ -12,14 +12,6 @@ namespace telvivik.fluffyfall.ui
         private bool forceIphoneX;
 
         /// <summary>
-        /// FOR TESTING PURPOSE ONLY
-        /// </summary>
-        private void GetScreenHeight(out int height)
-        {
-            height = Screen.height;
-        }
-
-        /// <summary>
         /// FOR TESTING PURPOSE ONLY to force the component to make a UI as if we where on an iPhone X
         /// 
         /// the availability to force this to true is restricted to debug build, so we'll never have
@@ -32,10 +24,7 @@ namespace telvivik.fluffyfall.ui
 
         private void Awake()
         {
-            float defaultScreenHeight = 0f;
-            int screenHeight = -1;
-            GetScreenHeight(out screenHeight);
-            defaultScreenHeight = Screen.height;
+            float defaultScreenHeight = Screen.height;
             // Top edge of the safe area in pixels.
             float height = Screen.safeArea.height + Screen.safeArea.position.y;
             float percentage = height / defaultScreenHeight;
