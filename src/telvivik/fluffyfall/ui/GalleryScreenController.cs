@@ -149,9 +149,7 @@ namespace telvivik.fluffyfall.ui
             // focused at that moment. The out challenge name is not used here.
             quarefen.core.Extensions.DelayInvoke(this, () =>
             {
-				string challengeName2=string.Empty;
-			
-			HandleSecondaryBuyButton(galleryWorld.FocusedSkin, IsSkinObtainedByChallenge(galleryWorld.FocusedSkin,out challengeName2));
+			HandleSecondaryBuyButton(galleryWorld.FocusedSkin, IsSkinObtainedByChallenge(galleryWorld.FocusedSkin,out _));
             }, 0.4f);
 
 
