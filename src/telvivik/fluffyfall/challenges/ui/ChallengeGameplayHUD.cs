@@ -517,9 +517,9 @@ namespace telvivik.fluffyfall.challenges.ui
             
             var challengeEvent = Services.GetService<ChallengeService>().ChallengeEvent;
             var saveService = Services.GetService<SaveService>();
-            var realRetryChallengeModel = (Model.RemainingLifes > 0 || saveService.Save.HasSkinAttribute(Attribute.retryChallengeForFree));
+            var canRetryForFree = (Model.RemainingLifes > 0 || saveService.Save.HasSkinAttribute(Attribute.retryChallengeForFree));
 
-            if (realRetryChallengeModel)
+            if (canRetryForFree)
             {
                 if (challengeEvent != null)
                     challengeEvent.buttonShows += 1;
