@@ -1414,10 +1414,10 @@ namespace telvivik.fluffyfall.ui
         /// <summary>
         /// Uses real time, so a paused or scaled timeScale does not hold back the call.
         /// </summary>
-        private IEnumerator DelayCall(Action a, float time)
+        private IEnumerator DelayCall(Action callback, float time)
         {
             yield return new WaitForSecondsRealtime(time);
-            a();
+            callback();
         }
     }
 }
