@@ -120,9 +120,9 @@ namespace telvivik.fluffyfall.ui
             activationGO.SetActive(false);
             // Drag input on the control panel is forwarded to the orbit, so the player can spin
             // the character by hand.
-            controlPanel.OnBeginDragEvent += new System.Action( fluffyOrbit.BeginDrag );
-            controlPanel.OnEndDragEvent += new System.Action(fluffyOrbit.EndDrag);
-            controlPanel.OnDragEvent += new System.Action<Vector2>(fluffyOrbit.Drag);
+            controlPanel.OnBeginDragEvent += fluffyOrbit.BeginDrag;
+            controlPanel.OnEndDragEvent += fluffyOrbit.EndDrag;
+            controlPanel.OnDragEvent += fluffyOrbit.Drag;
             controlPanel.OnTouch += () => 
             {
                 OnTouch();
