@@ -486,13 +486,13 @@ namespace telvivik.fluffyfall.ui
                             canBackButton = true;
                             // After a failed or skipped ad, the ad button is offered again only if
                             // another ad is ready, with a fresh event for that new offer.
-                            bool canPoint = AdsManager.Instance.IsAdAvailable( AdsVideoEnum.gatcha_replace_fluffy );
+                            bool adAvailable = AdsManager.Instance.IsAdAvailable( AdsVideoEnum.gatcha_replace_fluffy );
                             retryGatchaPointcut = null;
-                            if ( canPoint )
+                            if ( adAvailable )
                             {
                                 retryGatchaPointcut = new PointcutEvent() { pointcut = AdsVideoEnum.gatcha_replace_fluffy.ToString() };
                             }
-                            tryAgainButton.gameObject.SetActive(canPoint);
+                            tryAgainButton.gameObject.SetActive(adAvailable);
                             StartCoroutine( TryAgainGatchaReEnableFluffy() );
                         }
                     }, AdsVideoEnum.gatcha_replace_fluffy );
