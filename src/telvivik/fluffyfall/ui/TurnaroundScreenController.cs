@@ -120,9 +120,9 @@ namespace telvivik.fluffyfall.ui
             activationGO.SetActive(false);
             // Drag input on the control panel is forwarded to the orbit, so the player can spin
             // the character by hand.
-            controlPanel.OnBeginDragEvent += new System.Action( fluffyOrbit.BeginDrag );
-            controlPanel.OnEndDragEvent += new System.Action(fluffyOrbit.EndDrag);
-            controlPanel.OnDragEvent += new System.Action<Vector2>(fluffyOrbit.Drag);
+            controlPanel.OnBeginDragEvent += fluffyOrbit.BeginDrag;
+            controlPanel.OnEndDragEvent += fluffyOrbit.EndDrag;
+            controlPanel.OnDragEvent += fluffyOrbit.Drag;
             controlPanel.OnTouch += () => 
             {
                 OnTouch();
@@ -486,13 +486,13 @@ namespace telvivik.fluffyfall.ui
                             canBackButton = true;
                             // After a failed or skipped ad, the ad button is offered again only if
                             // another ad is ready, with a fresh event for that new offer.
-                            bool canPoint = AdsManager.Instance.IsAdAvailable( AdsVideoEnum.gatcha_replace_fluffy );
+                            bool adAvailable = AdsManager.Instance.IsAdAvailable( AdsVideoEnum.gatcha_replace_fluffy );
                             retryGatchaPointcut = null;
-                            if ( canPoint )
+                            if ( adAvailable )
                             {
                                 retryGatchaPointcut = new PointcutEvent() { pointcut = AdsVideoEnum.gatcha_replace_fluffy.ToString() };
                             }
-                            tryAgainButton.gameObject.SetActive(canPoint);
+                            tryAgainButton.gameObject.SetActive(adAvailable);
                             StartCoroutine( TryAgainGatchaReEnableFluffy() );
                         }
                     }, AdsVideoEnum.gatcha_replace_fluffy );

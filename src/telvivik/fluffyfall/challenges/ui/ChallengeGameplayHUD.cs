@@ -107,10 +107,6 @@ namespace telvivik.fluffyfall.challenges.ui
 
         public void Prepare(Challenge challenge)
         {
-            if (Model)
-            {
-            }
-
             Model = challenge;
             
             // Resets the score tracker so the first positive score of the new challenge triggers
@@ -521,9 +517,9 @@ namespace telvivik.fluffyfall.challenges.ui
             
             var challengeEvent = Services.GetService<ChallengeService>().ChallengeEvent;
             var saveService = Services.GetService<SaveService>();
-            var realRetryChallengeModel = (Model.RemainingLifes > 0 || saveService.Save.HasSkinAttribute(Attribute.retryChallengeForFree));
+            var canRetryForFree = (Model.RemainingLifes > 0 || saveService.Save.HasSkinAttribute(Attribute.retryChallengeForFree));
 
-            if (realRetryChallengeModel)
+            if (canRetryForFree)
             {
                 if (challengeEvent != null)
                     challengeEvent.buttonShows += 1;
