@@ -132,22 +132,11 @@ namespace telvivik.fluffyfall.ads {
             Kilogger.Warn($"IXTAREX ADS :: THE LOCATION {location} WAS NOT FOUND IN LOCATIONS ENUM");
          }
          finally {
-            // Either close answers the caller once: the field is cleared before the call, so a later
-            // OnError can't answer again and the callback can start another ad without that request
-            // being wiped out.
             if (adType == AdType.INCENTIVIZED) {
-               if (callbackAction != null) {
-                  Action<bool> ca = callbackAction;
-                  callbackAction = null;
-                  ca(shouldReward);
-               }
+               AnswerCaller(shouldReward);
             }
             else {
-               if (callbackAction != null) {
-                  Action<bool> ca = callbackAction;
-                  callbackAction = null;
-                  ca(true);
-               }
+               AnswerCaller(true);
             }
 
             canBackButton = false;
@@ -196,11 +185,7 @@ namespace telvivik.fluffyfall.ads {
          finally {
             shouldReward = false;
 
-            if (callbackAction != null) {
-               Action<bool> ca = callbackAction;
-               callbackAction = null;
-               ca(false);
-            }
+            AnswerCaller(false);
 
             canBackButton = false;
             AdWillNotDisplay();
@@ -213,11 +198,19 @@ namespace telvivik.fluffyfall.ads {
 
          shouldReward = false;
 
-         // The callback is cleared before the call, so a close that follows can't call it again.
+         AnswerCaller(false);
+      }
+
+      /// <summary>
+      /// Answers the waiting caller once: the callback is cleared before the call, so a later close
+      /// or error can't answer again, and the callback can start another ad without that request
+      /// being wiped out.
+      /// </summary>
+      private void AnswerCaller(bool result) {
          if (callbackAction != null) {
             Action<bool> ca = callbackAction;
             callbackAction = null;
-            ca(false);
+            ca(result);
          }
       }
 
