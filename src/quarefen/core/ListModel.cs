@@ -204,8 +204,7 @@ namespace quarefen.core
 		{
 			items.Insert(index, item);
 			TriggerUpdate();
-			if (index < Count && index >= 0)
-				OnElementAdded?.Invoke(item);
+			OnElementAdded?.Invoke(item);
 		}
 
 		public bool Contains(T item)
